@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class BodyBehaviour : MonoBehaviour {
+
+    /// <summary>
+    /// This holds a layer index from NameToLayer, compared with the collider's layer rather than
+    /// used as a bit mask.
+    /// </summary>
+    int waterLayerMask = LayerMask.NameToLayer("Water");
+    GameObject parentGameobject;
+
+    void Awake()
+    {
+        // The body must have a parent; water entry and exit are passed to it by message.
+        parentGameobject = transform.parent.gameObject;
+    }
+
+    void OnTriggerEnter2D (Collider2D other)
+    {
+        if (other.gameObject.layer == this.waterLayerMask)
+        {
+            parentGameobject.SendMessage("BodyEnteredWater");
+        }
+    }
+
+    void OnTriggerExit2D (Collider2D other)
+    {
+        if (other.gameObject.layer == this.waterLayerMask)
+        {
+            parentGameobject.SendMessage("BodyExitedWater");
+        }
+    }
+}

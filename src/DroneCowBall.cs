@@ -1,0 +1,42 @@
+using UnityEngine;
+using System.Collections;
+
+public class DroneCowBall : MonoBehaviour
+{
+    public void HideTutorial()
+    {
+        // Closes the tutorial, sends all drones away, then disables this object after their
+        // half-second exit.
+        FindObjectOfType<GameUI>().OnTutorialButtonClick();
+
+        DroneMenuHandler d= FindObjectOfType<DroneMenuHandler>();
+        d.HideAllMenuItems();
+
+        StartCoroutine(DelayDisable());
+    }
+
+    public void Show()
+    {
+        gameObject.SetActive(true);
+    }
+
+    public void UseCowBall()
+    {
+        // The rewarded ad starts first; the game is then paused behind it.
+        SingletonBase<AdsHelper>.Instance.ShowRewardedAd(Utils.AdRewardType.UseCowBall, "CowBall", 0);
+
+        DroneMenuHandler d= FindObjectOfType<DroneMenuHandler>();
+        d.HideAllMenuItems();
+
+        FindObjectOfType<GameUI>().OnTutorialButtonClick();
+
+        FindObjectOfType<GameUI>().OnClickPause();
+    }
+
+    private IEnumerator DelayDisable()
+    {
+        yield return new WaitForSeconds(0.5f);
+
+        gameObject.SetActive(false);
+    }
+}
