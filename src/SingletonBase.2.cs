@@ -1,41 +1,21 @@
 using UnityEngine;
 
-public class SingletonBase<T> : MonoBehaviour where T : MonoBehaviour
+public partial class SingletonBase<Type>
 {
-    protected static T instance;
-
     /// <summary>
     /// Falls back to a scene search when no Awake has registered an instance yet, and is null if
     /// none exists.
     /// </summary>
-    public static T Instance
+    public static Type Instance
     {
         get
         {
-            if (instance == null)
+            if (_instance == null)
             {
-                instance = (T)FindObjectOfType(typeof(T));
+                _instance = (Type)FindObjectOfType(typeof(Type));
             }
 
-            return instance;
+            return _instance;
         }
     }
-
-    void Awake()
-    {
-        // The first instance survives scene loads and alone runs OnAwake; later copies destroy
-        // their whole GameObject.
-        if (instance == null)
-        {
-            instance = this as T;
-            DontDestroyOnLoad(gameObject);
-            OnAwake();
-        }
-        else
-        {
-            Destroy(gameObject);
-        }
-    }
-    
-    protected virtual void OnAwake() {}
 }

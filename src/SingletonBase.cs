@@ -9,7 +9,7 @@ using UnityEngine;
 /// the singletons to start generating and running. This also reults in the singleton not having the constructor called immediately, instead a call to
 /// instance() will have to be made to call instantiate it.
 /// </summary>
-public class SingletonBase<Type> : MonoBehaviour where Type : class
+public partial class SingletonBase<Type> : MonoBehaviour where Type : MonoBehaviour
 {
     /// <summary>
     /// This enum forces the class to be instantiated in a certain way
@@ -64,14 +64,6 @@ public class SingletonBase<Type> : MonoBehaviour where Type : class
     /// </summary>
     private static Type _instance;
 
-    public static Type Instance
-    {
-        get
-        {
-            return _instance;
-        }
-    }
-
     public  WaitForSeconds wait { get; private set; }
 
     protected virtual void OnAwake()
@@ -80,7 +72,7 @@ public class SingletonBase<Type> : MonoBehaviour where Type : class
             DontDestroyOnLoad(this);
     }
 
-    protected CreationMethod _creationMethod;
+    protected CreationMethod _creationMethod = CreationMethod.Singleton;
     protected CreationTime _creationTime;
 
     //whenever an object is instantiated in the scene, awake will be called for each object
@@ -89,7 +81,16 @@ public class SingletonBase<Type> : MonoBehaviour where Type : class
         if (_creationTime == CreationTime.Awake && ((_creationMethod == CreationMethod.Duplicable) || (_creationMethod == CreationMethod.InLevel)))
            AddClassInstance();
         else if (_creationTime == CreationTime.Awake && _creationMethod == CreationMethod.Singleton)
-           AssociateClassWithSingleton();
+        {
+            // The first instance survives scene loads and alone runs OnAwake; later copies destroy
+            // their whole GameObject.
+            if (_instance != null && _instance != this)
+            {
+                Destroy(gameObject);
+                return;
+            }
+            _instance = this as Type;
+        }
         OnAwake();
         wait = new WaitForSeconds(0.5f);
     }

@@ -1,4 +1,5 @@
 using Utils;
+using System.Collections;
 using System.Collections.Generic;
 using System;
 using UnityEngine;

@@ -80,6 +80,11 @@ namespace Serializer
 		[OptionalField]
 		public int adNetworkId;
 
+		[OptionalField]
+		public SerializableSet<int> openHelmetIds = new SerializableSet<int> ();
+		[OptionalField]
+		public List<MissionPool> missionPools;
+
 		/// <summary>
 		/// Statistics and Settings are created here; playerProfile, dailyChallenge and
 		/// dailySportsChallenge stay null until set elsewhere.

@@ -1,0 +1,4 @@
+namespace Utils
+{
+    public enum AchievementConditionType { Free, Mission, MissionsCompleted, GamesPlayed1PScore, FlawlessVictories }
+}

@@ -1,0 +1,4 @@
+namespace Utils
+{
+    public enum LevelTheme { Default, Halloween, Winter, Motordrome, Dinosaurs, Football }
+}

@@ -1,0 +1,4 @@
+namespace Utils
+{
+    public enum Orientation { Horizontal, Vertical }
+}

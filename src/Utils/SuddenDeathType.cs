@@ -1,0 +1,4 @@
+namespace Utils
+{
+    public enum SuddenDeathType { Asteroids, Cows, Spikes, Volcano, Water, StaticWater }
+}
