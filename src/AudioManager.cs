@@ -118,7 +118,7 @@ public class AudioManager : SingletonBase<AudioManager>
         }
     }
 
-    public void FXPlayOneShot(string audioID, float volume, float pitch, float pan, bool playInMenu = false)
+    public void FXPlayOneShot(string audioID, float volume, float pitch = 1f, float pan = 0f, bool playInMenu = false)
     {
         if (!playInMenu && GameManager.Instance.matchSettings.demoMode)
         {

@@ -128,9 +128,14 @@ public class BaseScene : MonoBehaviour {
     /// <summary>
     /// Frames the cars, the ball and any sudden death balls. Horizontally the frame is kept inside
     /// the goals, and at the top it is kept below the ball launcher. Each frame the camera moves 3%
-    /// of the way to the frame centre and sizes itself by the same 3% easing.
+    /// of the way to the frame centre and sizes itself by the same 3% easing. Only football arenas
+    /// (with a ScoreCounter) are framed; other levels keep the camera where the round put it.
     /// </summary>
     void UpdateLevelCameraPositionAndZoom() {
+        if (_scoreCounter == null) {
+            return;
+        }
+
         //remember perceived global min and max dimensions of the arena until next update
         float minx = 1e6f;
         float maxx = -1e6f;
@@ -1093,15 +1098,18 @@ public class BaseScene : MonoBehaviour {
 
     /// <summary>
     /// Removes the cars, the arena, the background and the foreground. The camera and the
-    /// background screen stay.
+    /// background screen stay. Destroy takes effect at the end of the frame, so the arena and the
+    /// background are switched off first, out of reach of the next round's FindObjectOfType.
     /// </summary>
     void CleanUpScene() {
         CleanUpCars();
         if (mapScript != null) {
+            mapScript.gameObject.SetActive(false);
             Destroy(mapScript.gameObject);
             mapScript = null;
         }
         if (_arenaBackgroundScript != null) {
+            _arenaBackgroundScript.gameObject.SetActive(false);
             Destroy(_arenaBackgroundScript.gameObject);
             _arenaBackgroundScript = null;
         }

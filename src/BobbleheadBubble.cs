@@ -1,6 +1,5 @@
 using Networking;
 using UnityEngine;
-using SyraniaSports;
 using UnityEngine.UI;
 
 public class BobbleheadBubble : MonoBehaviour 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using SyraniaSports;
 
 /// <summary>
 /// Character that swings into view, shows the next promotion in its bubble and wobbles until

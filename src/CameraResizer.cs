@@ -1,5 +1,5 @@
 using UnityEngine;
-using Assets.Scripts.Utils;
+using Utils;
 
 public class CameraResizer : MonoBehaviour {
 

@@ -36,11 +36,11 @@ public partial class CarScrollView : ScrollViewBehavior, ScrollViewBehavior.List
     {
         GameManager gman = GameManager.Instance;
 
-        // Cars whose unlockedBy is NONE are left out of the list entirely; every other car is
+        // Cars whose unlockedBy is Unknown are left out of the list entirely; every other car is
         // listed, locked or not.
         foreach (CarBehavior car in StaticDataObjects.Cars)
         {
-            if (car.unlockedBy == ItemsShop.ItemUnlockedBy.NONE)
+            if (car.unlockedBy == CarUnlockType.Unknown)
                 continue;
 
             _cars.Add(car);

@@ -212,12 +212,12 @@ public class HelmetBehavior : MonoBehaviour
                 if (killedByLayer == _asteroidLayerMask)
                 {
                     gameManager.PlayerData.statistics.KilledByMeteor++;
-                    global::Debug.Log("updated killed by meteor stat");
+                    UnityEngine.Debug.Log("updated killed by meteor stat");
                 }
                 else if (killedByLayer == _waterLayerMask)
                 {
                     gameManager.PlayerData.statistics.KilledByWater++;
-                    global::Debug.Log("updated killed by water stat");
+                    UnityEngine.Debug.Log("updated killed by water stat");
                 }
                 else if (killedByLayer == _ufoLayerMask)
                 {
@@ -226,7 +226,7 @@ public class HelmetBehavior : MonoBehaviour
                 else
                 {
                     // Reached for any layer other than asteroid, water or ufo.
-                    global::Debug.LogError("ERROR!: Couldn't update stats");
+                    UnityEngine.Debug.LogError("ERROR!: Couldn't update stats");
                 }
             }
 

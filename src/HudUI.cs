@@ -85,7 +85,7 @@ public class HudUI : MonoBehaviour
         {
             if ( secondsLeft == numOfSecondsWarning )
             {
-                SingletonBase<GameManager>.Instance.multiplayerSettings.player.CallRpcStartSuddenDeathCountdown(numOfSecondsWarning);
+                SingletonBase<GameManager>.Instance.multiplayerSettings.player.RpcStartSuddenDeathCountdown(numOfSecondsWarning);
             }
         }
 

@@ -179,7 +179,7 @@ public class LocalizationManager : SingletonBase<LocalizationManager>
         return key;
     }
 
-    public string GetFormattedString(string key, string[] replaceStrings)
+    public string GetFormattedString(string key, params string[] replaceStrings)
     {
         string formatted = GetString(key);
 

@@ -68,7 +68,7 @@ public class Mine : MonoBehaviour {
             {
                 // The server tells each client player to trigger its copy by netId, then arms its
                 // own.
-                MyNetworkManager.ClientPlayers.ForEach(x => x.CallRpcTriggerMine(netID.netId));
+                MyNetworkManager.ClientPlayers.ForEach(x => x.RpcTriggerMine(netID.netId));
             }
 
             Trigger();

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Linq;
 using System.Runtime.Remoting.Messaging;
-using Boomlagoon.JSON;
 using UnityEngine.Networking;
 using Object = UnityEngine.Object;
 
@@ -87,7 +86,7 @@ public partial class MultiplayerFootballScene : FootballScene
         MyNetworkManager.ClientPlayers.ForEach(x =>
         {
             // Indexes 0 and 1 assume exactly two players; with fewer, this throws.
-            x.CallRpcPrepareClientForRound(mapScript.id, false, cars[0].id, cars[1].id, helmets[0], helmets[1], false);
+            x.RpcPrepareClientForRound(mapScript.id, false, cars[0].id, cars[1].id, helmets[0], helmets[1], false);
         });
 
         while (!clientsReadyForCars)
@@ -153,7 +152,7 @@ public partial class MultiplayerFootballScene : FootballScene
                 if (NetworkServer.active)
                 {
                     var ast = child.gameObject.AddComponent<AdvancedSyncTransform>();
-                    ast.NetworkoriginalRotation = child.transform.rotation.eulerAngles.z;
+                    ast.originalRotation = child.transform.rotation.eulerAngles.z;
                     child.gameObject.AddComponent<NetworkIdentity>();
                     var prefabName = netTag.Tag;
                     ClientScene.RegisterPrefab(child.gameObject, NetworkHash128.Parse(prefabName));
@@ -298,7 +297,7 @@ public partial class MultiplayerFootballScene : FootballScene
             _explodeWithDelayRoutine = StartCoroutine(ExplodeBallWithDelay(0.3f));
             PlayGoalSoundEffects();
         } else {
-            _gman.multiplayerSettings.player.CallRpcFootballGoalScored(player);
+            _gman.multiplayerSettings.player.RpcFootballGoalScored(player);
             base.GoalScored(player);
         }
     }

@@ -148,11 +148,11 @@ public class MultiplayerInfoScreen : MonoBehaviour
 
             if ( NetworkServer.active )
             {
-                SingletonBase<GameManager>.Instance.multiplayerSettings.player.CallRpcOpponentLeft(true);
+                SingletonBase<GameManager>.Instance.multiplayerSettings.player.RpcOpponentLeft(true);
             }
             else
             {
-                SingletonBase<GameManager>.Instance.multiplayerSettings.player.CallCmdOpponentLeft(true);
+                SingletonBase<GameManager>.Instance.multiplayerSettings.player.CmdOpponentLeft(true);
             }
 
             yield return StartCoroutine(CoroutineUtils.WaitForUnscaledSeconds(0.5f));

@@ -60,12 +60,12 @@ public class MultiplayerQuitButton : MonoBehaviour
             MyNetworkManager.disconnectionInfo.disconnectedMyself = true;
 
             if ( NetworkServer.active ) {
-                SingletonBase<GameManager>.Instance.multiplayerSettings.player.CallRpcOpponentLeft( false );
+                SingletonBase<GameManager>.Instance.multiplayerSettings.player.RpcOpponentLeft( false );
                 // The opponent is told first and shutdown is delayed half a second so the message
                 // can go out before the connection closes.
                 NetworkManager.singleton.Invoke( "StopHost", 0.5f );
             } else if ( NetworkClient.active ) {
-                SingletonBase<GameManager>.Instance.multiplayerSettings.player.CallCmdOpponentLeft( false );
+                SingletonBase<GameManager>.Instance.multiplayerSettings.player.CmdOpponentLeft( false );
                 NetworkManager.singleton.Invoke( "StopClient", 0.5f );
             }
 

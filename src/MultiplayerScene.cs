@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Linq;
 using System.Runtime.Remoting.Messaging;
-using Boomlagoon.JSON;
 using UnityEngine.Networking;
 using Object = UnityEngine.Object;
 
@@ -139,7 +138,7 @@ public partial class MultiplayerScene : BaseScene
         // A client going to background notifies the host so the opponent is paused as well.
         if (paused && !NetworkServer.active)
         {
-            _gman.multiplayerSettings.player.CallCmdOpponentToggledPause(true);
+            _gman.multiplayerSettings.player.CmdOpponentToggledPause(true);
             Debug.Log("OnApplicationPause");
         }
     }
@@ -218,7 +217,7 @@ public partial class MultiplayerScene : BaseScene
             {
                 if (player != null)
                 {
-                    player.CallRpcActivateSuddenDeah(disasterInts);
+                    player.RpcActivateSuddenDeah(disasterInts);
                 }
             }
         }
@@ -276,7 +275,7 @@ public partial class MultiplayerScene : BaseScene
         }
         MyNetworkManager.ClientPlayers.ForEach(x =>
         {
-            x.CallRpcPrepareClientForRound(mapScript.id, false, cars[0].id, cars[1].id, helmets[0], helmets[1],
+            x.RpcPrepareClientForRound(mapScript.id, false, cars[0].id, cars[1].id, helmets[0], helmets[1],
                 isRetry);
         });
         // The retry flag is sent once and cleared, so later rounds report a normal start.
@@ -294,12 +293,12 @@ public partial class MultiplayerScene : BaseScene
         {
             Pause();
             ShowPlayerIndicator();
-            _gman.multiplayerSettings.player.CallRpcTogglePause(true);
+            _gman.multiplayerSettings.player.RpcTogglePause(true);
             // 3.99 s gives whole-second ticks 3, 2, 1, 0; play resumes on tick 0.
             StartCoroutine(CountdownToUnpause(3.99f));
         } else
         {
-            _gman.multiplayerSettings.player.CallRpcTogglePause(false);
+            _gman.multiplayerSettings.player.RpcTogglePause(false);
             Unpause();
         }
     }
@@ -312,13 +311,13 @@ public partial class MultiplayerScene : BaseScene
             var timeLeft = (int)Mathf.Floor(n);
             if (previousTimeLeft != timeLeft && NetworkServer.active)
             {
-                _gman.multiplayerSettings.player.CallRpcServerCountdownTick(timeLeft);
+                _gman.multiplayerSettings.player.RpcServerCountdownTick(timeLeft);
                 previousTimeLeft = timeLeft;
                 if (timeLeft == 0)
                 {
                     Unpause();
                     _thisIsYouIndicator.SetActive(false);
-                    _gman.multiplayerSettings.player.CallRpcTogglePause(false);
+                    _gman.multiplayerSettings.player.RpcTogglePause(false);
                 }
             }
             OnCountdownTick(timeLeft);
@@ -330,7 +329,7 @@ public partial class MultiplayerScene : BaseScene
             }
         }
         // -1 tells listeners the countdown has finished.
-        _gman.multiplayerSettings.player.CallRpcServerCountdownTick(-1);
+        _gman.multiplayerSettings.player.RpcServerCountdownTick(-1);
         OnCountdownTick(-1);
         _showCountdown = false;
     }
@@ -379,7 +378,7 @@ public partial class MultiplayerScene : BaseScene
                 if (NetworkServer.active)
                 {
                     var ast = child.gameObject.AddComponent<SyncTransform>();
-                    ast.NetworkoriginalRotation = child.transform.rotation.eulerAngles.z;
+                    ast.originalRotation = child.transform.rotation.eulerAngles.z;
                     child.gameObject.AddComponent<NetworkIdentity>();
                     var prefabName = netTag.Tag;
                     ClientScene.RegisterPrefab(child.gameObject, NetworkHash128.Parse(prefabName));
@@ -400,7 +399,7 @@ public partial class MultiplayerScene : BaseScene
         if (isHost)
         {
             base.HelmetHit(player, ai, helmet);
-            MyNetworkManager.Players.ForEach(x => x.CallRpcHelmetHit(player, helmet.transform.position));
+            MyNetworkManager.Players.ForEach(x => x.RpcHelmetHit(player, helmet.transform.position));
         }
     }
 

@@ -4,7 +4,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using Utils;
-using SyraniaSports;
 
 /// <summary>
 /// Lobby manager that keeps the match's player lists and disconnection state in statics, so any

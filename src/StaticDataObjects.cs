@@ -199,6 +199,8 @@ public class StaticDataObjects
 	public static Serializer.DailyChallenge[] DailyChallenges = new Serializer.DailyChallenge[]{};
 	
 	public static Mission[] Missions = new Mission[]{};
+
+	public static MissionPool[] MissionPools = new MissionPool[]{};
 	
 	 
 	public static void LoadCarData()

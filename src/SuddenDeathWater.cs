@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Assets.Scripts.Utils;
+using Utils;
 
 /// <summary>
 /// Sudden-death liquid hazard that moves between a low and a high level set by the Arena, animating

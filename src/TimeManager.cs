@@ -1,7 +1,6 @@
 using Networking;
 using System;
 using System.Threading;
-using SyraniaSports;
 using UnityEngine;
 
 

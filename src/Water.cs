@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Assets.Scripts.Utils;
+using Utils;
 
 /// <summary>
 /// Trigger zone that damps objects inside the liquid and plays a pooled splash when they enter.

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Assets.Scripts.Utils;
+using Utils;
 
 /// <summary>
 /// Text that eases in scale and sways horizontally, then resets and hides itself when a round

@@ -27,8 +27,14 @@ static class Program
         Player.persistentDataPath = Path.GetFullPath(dataFolder);
         Player.BuildScenes.AddRange(new[] { "Menu", "Game" });
         Player.SceneBuilder = BuildScene;
+        // What the match announces, printed as it happens.
+        BaseScene.PlayerScored += (player, score, won) => Console.WriteLine("P" + player + " scores: " + score + (won ? " and wins" : ""));
+        BaseScene.GameStateChanged += e => Console.WriteLine("match: " + e);
+        BaseScene.SuddenDeathTimerTick += left => { if (left == 0) Console.WriteLine("sudden death"); };
+        bool saved = File.Exists(Path.Combine(Player.persistentDataPath, GameManager.SaveFileName));
         SceneManager.LoadScene(FirstScene);
         Player.Step();
+        Console.WriteLine(saved ? "save: read" : "save: new");
         Show();
 
         string line;
@@ -82,6 +88,12 @@ static class Program
                 if (c.Length > 2) Player.SetKey(key, c[2] != "0");
                 else { Player.SetKey(key, true); Player.Step(); Player.SetKey(key, false); }
                 break;
+            case "press":
+                if (!Player.Click(Find(c[1]))) Console.WriteLine("not pressed: " + c[1]);
+                Player.Step();
+                break;
+            case "contact": Player.Contact(Find(c[1]), Find(c[2])); break;
+            case "separate": Player.Separate(Find(c[1]), Find(c[2])); break;
             case "show": Show(); break;
             case "quit": return false;
             default: Console.WriteLine("unknown command: " + c[0]); break;
@@ -89,11 +101,31 @@ static class Program
         return true;
     }
 
+    static GameObject Find(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        if (go == null) throw new ArgumentException("no active object at " + path);
+        return go;
+    }
+
     static void Show()
     {
         var sb = new StringBuilder();
         sb.AppendLine("scene: " + SceneManager.GetActiveScene().name);
+        if (LocalizationManager.Instance != null) sb.AppendLine("language: " + LocalizationManager.Instance.GetCurrentLanguage());
+        if (GameManager.Instance != null) sb.AppendLine("coins: " + GameManager.Instance.PlayerData.coins);
+        foreach (MenuScreenBase screen in UnityEngine.Object.FindObjectsOfType<MenuScreenBase>())
+            sb.AppendLine("screen: " + screen.name);
+        foreach (Popup popup in UnityEngine.Object.FindObjectsOfType<Popup>())
+            sb.AppendLine("popup: " + popup.name);
+        foreach (UnityEngine.UI.Text text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
+            if (text.enabled && text.text.Length > 0) sb.AppendLine("text " + PathOf(text.transform) + ": " + text.text.Replace("\n", " "));
         Console.Write(sb.ToString());
+    }
+
+    static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
     }
 
     static void Quit()

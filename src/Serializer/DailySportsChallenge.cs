@@ -15,6 +15,8 @@ namespace Serializer
 		{
 			DailySportsChallenge challenge = new DailySportsChallenge ();
 			action (challenge);
+			// The description names the challenge where a mission shows its name.
+			challenge.missionName = challenge.descriptionKey;
 			return challenge;
 		}
 

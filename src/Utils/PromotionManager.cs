@@ -1,5 +1,4 @@
 using UnityEngine;
-using SyraniaSports;
 using System;
 using System.Collections.Generic;
 using Utils;

@@ -116,6 +116,24 @@ namespace UnityEngine
                 if (f.IsInitOnly) continue;
                 f.SetValue(dst, CloneValue(f.GetValue(src), map, depth));
             }
+            if (depth == 0) FillSerializedDefaults(dst);
+        }
+
+        /// <summary>
+        /// As Unity's serializer does, a serialized field of the game's that is null gets an empty
+        /// array, list, string or [Serializable] object.
+        /// </summary>
+        internal static void FillSerializedDefaults(object target)
+        {
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                Type t = f.FieldType;
+                if (IsEngine(f.DeclaringType) || typeof(Object).IsAssignableFrom(t) || t.IsValueType || f.GetValue(target) != null) continue;
+                if (t == typeof(string)) f.SetValue(target, "");
+                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    f.SetValue(target, Activator.CreateInstance(t, true));
+            }
         }
 
         static object CloneValue(object v, Dictionary<object, object> map, int depth)

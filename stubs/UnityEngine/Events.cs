@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Events: UnityEvent with runtime listeners and persistent calls (from prefab data).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine.Events
@@ -21,21 +22,26 @@ namespace UnityEngine.Events
         internal void Invoke()
         {
             if (target == null) return;
-            var c = target as Component;
-            if (c != null && target is MonoBehaviour)
-            {
-                MethodInfo m = Player.FindMethod(target.GetType(), method, argument == null ? 0 : 1);
-                if (m != null)
-                {
-                    try { m.Invoke(target, argument == null ? null : new[] { Convert.ChangeType(argument, m.GetParameters()[0].ParameterType) }); }
-                    catch (TargetInvocationException e) { Player.ReportException(e.InnerException); }
-                    return;
-                }
-            }
             var go = target as GameObject;
             if (go != null && method == "SetActive") { go.SetActive(Convert.ToBoolean(argument)); return; }
-            MethodInfo mi = target.GetType().GetMethod(method);
-            if (mi != null) mi.Invoke(target, argument == null ? null : new[] { argument });
+            // A call on an object goes to the first script there with that method.
+            Object receiver = go == null ? target : go.GetComponents<MonoBehaviour>().FirstOrDefault(b => Find(b) != null);
+            MethodInfo m = receiver == null ? null : Find(receiver);
+            if (m == null) { Debug.LogError("Missing method " + method + " on " + target.name); return; }
+            try
+            {
+                Type type = m.GetParameters().Length == 0 ? null : m.GetParameters()[0].ParameterType;
+                // The data names an enum argument by its value's name.
+                object[] args = type == null ? null : new[] { type.IsEnum ? Enum.Parse(type, argument.ToString()) : Convert.ChangeType(argument, type) };
+                m.Invoke(receiver, args);
+            }
+            catch (TargetInvocationException e) { Player.ReportException(e.InnerException); }
+        }
+
+        MethodInfo Find(Object o)
+        {
+            return o is MonoBehaviour ? Player.FindMethod(o.GetType(), method, argument == null ? 0 : 1)
+                : o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public);
         }
     }
 

@@ -74,11 +74,17 @@ namespace UnityEngine
                 return _transform;
             }
             if (typeof(Transform).IsAssignableFrom(type)) return _transform;
+            if (type.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(type) != null)
+            {
+                Debug.LogWarning("Can't add " + type.Name + " to " + name + ": it is already there");
+                return null;
+            }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (r != null && GetComponent(r) == null) AddComponent(r);
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
+            Cloner.FillSerializedDefaults(c);
             components.Add(c);
             Player.ComponentAdded(c);
             return c;

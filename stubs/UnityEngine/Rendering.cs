@@ -27,7 +27,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!_ownsMaterial)
+                if (!_ownsMaterial || _sharedMaterial == null)
                 {
                     Material shared = sharedMaterial;
                     _sharedMaterial = new Material(shared) { name = shared.name + " (Instance)" };

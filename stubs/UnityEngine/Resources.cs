@@ -182,12 +182,15 @@ namespace UnityEngine
                     : Quaternion.Euler(0f, 0f, (float)node["rotation"]);
             if (node["scale"] != null) go.transform.localScale = (Vector3)Convert(node["scale"], typeof(Vector3), null);
             if (node["rect"] != null) pending.Add(new Pending { target = go.transform, data = (JObject)node["rect"] });
+            var listed = new HashSet<Component>();
             foreach (JObject c in (node["components"] as JArray ?? new JArray()).Cast<JObject>())
             {
                 Type type = FindType((string)c["type"]);
                 if (type == null) throw new TypeLoadException("Unknown component type in prefab: " + c["type"]);
-                Component comp = go.GetComponent(type);
-                if (comp == null || !(comp is Transform)) comp = go.AddComponent(type);
+                // A component that RequireComponent added, or the Transform, is the one listed.
+                Component comp = go.GetComponents(type).FirstOrDefault(x => !listed.Contains(x));
+                if (comp == null) comp = go.AddComponent(type);
+                listed.Add(comp);
                 pending.Add(new Pending { target = comp, data = c });
             }
             foreach (JObject child in (node["children"] as JArray ?? new JArray()).Cast<JObject>())
@@ -200,12 +203,25 @@ namespace UnityEngine
         {
             Type found;
             if (_types.TryGetValue(name, out found)) return found;
+            LoadGameAssemblies();
             var assemblies = AppDomain.CurrentDomain.GetAssemblies();
             found = assemblies.Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
                 ?? assemblies.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
                     .Where(t => t.Name == name && typeof(Object).IsAssignableFrom(t)).OrderBy(t => t.Namespace == null ? 0 : 1).FirstOrDefault();
             _types[name] = found;
             return found;
+        }
+
+        static bool _assembliesLoaded;
+
+        /// <summary>The game's scripts live beside the engine, as Unity loads them; the host may not have touched them yet.</summary>
+        static void LoadGameAssemblies()
+        {
+            if (_assembliesLoaded) return;
+            _assembliesLoaded = true;
+            var loaded = new HashSet<string>(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetName().Name));
+            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "Assembly-CSharp*.dll"))
+                if (!loaded.Contains(Path.GetFileNameWithoutExtension(file))) Assembly.LoadFrom(file);
         }
 
         static void Fill(object target, JObject data, GameObject root)
@@ -215,6 +231,7 @@ namespace UnityEngine
                 if (p.Name == "type") continue;
                 Set(target, p.Name, p.Value, root);
             }
+            Cloner.FillSerializedDefaults(target);
         }
 
         internal static void Set(object target, string member, JToken value, GameObject root)

@@ -1,0 +1,10 @@
+/// <summary>
+/// Why the last online match ended; the 2P menu shows the matching message.
+/// </summary>
+public enum MultiplayerErrors
+{
+    None,
+    OpponentLeft,
+    OpponentLeftMidGame,
+    NetworkProblem
+}

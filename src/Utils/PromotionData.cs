@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+
+namespace Utils
+{
+    /// <summary>
+    /// The promotions the bobblehead can show in the menus. The items are made once, because they
+    /// keep their preloaded video between the preload and the showing.
+    /// </summary>
+    public static class PromotionData
+    {
+        public static readonly IEnumerable<PromotionItem> PromotionItems = new[]
+        {
+            // Today's daily mission, while it is not done yet.
+            PromotionItem.ItemWithAction(item =>
+            {
+                item.id = 1;
+                item.textKeys = new[] { "only_today" };
+                item.btn1TextKey = "go";
+                item.btn1Delegate = menu =>
+                {
+                    SingletonBase<GameManager>.Instance.PromotionManager.DismissPromotionItem();
+                    menu.TransitionToNextScreen(Menus.SuperstarStadium);
+                };
+                item.canShow = () =>
+                {
+                    GameManager gm = SingletonBase<GameManager>.Instance;
+                    Serializer.Mission mission = gm.GetDailyMission(gm.GetServerOrDeviceTime());
+                    return mission != null && !gm.IsDailyMissionCompleted(mission);
+                };
+                item.dismissable = true;
+            }),
+            // The most liked replay; shown only once its video has been loaded.
+            PromotionItem.ItemWithAction(item =>
+            {
+                item.id = 2;
+                item.textKeys = new[] { "watch_replay" };
+                item.video = ReplayVideoRequest.RequestWithAction(request =>
+                {
+                    request.sortElement = ReplayVideoRequest.SortElement.Likes;
+                    request.specialContentType = ReplayVideoRequest.SpecialContentType.None;
+                });
+                item.dismissable = true;
+            })
+        };
+    }
+}

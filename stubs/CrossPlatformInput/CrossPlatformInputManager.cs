@@ -1,0 +1,13 @@
+// Stand-in for Unity Standard Assets' CrossPlatformInputManager (UnityStandardAssets.CrossPlatformInput):
+// virtual axes and buttons read the same values the host sets for Input (Player.SetAxis, Player.SetButton).
+using UnityEngine;
+
+namespace UnityStandardAssets.CrossPlatformInput
+{
+    public static class CrossPlatformInputManager
+    {
+        public static float GetAxis(string name) { return Input.GetAxis(name); }
+
+        public static bool GetButton(string name) { return Input.GetButton(name); }
+    }
+}
