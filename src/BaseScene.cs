@@ -623,7 +623,7 @@ public class BaseScene : MonoBehaviour {
             }
         }
 
-        _gman.SetActiveLevel(levelId);
+        _gman.SetActiveLevel(arena.id);
 
         return arena;
     }

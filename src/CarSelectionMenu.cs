@@ -96,8 +96,7 @@ public class CarSelectionMenu : MenuScreenBase {
 
 		var gman = SingletonBase<GameManager>.Instance;
 
-		// The match copies the mode chosen before this menu, but OnClickPlay later forces Football
-		// anyway.
+		// The match copies the mode chosen before this menu.
 		gman.matchSettings.gameMode = gman.selectedGameMode;
 
 		// Against the CPU only player one's cars stay visible, and the blue helmet list moves into
@@ -201,7 +200,8 @@ public class CarSelectionMenu : MenuScreenBase {
 
 		SingletonBase<GameManager>.Instance.currentMission = null;
 
-		// A helmet of -1 is written for both players just before the match starts.
+		// A helmet of -1 (each car's own) is written for both players just before a football
+		// match starts.
 		_gman.matchSettings.p1Helmet = -1;
 		_gman.matchSettings.p2Helmet = -1;
 
@@ -311,9 +311,12 @@ public class CarSelectionMenu : MenuScreenBase {
 	{
 		// The match settings are set before the scene load is requested; the picks below are read
 		// and reported after the load call.
-		SetupFootballMode();
+		if (_gman.selectedGameMode == Utils.GameMode.Football)
+			SetupFootballMode();
 		
-		_gman.matchSettings.gameMode = Utils.GameMode.Football;
+		_gman.matchSettings.gameMode = _gman.selectedGameMode;
+		// Every screen's Awake puts the menu's demo mode back on; the match is a real one.
+		_gman.matchSettings.demoMode = false;
 
 		SceneManager.LoadScene("Game");
 		SingletonBase<GameManager>.Instance.activeScene = Utils.Scenes.Main;

@@ -59,6 +59,7 @@ public class GameManager : SingletonBase<GameManager>
     // What a new save starts with.
     public int[] startCarIds = { 1, 2 };
     public int[] startLevelIds = { 1 };
+    public int[] startHelmetIds = { 1, 2, 3, 4, 5 };
     public int startCoins = 0;
 
     public bool suddenDeathDisabledInDebug;
@@ -178,6 +179,7 @@ public class GameManager : SingletonBase<GameManager>
         PlayerDataObject data = new PlayerDataObject();
         data.openCarIds.UnionWith(startCarIds);
         data.openLevelIds.UnionWith(startLevelIds);
+        data.openHelmetIds.UnionWith(startHelmetIds);
         data.playerProfile = new PlayerProfile();
         data.FirstMatch = true;
         // Set directly so a new save is not booked as income.

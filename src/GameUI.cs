@@ -3,7 +3,8 @@ using Utils;
 
 /// <summary>
 /// The match HUD. It names the virtual axes the human controllers read, shows the tutorial that the
-/// player taps away to start the match, and passes pause, retry and back on to the scene.
+/// player taps away to start the match and the King of the Hill panel in that mode, and passes
+/// pause, retry and back on to the scene.
 /// </summary>
 public class GameUI : MonoBehaviour
 {
@@ -17,6 +18,8 @@ public class GameUI : MonoBehaviour
     // Inspector
     public GameObject tutorial;
     public HudUI hudUI;
+    /// <summary>The King of the Hill score panel, shown only in that mode.</summary>
+    public GameObject kothModeUI;
 
     private BaseScene _sceneScript;
     private bool _gameStarted;
@@ -29,6 +32,7 @@ public class GameUI : MonoBehaviour
         // Online matches are started by the host's countdown, not by the player.
         _gameStarted = GameManager.Instance.matchSettings.gameMode == GameMode.Multiplayer;
         tutorial.SetActive(!_gameStarted);
+        kothModeUI.SetActive(GameManager.Instance.matchSettings.gameMode == GameMode.Koth);
     }
 
     /// <summary>

@@ -35,6 +35,8 @@ public class HelmetScrollView : ScrollViewBehavior,  ScrollViewBehavior.Listener
     {
         GameManager gman = GameManager.Instance;
 
+        _helmets.AddRange(StaticDataObjects.Helmets);
+
         // Only the id decides the order; the theme values a and b are read but never compared.
         _helmets.Sort((x, y) =>
         {
@@ -136,8 +138,8 @@ public class HelmetScrollView : ScrollViewBehavior,  ScrollViewBehavior.Listener
 
         CarSelectionScrollViewItem item = gObj.GetComponent<CarSelectionScrollViewItem>();
 
-        // This item only stores its id; the name and sprites gathered by the caller are not
-        // applied to it.
+        // Helmets have no locked state in this list.
+        item.CreateScrollViewItem(name, sprites, hasButton, sprites.Length > 1, false, Utils.ItemType.Helmet, isBlue);
         item.objectId = objectId;
 
         return gObj;

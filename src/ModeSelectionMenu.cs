@@ -38,6 +38,8 @@ public class ModeSelectionMenu : MenuScreenBase
 		// Demo mode must be off before the scene loads, or the match would run as the menu
 		// background demo.
 		_gman.matchSettings.demoMode = false;
+		// One player against the CPU, also after a two player match.
+		_gman.matchSettings.p2AIOn = true;
 		// Football picks one of the two arena levels at random. Random.Range with ints excludes
 		// the upper bound, so helmets come from 940 to 965.
 		int[] possibleArenas = new int[]{ 94, 95 };

@@ -55,6 +55,9 @@ public class ModeSelectionMenu2P : MenuScreenBase
     public void OnClickFootball() {
 	    SetupFootballMode();
 		_gman.matchSettings.gameMode = Utils.GameMode.Football;
+		_gman.matchSettings.demoMode = false;
+		// Two players on this device.
+		_gman.matchSettings.p2AIOn = false;
 		SceneManager.LoadScene("Game");
 		SingletonBase<GameManager>.Instance.activeScene = Utils.Scenes.Main;
     }

@@ -53,6 +53,14 @@ public class SettingsMenu : MenuScreenBase {
     protected override void Awake() {
         base.Awake();
 
+        // A setting never stored reads 0, which ToggleSetting cannot flip; it is stored as off,
+        // the state the game already gives it.
+        foreach (string key in new[] { "MusicEnabled", "SoundFXEnabled", "EveryplayEnabled" }) {
+            if (PlayerPrefs.GetInt(key) == 0) {
+                this.SetDefaultToggleValue(key, -1);
+            }
+        }
+
         // The list index becomes the button id, so this order must match the cases in
         // OnButtonClick: 0 music, 1 sound effects, 2 replays.
         var settingOptions = new List<SettingsOption>(4);

@@ -13,7 +13,13 @@ public class StaticDataObjects
 	/// and never removes any.
 	/// </summary>
 	public static HashSet<int> ShootingCarIds = new HashSet<int>(); 
-	public static Helmet[] Helmets = new Helmet[]{};
+	public static Helmet[] Helmets = new Helmet[]{
+		new Helmet(1, "helmet1_name"),
+		new Helmet(2, "helmet2_name"),
+		new Helmet(3, "helmet3_name"),
+		new Helmet(4, "helmet4_name"),
+		new Helmet(5, "helmet5_name")
+	};
 	public static Arena[] Levels;
 	/// <summary>
 	/// Each entry links one unlockable item (type and id) to the condition that unlocks it. The

@@ -76,6 +76,8 @@ public class StatisticsMenu : MenuScreenBase {
 
     protected override void OnEnable() {
         base.OnEnable();
+        // The tiles are made once in Awake; each showing brings their values up to date.
+        this.UpdateStatisticsValues();
     }
 
     public override void DidEnterMenu() {

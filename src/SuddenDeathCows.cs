@@ -93,7 +93,7 @@ public class SuddenDeathCows : MonoBehaviour, ISuddenDeath
             if (cows.Count == maxCowsOnScreen)
             {
                 //delete first 5 cows on the list:
-                for (int i = 0; i < 5; i++) {
+                for (int i = 4; i >= 0; i--) {
                     //delete
                     if (isMultiplayer) {
                         NetworkServer.Destroy(cows[i]);

@@ -85,7 +85,7 @@ public class SuddenDeathVolcano : MonoBehaviour, ISuddenDeath {
 			if(asteroids.Count == maxAsteroidsOnScreen)
 			{
 				//delete first 5 asteroids on the list:
-				for(int i = 0; i < 5; i++) {
+				for(int i = 4; i >= 0; i--) {
                     //delete
                     if (NetworkServer.active) {
                         NetworkServer.Destroy(asteroids[i]);                        

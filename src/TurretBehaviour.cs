@@ -180,7 +180,7 @@ public class TurretBehaviour : MonoBehaviour
                 // misses take bigger steps: above 32 units the step is 32, then 16, 8 and 4, down
                 // to 1 degree.
                 var slope = -(dir.y / -dir.x);
-                var newY = (slope * x2) + y1;
+                var newY = (slope * (x2 - x1)) + y1;
 
                 float rotateThisMuch = 0;
                 var diff = Mathf.Abs(y2 - newY);

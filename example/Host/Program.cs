@@ -5,6 +5,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -28,9 +29,10 @@ static class Program
         Player.BuildScenes.AddRange(new[] { "Menu", "Game" });
         Player.SceneBuilder = BuildScene;
         // What the match announces, printed as it happens.
-        BaseScene.PlayerScored += (player, score, won) => Console.WriteLine("P" + player + " scores: " + score + (won ? " and wins" : ""));
+        BaseScene.PlayerScored += (player, score, won) =>
+            Console.WriteLine(player == 0 ? "draw" : "P" + player + " scores: " + score + (won ? " and wins" : ""));
         BaseScene.GameStateChanged += e => Console.WriteLine("match: " + e);
-        BaseScene.SuddenDeathTimerTick += left => { if (left == 0) Console.WriteLine("sudden death"); };
+        BaseScene.SuddenDeathTimerTick += left => { if (left == -1) Console.WriteLine("sudden death"); };
         bool saved = File.Exists(Path.Combine(Player.persistentDataPath, GameManager.SaveFileName));
         SceneManager.LoadScene(FirstScene);
         Player.Step();
@@ -92,8 +94,14 @@ static class Program
                 if (!Player.Click(Find(c[1]))) Console.WriteLine("not pressed: " + c[1]);
                 Player.Step();
                 break;
-            case "contact": Player.Contact(Find(c[1]), Find(c[2])); break;
+            case "contact":
+                if (!Player.Contact(Find(c[1]), Find(c[2]))) Console.WriteLine("no contact: " + c[1] + " " + c[2]);
+                break;
             case "separate": Player.Separate(Find(c[1]), Find(c[2])); break;
+            case "move": Find(c[1]).transform.position = new Vector3(float.Parse(c[2]), float.Parse(c[3]), 0f); break;
+            case "set": SetMember(c[1], string.Join(" ", c.Skip(2))); break;
+            case "get": Console.WriteLine(c[1] + " = " + GetMember(c[1])); break;
+            case "swipe": Swipe(Find(c[1]), int.Parse(c[2])); break;
             case "show": Show(); break;
             case "quit": return false;
             default: Console.WriteLine("unknown command: " + c[0]); break;
@@ -101,11 +109,69 @@ static class Program
         return true;
     }
 
+    /// <summary>
+    /// An object by path; a path starting with "P1" or "P2" starts at that player's first car in play,
+    /// as both cars may come from the same prefab.
+    /// </summary>
+    /// <summary>A finger drags a list by whole items (70 px each; positive: to the next ones), holds still and lifts.</summary>
+    static void Swipe(GameObject list, int items)
+    {
+        Vector2 at = list.transform.position;
+        Vector2 started = at + Vector2.left * 4 * Math.Sign(items);
+        Vector2 to = started + Vector2.left * 70 * items;
+        Player.SetTouch(1, at, TouchPhase.Began); Player.Step();
+        Player.SetTouch(1, started, TouchPhase.Moved); Player.Step();
+        Player.SetTouch(1, to, TouchPhase.Moved); Player.Step(8);
+        Player.SetTouch(1, to, TouchPhase.Ended); Player.Step(20);
+    }
+
     static GameObject Find(string path)
     {
+        string[] parts = path.Split(new[] { '/' }, 2);
+        BaseScene scene = UnityEngine.Object.FindObjectOfType<BaseScene>();
+        if (scene != null && (parts[0] == "P1" || parts[0] == "P2"))
+        {
+            CarBehavior car = scene.cars.FirstOrDefault(x => "P" + x.GetPlayer() == parts[0]);
+            Transform t = car == null ? null : parts.Length == 1 ? car.transform : car.transform.Find(parts[1]);
+            if (t == null) throw new ArgumentException("no car part at " + path);
+            return t.gameObject;
+        }
         GameObject go = GameObject.Find(path);
         if (go == null) throw new ArgumentException("no active object at " + path);
         return go;
+    }
+
+    /// <summary>Sets a GameManager field or property by dotted path, as the menus do (e.g. matchSettings.p2AIOn).</summary>
+    static void SetMember(string path, string value)
+    {
+        object owner = GameManager.Instance;
+        string[] names = path.Split('.');
+        for (int i = 0; i < names.Length - 1; i++) owner = Member(owner, names[i]);
+        const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        FieldInfo f = owner.GetType().GetField(names[names.Length - 1], all);
+        PropertyInfo p = f == null ? owner.GetType().GetProperty(names[names.Length - 1], all) : null;
+        if (f == null && p == null) throw new ArgumentException("no member " + path);
+        Type type = f != null ? f.FieldType : p.PropertyType;
+        object v = type.IsEnum ? Enum.Parse(type, value) : Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+        if (f != null) f.SetValue(owner, v); else p.SetValue(owner, v, null);
+    }
+
+    /// <summary>A GameManager value by dotted path (e.g. PlayerData.statistics.GamesWon1PScore).</summary>
+    static object GetMember(string path)
+    {
+        object owner = GameManager.Instance;
+        foreach (string name in path.Split('.')) owner = Member(owner, name);
+        return owner;
+    }
+
+    static object Member(object owner, string name)
+    {
+        const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        FieldInfo f = owner.GetType().GetField(name, all);
+        if (f != null) return f.GetValue(owner);
+        PropertyInfo p = owner.GetType().GetProperty(name, all);
+        if (p == null) throw new ArgumentException("no member " + name);
+        return p.GetValue(owner, null);
     }
 
     static void Show()
@@ -114,12 +180,22 @@ static class Program
         sb.AppendLine("scene: " + SceneManager.GetActiveScene().name);
         if (LocalizationManager.Instance != null) sb.AppendLine("language: " + LocalizationManager.Instance.GetCurrentLanguage());
         if (GameManager.Instance != null) sb.AppendLine("coins: " + GameManager.Instance.PlayerData.coins);
+        BaseScene scene = UnityEngine.Object.FindObjectOfType<BaseScene>();
+        if (scene != null && scene.mapScript != null)
+        {
+            sb.AppendLine("arena: " + scene.mapScript.id);
+            foreach (CarBehavior car in scene.cars)
+                sb.AppendLine("car P" + car.GetPlayer() + ": " + car.id + (car.AIControlled ? " (CPU)" : ""));
+        }
         foreach (MenuScreenBase screen in UnityEngine.Object.FindObjectsOfType<MenuScreenBase>())
             sb.AppendLine("screen: " + screen.name);
         foreach (Popup popup in UnityEngine.Object.FindObjectsOfType<Popup>())
             sb.AppendLine("popup: " + popup.name);
         foreach (UnityEngine.UI.Text text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
             if (text.enabled && text.text.Length > 0) sb.AppendLine("text " + PathOf(text.transform) + ": " + text.text.Replace("\n", " "));
+        // Texts in the world, such as the football scoreboard.
+        foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>())
+            if (!string.IsNullOrEmpty(text.text)) sb.AppendLine("text " + PathOf(text.transform) + ": " + text.text.Replace("\n", " "));
         Console.Write(sb.ToString());
     }
 

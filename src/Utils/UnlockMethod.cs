@@ -1,4 +1,7 @@
 namespace Utils
 {
-    public enum UnlockMethod { InMenu, NotInMenu }
+    /// <summary>
+    /// How an arena is unlocked; the first values match UnlockedBy.
+    /// </summary>
+    public enum UnlockMethod { SlotMachine, Achievement, IAP, NotInMenu }
 }

@@ -1,0 +1,128 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Utils;
+using Xunit;
+
+/// <summary>Job 3: the classic match, 1P against the CPU and 2P.</summary>
+public class MatchTests : MatchTest
+{
+    [Fact]
+    public void ClassicMatchIsDecidedByHelmetHitsUpToTheWinLimitAndSaved()
+    {
+        Play(GameMode.Classic);
+        Assert.True(Car(2).AIControlled);
+        Assert.Null(GameObject.Find("HUD/KothModeUI"));
+
+        HitHelmet(1, Car(2).Body.gameObject);
+        for (int i = 0; i < 5; i++)
+            HitHelmet(2, Car(1).Body.gameObject);
+        Player.Run(5f);
+
+        Assert.Equal(new[] { "P2 1", "P1 1", "P1 2", "P1 3", "P1 4", "P1 5 wins" }, Events.Where(e => e.StartsWith("P")));
+        Assert.Equal("GameEnded", Events.Last());
+        Serializer.Statistics saved = Saved().statistics;
+        Assert.Equal(1, saved.gamesPlayed1PScore);
+        Assert.Equal(1, saved.gamesWon1PScore);
+        Assert.Equal(0, saved.flawlessVictories);
+        Assert.Equal(5, saved.helmetSmashed);
+        Assert.Equal(1, Saved().gameDifficulty);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void RandomCarsAndArenaComeFromTheOpenOnesAllowedInTheMode()
+    {
+        // Arena 2 is open but not allowed in King of the Hill.
+        Play(GameMode.Koth, s => Gm.PlayerData.openLevelIds.Add(2));
+
+        Assert.Equal(1, Scene.mapScript.id);
+        Assert.Equal(1, Gm.activeLevel);
+        Assert.Contains(Car(1).id, Gm.PlayerData.openCarIds);
+        Assert.Equal(Car(1).id, Gm.activeP1Car);
+    }
+
+    [Fact]
+    public void SuddenDeathComesWhenItsTimeRunsOutAndItsHazardsKill()
+    {
+        var ticks = new List<int>();
+        BaseScene.SuddenDeathTimerTick += ticks.Add;
+        try
+        {
+            Play(GameMode.Classic);
+            Transform water = Object.FindObjectOfType<Water>().transform;
+            float low = water.position.y;
+            Player.Run(9.5f);
+            Assert.Equal(low, water.position.y);
+
+            Player.Run(1f);
+            Assert.Equal(new[] { 5, 4, 3, 2, 1, 0, -1 }, ticks.Where(t => t <= 5));
+            Assert.Equal("SUDDEN DEATH", GameObject.Find("HUD/SuddenDeathTimer").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.True(water.position.y > low);
+
+            // At 30 asteroids on screen the five oldest go.
+            Transform shower = Object.FindObjectOfType<SuddenDeathAsteroids>().transform;
+            Player.Run(2.1f);
+            GameObject[] oldest = Enumerable.Range(0, 5).Select(i => shower.GetChild(i).gameObject).ToArray();
+            Player.Run(12.6f);
+            Assert.All(oldest, a => Assert.True(a == null));
+            Assert.Equal(25, shower.childCount);
+
+            Assert.True(Player.Contact(Car(1).Helmet.gameObject, water.gameObject));
+            Player.Run(1f);
+            Assert.Equal("P2 1", Events.Last(e => e.StartsWith("P")));
+            Assert.Equal(1, Gm.PlayerData.statistics.killedByWater);
+            Assert.Empty(Player.Exceptions);
+        }
+        finally
+        {
+            BaseScene.SuddenDeathTimerTick -= ticks.Add;
+        }
+    }
+
+    [Fact]
+    public void PauseStopsTheMatchRetryStartsItAgainAndBackGoesToTheMenu()
+    {
+        Play(GameMode.Classic);
+        GameObject pause = GameObject.Find("HUD/PauseButton");
+
+        Assert.True(Player.Click(pause));
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal("PAUSED", GameObject.Find("HUD/PauseText").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(Player.Click(pause));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Null(GameObject.Find("HUD/PauseText"));
+
+        HitHelmet(2, Car(1).Body.gameObject);
+        Assert.True(Player.Click(GameObject.Find("HUD/RetryButton")));
+        Player.Step();
+        HitHelmet(2, Car(1).Body.gameObject);
+        Assert.Equal(new[] { "P1 1", "P1 1" }, Events.Where(e => e.StartsWith("P")));
+
+        Assert.True(Player.Click(GameObject.Find("HUD/BackButton")));
+        Player.Step();
+        Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void TheCpuSteersTowardItsOpponentAndASecondPlayerDrivesByTheAxis()
+    {
+        // Positive throttle drives to the left.
+        Play(GameMode.Classic);
+        Player.Step(2);
+        Assert.Equal(1f, Car(2).Input);
+        Car(1).Helmet.position = new Vector2(Car(2).Helmet.position.x + 200f, Car(2).Helmet.position.y);
+        Player.Step(2);
+        Assert.Equal(-1f, Car(2).Input);
+
+        Gm.matchSettings.p2AIOn = false;
+        Start("Game");
+        Assert.False(Car(2).AIControlled);
+        Player.SetAxis("HorizontalP2", 1f);
+        Player.Step();
+        Assert.Equal(-1f, Car(2).Input);
+        Assert.Equal(0f, Car(1).Input);
+    }
+}
