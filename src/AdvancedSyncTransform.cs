@@ -79,12 +79,12 @@ public class AdvancedSyncTransform : SyncTransform {
                 if (hardExtrapolateAmount > 0.1f) {
                     hardExtrapolate = true;
                 }
-                else if (hardExtrapolateAmount > 1f)
+                if (hardExtrapolateAmount > 1f)
                 {
                     //Indicates network problems. 1 second of extrapolation will put you at the limit.
                     networkManager.NetworkProblemsDetected = true;
                 }
-                else {
+                else if (!hardExtrapolate) {
                     this.extrapolate = true;
                 }
                 break;

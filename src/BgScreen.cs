@@ -287,7 +287,9 @@ public class BgScreen : MonoBehaviour {
 
             //attach to arena
             ArenaBackground arena = FindObjectOfType<ArenaBackground>();
-            // Expects an ArenaBackground in the scene; without one this throws.
+            // An online match has no arena until its players are in: the canvas then stays
+            // detached, so the next call rebuilds it.
+            if (arena == null) return _canvas;
             _canvas.transform.SetParent(arena.screenPlaceHolder.transform.parent);
             _canvas.transform.position = arena.GetScreenPosition();
             _canvas.transform.localScale = new Vector3(_bgScreenWidth, _bgScreenHeight, 1);

@@ -36,8 +36,13 @@ public class BobbleheadController : MonoBehaviour
 
     private bool _hidden = true;
 
+    /// <summary>
+    /// The menus open on a new Menu scene after every match, so each return to the menus may bring
+    /// the next promotion.
+    /// </summary>
     void Start()
     {
+        AppearAnimation();
 	}
 
     /// <summary>

@@ -3,6 +3,18 @@ using System.Collections;
 
 public class DroneCowBall : MonoBehaviour
 {
+    public Sprite cowBallSprite;
+
+    void OnEnable()
+    {
+        AdsHelper.RewardEarned += RewardEarned;
+    }
+
+    void OnDisable()
+    {
+        AdsHelper.RewardEarned -= RewardEarned;
+    }
+
     public void HideTutorial()
     {
         // Closes the tutorial, sends all drones away, then disables this object after their
@@ -31,6 +43,17 @@ public class DroneCowBall : MonoBehaviour
         FindObjectOfType<GameUI>().OnTutorialButtonClick();
 
         FindObjectOfType<GameUI>().OnClickPause();
+    }
+
+    /// <summary>
+    /// The reward of the watched ad: the match ball becomes a cow.
+    /// </summary>
+    private void RewardEarned(Utils.AdRewardType rewardType, int amount)
+    {
+        if (rewardType != Utils.AdRewardType.UseCowBall || ScoreCounter.currentBall == null)
+            return;
+
+        ScoreCounter.currentBall.GetComponent<SpriteRenderer>().sprite = cowBallSprite;
     }
 
     private IEnumerator DelayDisable()

@@ -90,6 +90,12 @@ public class DroneMenuHandler : MonoBehaviour
         }
 
         SetLayoutIndex(0);
+
+        // The tutorial drone offers a cow ball for a football match while its tutorial shows.
+        if (GameManager.Instance.matchSettings.gameMode == Utils.GameMode.Football)
+        {
+            EnterMenuItem(DroneType.Tutorial, 0);
+        }
     }
 
     public GameObject GetDroneObject(DroneType type)

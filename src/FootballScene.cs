@@ -213,6 +213,7 @@ public class FootballScene : BaseScene {
         if (_gman.matchSettings.p2AIOn) {
             if (p1Won) {
                 stats.footballMatchesWon++;
+                _gman.AchievementManager.SetAchievementValue(AchievementManager.AchievementType.WinSoccerGames, stats.footballMatchesWon);
             }
         } else {
             stats.football2PMatchesPlayed++;

@@ -115,6 +115,7 @@ public class GameManager : SingletonBase<GameManager>
         {
             UpdateDailySportsChallenge(false);
         }
+        UpdateDailyChallenge();
     }
 
     void OnApplicationQuit()
@@ -160,6 +161,25 @@ public class GameManager : SingletonBase<GameManager>
             catch (Exception e)
             {
                 Debug.LogError("Save could not be read: " + e.Message);
+            }
+        }
+
+        // With no save of its own yet, the game takes over the older version's save (a keyed
+        // archive) when there is one.
+        string legacyPath = Path.Combine(Application.persistentDataPath, "PlayerData.plist");
+        if (PlayerData == null && !File.Exists(SavePath) && File.Exists(legacyPath))
+        {
+            try
+            {
+                PlayerData = new PlayerDataDeserializer().DeserializeBytes(File.ReadAllBytes(legacyPath));
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Legacy save could not be read: " + e.Message);
+            }
+            if (PlayerData != null)
+            {
+                SaveGame();
             }
         }
 
@@ -386,39 +406,57 @@ public class GameManager : SingletonBase<GameManager>
         return settings;
     }
 
+    /// <summary>
+    /// The pools of StaticDataObjects.MissionPools with the player's progress: the saved pool when
+    /// there is one, else a new one (open unless the pool's data locks it). What the save does not
+    /// keep comes from the data, and the pool's missions show whether they are finished.
+    /// </summary>
     private void LoadMissionPools()
     {
         MissionPools = new List<MissionPool>();
-        foreach (MissionPool template in StaticDataObjects.MissionPools)
+        foreach (MissionPool data in StaticDataObjects.MissionPools)
         {
-            MissionPool saved = PlayerData.missionPools == null ? null : PlayerData.missionPools.Find(p => p.id == template.id);
-            if (saved != null)
+            MissionPool pool = PlayerData.missionPools == null ? null : PlayerData.missionPools.Find(p => p.id == data.id);
+            if (pool == null)
             {
-                // Progress comes from the save, the rest from the pool's data.
-                template.activeMission = saved.activeMission;
-                template.missionsCompleted = saved.missionsCompleted;
-                template.missionsUntilBoss = saved.missionsUntilBoss;
-                template.usedMissionIds = saved.usedMissionIds;
-                template.lockOpened = saved.lockOpened;
-                template.bossMissionsWon = saved.bossMissionsWon;
-                template.finishedMissionIds = saved.finishedMissionIds;
-                template.missionsUnlocked = saved.missionsUnlocked;
-                template.hardcoreMissionsUnlocked = saved.hardcoreMissionsUnlocked;
+                pool = new MissionPool();
+                pool.id = data.id;
             }
-            if (template.finishedMissionIds == null) template.finishedMissionIds = new SerializableSet<int>();
-            if (template.usedMissionIds == null) template.usedMissionIds = new List<int>();
-            foreach (Mission mission in template.missions)
+            pool.lockOpened = pool.lockOpened || !data.locked;
+            if (pool.finishedMissionIds == null) pool.finishedMissionIds = new SerializableSet<int>();
+            if (pool.usedMissionIds == null) pool.usedMissionIds = new List<int>();
+            // Older saves load 0 here (see MissionPool).
+            if (pool.hardcoreMissionsUnlocked < 1) pool.hardcoreMissionsUnlocked = 1;
+
+            pool.missions = data.missions;
+            pool.nameKey = data.nameKey;
+            pool.bossBattleFrequency = data.bossBattleFrequency;
+            pool.limitToOpen = data.limitToOpen;
+            pool.cardName = data.cardName;
+            pool.locked = data.locked;
+            pool.lockedScreenBg = data.lockedScreenBg;
+            pool.usedMissionListLength = data.usedMissionListLength;
+            pool.musicFile = data.musicFile;
+            pool.scrollViewItemPrefabName = data.scrollViewItemPrefabName;
+            pool.menuBackgroundLevelID = data.menuBackgroundLevelID;
+            pool.unlockPrice = data.unlockPrice;
+
+            foreach (Mission mission in pool.missions)
             {
-                CopyProgress(mission, template.finishedMissionIds.Contains(mission.id));
+                CopyProgress(mission, pool.finishedMissionIds.Contains(mission.id));
                 if (mission.hardcoreVersion != null)
                 {
-                    CopyProgress(mission.hardcoreVersion, template.finishedMissionIds.Contains(mission.hardcoreVersion.id));
+                    CopyProgress(mission.hardcoreVersion, pool.finishedMissionIds.Contains(mission.hardcoreVersion.id));
                 }
             }
-            MissionPools.Add(template);
+            MissionPools.Add(pool);
         }
+        PlayerData.missionPools = MissionPools;
     }
 
+    /// <summary>
+    /// A mission's progress shown by its card; its reward is chosen as it is completed.
+    /// </summary>
     private static void CopyProgress(Mission mission, bool completed)
     {
         mission.completed = completed;
@@ -447,7 +485,7 @@ public class GameManager : SingletonBase<GameManager>
 
     /// <summary>
     /// A pool mission is open up to the pool's unlocked count (hardcore ones once the pool is
-    /// completed); a locked pool opens nothing.
+    /// completed); a locked pool opens nothing. Missions outside the pools are open.
     /// </summary>
     public bool IsMissionLocked(Mission mission)
     {
@@ -462,7 +500,7 @@ public class GameManager : SingletonBase<GameManager>
         {
             return false;
         }
-        if (pool.locked && !pool.lockOpened)
+        if (!pool.lockOpened)
         {
             return true;
         }
@@ -474,8 +512,9 @@ public class GameManager : SingletonBase<GameManager>
     }
 
     /// <summary>
-    /// Records a completed mission (the played copy) on its pool and template, on the daily
-    /// missions or as the daily sports challenge, then checks the unlock conditions.
+    /// Records a completed mission (the played copy): a sports or daily challenge for its reward
+    /// popup; a pool mission on its pool and its pool's mission, opening the next one the first
+    /// time; any other as a daily mission.
     /// </summary>
     public void MissionCompleted(Mission mission)
     {
@@ -489,10 +528,12 @@ public class GameManager : SingletonBase<GameManager>
             SaveGame();
             return;
         }
-        if (mission is DailyChallenge)
+        DailyChallenge dailyChallenge = mission as DailyChallenge;
+        if (dailyChallenge != null)
         {
+            CompletedDailyChallenge = dailyChallenge;
             PlayerData.statistics.DailyChallengesCompleted++;
-            PlayerData.completedDailyChallenges.Add(((DailyChallenge)mission).descriptionKey);
+            PlayerData.completedDailyChallenges.Add(dailyChallenge.descriptionKey);
             SaveGame();
             return;
         }
@@ -503,27 +544,21 @@ public class GameManager : SingletonBase<GameManager>
         bool firstTime;
         if (pool != null)
         {
-            firstTime = !pool.finishedMissionIds.Contains(mission.id);
-            pool.finishedMissionIds.Add(mission.id);
-            Mission template = hardcore ? pool.missions[index].hardcoreVersion : pool.missions[index];
-            CopyProgress(template, true);
-            if (firstTime)
+            firstTime = pool.finishedMissionIds.Add(mission.id);
+            CopyProgress(hardcore ? pool.missions[index].hardcoreVersion : pool.missions[index], true);
+            if (firstTime && hardcore)
             {
-                if (hardcore)
-                {
-                    pool.hardcoreMissionsUnlocked = Mathf.Max(pool.hardcoreMissionsUnlocked, index + 2);
-                }
-                else
-                {
-                    pool.missionsCompleted++;
-                    pool.missionsUnlocked = Mathf.Max(pool.missionsUnlocked, index + 2);
-                }
+                pool.hardcoreMissionsUnlocked = Mathf.Max(pool.hardcoreMissionsUnlocked, index + 2);
+            }
+            else if (firstTime)
+            {
+                pool.missionsCompleted++;
+                pool.missionsUnlocked = Mathf.Max(pool.missionsUnlocked, index + 2);
             }
         }
         else
         {
-            firstTime = !PlayerData.completedDailyMissions.Contains(mission.id);
-            PlayerData.completedDailyMissions.Add(mission.id);
+            firstTime = PlayerData.completedDailyMissions.Add(mission.id);
         }
 
         mission.firstCompletion = firstTime;
@@ -535,14 +570,30 @@ public class GameManager : SingletonBase<GameManager>
         SaveGame();
     }
 
+    /// <summary>
+    /// Skipping opens the next mission of the pool without playing this one.
+    /// </summary>
+    public void SkipMission(Mission mission)
+    {
+        int index;
+        bool hardcore;
+        MissionPool pool = PoolOf(mission, out index, out hardcore);
+        if (pool != null && !hardcore)
+        {
+            pool.missionsUnlocked = Mathf.Max(pool.missionsUnlocked, index + 2);
+            PlayerData.playerProfile.missionSkipCount++;
+            SaveGame();
+        }
+    }
+
     public bool IsDailyMissionCompleted(Mission mission)
     {
         return mission != null && PlayerData.completedDailyMissions.Contains(mission.id);
     }
 
     /// <summary>
-    /// One daily mission a day, taken in turn from the missions with a day offset, counted in
-    /// days from the first of January 2000.
+    /// One daily mission a day: the missions with ids from 20000 taken in turn, counted in days
+    /// from the first of January 2000.
     /// </summary>
     public Mission GetDailyMission(DateTime date)
     {
@@ -558,23 +609,46 @@ public class GameManager : SingletonBase<GameManager>
         {
             return null;
         }
-        int day = (int)(date.Date - new DateTime(2000, 1, 1)).TotalDays;
-        foreach (Mission mission in daily)
-        {
-            if (mission.dayOffset > 0 && (day - mission.dayOffset) % daily.Count == 0)
-            {
-                return mission;
-            }
-        }
-        return daily[((day % daily.Count) + daily.Count) % daily.Count];
+        return daily[DayNumber(date) % daily.Count];
     }
 
+    private static int DayNumber(DateTime date)
+    {
+        return Math.Max(0, (int)(date.Date - new DateTime(2000, 1, 1)).TotalDays);
+    }
+
+    /// <summary>
+    /// Today's daily challenge, fed by the statistics and the matches; the menu's demo match feeds
+    /// none.
+    /// </summary>
     public DailyChallenge CurrentDailyChallenge
     {
-        get { return PlayerData == null ? null : PlayerData.dailyChallenge; }
+        get { return PlayerData == null || matchSettings.demoMode ? null : PlayerData.dailyChallenge; }
     }
 
-    public DailySportsChallenge CompletedSportsChallenge { get; private set; }
+    /// <summary>
+    /// Challenges completed whose reward the menus have not shown yet.
+    /// </summary>
+    public DailyChallenge CompletedDailyChallenge { get; set; }
+    public DailySportsChallenge CompletedSportsChallenge { get; set; }
+
+    /// <summary>
+    /// A new daily challenge each day, from StaticDataObjects.DailyChallenges in turn.
+    /// </summary>
+    public void UpdateDailyChallenge()
+    {
+        DateTime now = GetServerOrDeviceTime();
+        DailyChallenge[] templates = StaticDataObjects.DailyChallenges;
+        if (templates.Length == 0 || (PlayerData.dailyChallenge != null && now < PlayerData.newDailyChallengeTime))
+        {
+            return;
+        }
+        DailyChallenge challenge = (DailyChallenge)templates[DayNumber(now) % templates.Length].instantiatedMission();
+        PlayerData.dailyChallenge = challenge;
+        PlayerData.previousDailyChallenges.Add(challenge.descriptionKey);
+        PlayerData.newDailyChallengeTime = now.Date.AddDays(1);
+        SaveGame();
+    }
 
     /// <summary>
     /// Starts a new random sports challenge, unless one is running and the timer for a new one has
@@ -617,9 +691,10 @@ public class GameManager : SingletonBase<GameManager>
                 case AchievementConditionType.GamesPlayed1PScore: value = stats.GamesPlayed1PScore; break;
                 case AchievementConditionType.FlawlessVictories: value = stats.FlawlessVictories; break;
                 case AchievementConditionType.Mission: value = IsFinished(condition.itemIDForCondition) ? 1 : 0; break;
-                default: value = 0; break;
+                // Free items are given by other means (promotions).
+                default: continue;
             }
-            if (condition.achievementConditionType != AchievementConditionType.Free && value >= condition.valueToAchieve)
+            if (value >= condition.valueToAchieve)
             {
                 AddItemToPlayersCollection(condition.itemTypeToBeUnlocked, condition.itemToBeUnlockedID, false);
                 unlocked.Add(condition);
@@ -648,6 +723,11 @@ public class GameManager : SingletonBase<GameManager>
 
     #region Rewards and coins
 
+    /// <summary>
+    /// Cars and levels given as rewards, for the menus' gift popup.
+    /// </summary>
+    public List<GiftItem> gifts = new List<GiftItem>();
+
     public void GiveRewards(Mission mission, bool includeCoins)
     {
         GiveRewards(mission.rewards, includeCoins, "mission");
@@ -672,10 +752,10 @@ public class GameManager : SingletonBase<GameManager>
                     }
                     break;
                 case Mission.RewardType.Car:
-                    AddItemToPlayersCollection(ItemType.Car, reward.value, false);
+                    GiveItem(ItemType.Car, reward);
                     break;
                 case Mission.RewardType.Level:
-                    AddItemToPlayersCollection(ItemType.Level, reward.value, false);
+                    GiveItem(ItemType.Level, reward);
                     break;
                 case Mission.RewardType.Helmet:
                     AddItemToPlayersCollection(ItemType.Helmet, reward.value, false);
@@ -690,8 +770,24 @@ public class GameManager : SingletonBase<GameManager>
         SaveGame();
     }
 
+    private void GiveItem(ItemType type, Mission.Reward reward)
+    {
+        if (OpenItems(type).Contains(reward.value))
+        {
+            return;
+        }
+        AddItemToPlayersCollection(type, reward.value, false);
+        GiftItem gift = new GiftItem();
+        gift.type = reward.type;
+        gift.value = reward.value;
+        gift.topic = "your_gift";
+        gift.description = "you_got";
+        gifts.Add(gift);
+    }
+
     /// <summary>
-    /// Players who have bought coins earn double rewards.
+    /// Players who have bought coins earn double rewards (a rule of this build: nothing in the
+    /// game's code says what the multiplier rests on).
     /// </summary>
     public int GetRewardMultiplier()
     {
@@ -717,6 +813,24 @@ public class GameManager : SingletonBase<GameManager>
         }
         GotIncomeFromSource(amount, "iap");
         SaveGame();
+    }
+
+    /// <summary>
+    /// The daily login reward: the number of days it has been collected, counting today's, when
+    /// today's is still due (0 when it has been given); the next one comes at midnight.
+    /// </summary>
+    public int TakeDailyRewardDay(out DateTime nextRewardTime)
+    {
+        DateTime now = GetServerOrDeviceTime();
+        nextRewardTime = now.Date.AddDays(1);
+        if (PlayerData.lastDailyRewardDate.Date >= now.Date)
+        {
+            return 0;
+        }
+        PlayerData.dailyRewardDay++;
+        PlayerData.lastDailyRewardDate = now;
+        SaveGame();
+        return PlayerData.dailyRewardDay;
     }
 
     #endregion

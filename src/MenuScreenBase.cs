@@ -14,6 +14,10 @@ using System.Collections.Generic;
 public class MenuScreenBase : MonoBehaviour, IMenuScreen
 {
 	public GameObject firstSelectedButton = null;
+	/// <summary>
+	/// Set on the screen that shows the daily login reward when the menu starts.
+	/// </summary>
+	public DailyRewardPopup dailyRewardPopup;
 
 	MenuHandler _menuHandlerScript;
 	/// <summary>
@@ -130,7 +134,35 @@ public class MenuScreenBase : MonoBehaviour, IMenuScreen
 
 	public virtual void WillEnterMenu() {}
 
+	/// <summary>
+	/// Once a screen is in, it shows what the game has given since: items unlocked by the
+	/// statistics, gifts, completed challenges and, on the screen that has it, the daily reward.
+	/// </summary>
 	public virtual void DidEnterMenu() {
+		ShowRewardPopupsFromUnlockConditions(_gman.CheckUnlockConditions());
+		foreach(Serializer.GiftItem gift in _gman.gifts) {
+			ShowGiftPopup(gift);
+		}
+		_gman.gifts.Clear();
+		if(_gman.CompletedSportsChallenge != null) {
+			var panel = GetComponentInChildren<DailyChallengePopUpScript>();
+			if(panel != null) {
+				panel.ShowCompleted();
+				panel.beginAndHidePopUp();
+			}
+			ShowDailyChallengeRewardPopup(_gman.CompletedSportsChallenge);
+			_gman.CompletedSportsChallenge = null;
+		}
+		if(_gman.CompletedDailyChallenge != null) {
+			ShowDailyChallengeRewardPopup(_gman.CompletedDailyChallenge);
+			_gman.CompletedDailyChallenge = null;
+		}
+		DateTime nextRewardTime;
+		int day;
+		if(dailyRewardPopup != null && (day = _gman.TakeDailyRewardDay(out nextRewardTime)) > 0) {
+			dailyRewardPopup.Init(day, nextRewardTime);
+			dailyRewardPopup.gameObject.SetActive(true);
+		}
 	}
 
 	public virtual void DidExitMenu() {}
@@ -152,8 +184,7 @@ public class MenuScreenBase : MonoBehaviour, IMenuScreen
 	}
 
 	/// <summary>
-	/// Cars use a 1.5x thumbnail scale and levels use 1x. Any other item type falls through to the
-	/// car prize type and the car scale.
+	/// Cars and helmets use a 1.5x thumbnail scale and levels use 1x.
 	/// </summary>
 	private void ShowRewardPopup(Utils.ItemType itemType, int id, string description) {
 		var popup = MenuHandlerScript.GetPopup(Utils.Popups.ItemUnlockedPopup);
@@ -168,6 +199,8 @@ public class MenuScreenBase : MonoBehaviour, IMenuScreen
             prizetype = CasinoMenu.Prize.Level;
             scale = Vector2.one;
         }
+        else if(itemType == Utils.ItemType.Helmet)
+            prizetype = CasinoMenu.Prize.Helmet;
 
         var thumbSprite = CasinoMenu.GetThumbSprite(prizetype, id);
 
@@ -227,7 +260,14 @@ public class MenuScreenBase : MonoBehaviour, IMenuScreen
 		MenuHandlerScript.ShowPopup(popup, false);
 	}
 
+	/// <summary>
+	/// Shows the bought pack's coins over its name; the coins were added before the event.
+	/// </summary>
 	private void ShowIapBoughtPopup(string name, int coinAmount) {
+		var popup = MenuHandlerScript.GetPopup(Utils.Popups.TextWithCoinShowerPopup);
+		var btnCallback = new Popup.BtnDelegate(() => { popup.Hide(); });
+		popup.Init(coinAmount.ToString(), name, string.Empty, string.Empty, string.Empty, null, default(Vector2), btnCallback);
+		MenuHandlerScript.ShowPopup(popup, false);
 	}
 
 	private void ShowGiftPopup(Serializer.GiftItem item) {

@@ -440,7 +440,22 @@ public class MissionItem : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Skipping costs what the mission pays and opens the next card, which the ring then moves to.
+    /// </summary>
     public void SkipButtonSelected()
     {
+        GameManager gman = GameManager.Instance;
+        int price = mission.CoinRewardAmount();
+        if (gman.PlayerData.coins < price)
+        {
+            return;
+        }
+        gman.PlayerData.coins -= price;
+        gman.SkipMission(mission);
+
+        MissionRingView ringView = GetComponentInParent<MissionRingView>();
+        ringView.RefreshCards();
+        ringView.MoveToLastOpenMission();
     }
 }

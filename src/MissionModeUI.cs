@@ -26,9 +26,16 @@ public class MissionModeUI : MonoBehaviour
 
     private void Start()
     {
-        // Shows the current mission at scene start. This needs GameManager.currentMission to be
-        // set.
+        // The HUD holds this panel in every match; it shows the current mission at scene start
+        // when a mission is played.
+        GameManager gman = SingletonBase<GameManager>.Instance;
+        if (gman.currentMission == null || !gman.currentMission.active)
+        {
+            gameObject.SetActive(false);
+            return;
+        }
         ShowMissionPopUp(false);
+        StartCoroutine(HideMissionPopUp(timeToShow));
     }
 
     public void ShowMissionPopUp(bool missionCompleted)

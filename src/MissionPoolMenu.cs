@@ -38,8 +38,15 @@ public class MissionPoolMenu : MenuScreenBase
 	}
 
 	public void UnlockSelectedMissionPool() {
-		// Unlocks at no cost here and saves at once. The item and buttons are then refreshed so
-		// the lock display changes straight away.
+		// The price shown on the button is paid (with too few coins, the shop opens) and the game
+		// saved at once. The item and buttons are then refreshed so the lock display changes
+		// straight away.
+		if (_gman.PlayerData.coins < ringView.CurrentPool.unlockPrice) {
+			IAPOnClick();
+			return;
+		}
+		_gman.PlayerData.coins -= ringView.CurrentPool.unlockPrice;
+		coinText.text = _gman.PlayerData.coins.ToString();
 		ringView.CurrentPool.lockOpened = true;
 		SingletonBase<GameManager>.Instance.SaveGame ();
 		MissionPoolItem item = ringView.ObjectAtIndex(ringView.CurrentItem, false).GetComponent<MissionPoolItem>();

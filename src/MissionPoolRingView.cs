@@ -16,6 +16,7 @@ public class MissionPoolRingView : RingViewBehavior, RingViewBehavior.Listener
 
 	public override void CreateList()
 	{
+		_pools.AddRange(SingletonBase<GameManager>.Instance.MissionPools);
 		// Pools follow this fixed type order; a type missing from the list gets IndexOf -1 and
 		// sorts ahead of all listed ones.
 		_pools.Sort(new PredefinedSorter(new List<MissionPoolType>{ MissionPoolType.Classic, MissionPoolType.Dinosaurs, MissionPoolType.Aliens, MissionPoolType.Halloween, MissionPoolType.Christmas, MissionPoolType.Motordrome }));

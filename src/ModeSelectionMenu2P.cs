@@ -86,6 +86,7 @@ public class ModeSelectionMenu2P : MenuScreenBase
 		// Level 0 is set before matchmaking starts. The info screen is passed to FindGame, which
 		// uses it while the search runs.
 		_gman.matchSettings.level = 0;
+		_gman.multiplayerSettings.multiplayerMode = GameManager.MultiplayerMode.Classic;
 		_gman.selectedGameMode = Utils.GameMode.Multiplayer;
 		GameObject infoScreenGO = GetMultiplayerInfoScreen();
 		infoScreenGO.SetActive(true);

@@ -19,6 +19,8 @@ public class Multiplayer : NetworkBehaviour {
 
 	MultiplayerScene _sceneScript = null;
 	MultiplayerFootballScene _footballSceneScript = null;
+	// The scene of either online mode, for what both share: the map and the cars.
+	BaseScene _scene = null;
 
 	string _car1Name;
 	string _car2Name;
@@ -81,6 +83,7 @@ public class Multiplayer : NetworkBehaviour {
 		readyForCars = false;
 		_sceneScript = GameObject.Find (Loader.SCENE_MANAGER_NAME).GetComponent<MultiplayerScene> ();
 		_footballSceneScript = GameObject.Find (Loader.SCENE_MANAGER_NAME).GetComponent<MultiplayerFootballScene> ();
+		_scene = GameObject.Find (Loader.SCENE_MANAGER_NAME).GetComponent<BaseScene> ();
 		// The remaining setup runs only for the locally owned player. Spawn handlers are
 		// registered only on a pure client, because the host spawns real objects itself.
 		if (hasAuthority) {
@@ -180,11 +183,13 @@ public class Multiplayer : NetworkBehaviour {
 	}
 
 	void InitializeUnlockedItems() {
-		// CopyTo fills availableCars, which is sized to match the set. availableHelmets is not
-		// filled here.
+		// CopyTo fills each array, which is sized to match its set.
 		Utils.SerializableSet<int> carIds = GameManager.Instance.PlayerData.openCarIds;
 		availableCars = new int[carIds.Count];
 		carIds.CopyTo (availableCars);
+		Utils.SerializableSet<int> helmetIds = GameManager.Instance.PlayerData.openHelmetIds;
+		availableHelmets = new int[helmetIds.Count];
+		helmetIds.CopyTo (availableHelmets);
 		// Unlocked levels are filtered to those marked allowedInMultiplayer; GetLevel must resolve
 		// every open id.
 		availableLevels = GameManager.Instance.PlayerData.openLevelIds.Where(
@@ -379,10 +384,10 @@ public class Multiplayer : NetworkBehaviour {
 
 	IEnumerator SetObjectToLevelChild(GameObject obj) {
 		// It needs one frame to potentially instantiate the _mapScript
-		while (_sceneScript.mapScript == null) {
+		while (_scene.mapScript == null) {
 			yield return null;
 		}
-		obj.transform.parent = _sceneScript.mapScript.transform;
+		obj.transform.parent = _scene.mapScript.transform;
 	}
 
 	GameObject SpawnUfo(Vector3 position, NetworkHash128 assetId) {
@@ -428,11 +433,7 @@ public class Multiplayer : NetworkBehaviour {
 
 	void UnspawnCar(GameObject car) {
 		CarBehavior brain = car.GetComponent<CarBehavior> ();
-		if (_sceneScript != null) {
-			// The car is removed only from the regular scene's list. In football mode the car was
-			// added to _footballSceneScript.cars, and that list is left unchanged here.
-			_sceneScript.cars.Remove(brain);
-		}
+		_scene.cars.Remove(brain);
 		Destroy (car);
 	}
 

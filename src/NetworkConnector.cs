@@ -85,6 +85,7 @@ public class NetworkConnector : NetworkDiscovery
         StopMatchmaking();
         NetworkManager.singleton.networkAddress = fromAddress;
         NetworkManager.singleton.StartClient();
+        _matchmaking = StartCoroutine(ReadyInLobby());
     }
 
     private IEnumerator HostWhenNoneFound()
@@ -94,6 +95,7 @@ public class NetworkConnector : NetworkDiscovery
         StopDiscovery();
 
         NetworkManager.singleton.StartHost();
+        yield return StartCoroutine(ReadyInLobby());
         _discoveryRunning = StartAsServer();
         // The host's own connection is the first; a second one is the opponent.
         while (NetworkServer.active && NetworkServer.connections.Count(c => c != null) < 2)
@@ -102,6 +104,28 @@ public class NetworkConnector : NetworkDiscovery
         }
         StopDiscovery();
         _matchmaking = null;
+    }
+
+    /// <summary>
+    /// Nothing is chosen in the lobby, so the local lobby player is ready as soon as it exists (a
+    /// client's arrives once it has connected); the play scene loads when the opponent's is too.
+    /// </summary>
+    private IEnumerator ReadyInLobby()
+    {
+        NetworkLobbyPlayer mine = null;
+        while (mine == null && NetworkClient.active)
+        {
+            mine = ClientScene.localPlayers.Where(p => p.gameObject != null)
+                .Select(p => p.gameObject.GetComponent<NetworkLobbyPlayer>()).FirstOrDefault(p => p != null);
+            if (mine == null)
+            {
+                yield return null;
+            }
+        }
+        if (mine != null)
+        {
+            mine.SendReadyToBeginMessage();
+        }
     }
 
     private void StopDiscovery()

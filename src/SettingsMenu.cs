@@ -77,6 +77,9 @@ public class SettingsMenu : MenuScreenBase {
                 this.MakeButton(i, settingOptions[i].LOCALIZED_KEY, this._disabledUp, this._disabledDown);
             }
         }
+
+        // Restoring purchases is a button, not a toggle, so its place in the list does not matter.
+        this.MakeButton(4, "restore_purchases", this._restoreUp, this._restoreDown);
     }
 
     protected override void OnEnable() {
@@ -131,8 +134,8 @@ public class SettingsMenu : MenuScreenBase {
     }
 
     /// <summary>
-    /// The button id selects both the PlayerPrefs key and the side effect; ids 3 and 4 have no row
-    /// made in Awake.
+    /// The button id selects both the PlayerPrefs key and the side effect; id 3 has no row made in
+    /// Awake.
     /// </summary>
     public void OnButtonClick(int buttonID) {
         Debug.Log("Clicked " + buttonID);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -18,7 +19,12 @@ public class StaticDataObjects
 		new Helmet(2, "helmet2_name"),
 		new Helmet(3, "helmet3_name"),
 		new Helmet(4, "helmet4_name"),
-		new Helmet(5, "helmet5_name")
+		new Helmet(5, "helmet5_name"),
+		new Helmet(52, "helmet52_name", Utils.UnlockedBy.Achievement),
+		new Helmet(63, "helmet63_name", Utils.UnlockedBy.Achievement),
+		new Helmet(78, "helmet78_name", Utils.UnlockedBy.Achievement),
+		new Helmet(88, "helmet88_name", Utils.UnlockedBy.Achievement),
+		new Helmet(89, "helmet89_name", Utils.UnlockedBy.Achievement)
 	};
 	public static Arena[] Levels;
 	/// <summary>
@@ -202,12 +208,197 @@ public class StaticDataObjects
 		})
 	};
 
-	public static Serializer.DailyChallenge[] DailyChallenges = new Serializer.DailyChallenge[]{};
+	/// <summary>
+	/// Smash three helmets in a day or win three single player matches; each is the day's
+	/// challenge in turn.
+	/// </summary>
+	public static Serializer.DailyChallenge[] DailyChallenges = new Serializer.DailyChallenge[]{
+		DailyChallengeFor("smash_x_helmets", Mission.EndConditionType.SmashHelmets, 3, 150),
+		DailyChallengeFor("win_x_games", Mission.EndConditionType.WinGames, 3, 200)
+	};
 	
-	public static Mission[] Missions = new Mission[]{};
+	/// <summary>
+	/// The missions of the pools (ids by pool: Classic below 100, Christmas 1xx, Halloween 3xx,
+	/// Dinosaurs 4xx, Aliens 5xx, Motordrome 6xx; a hardcore version adds 1000) and the daily
+	/// missions (20000 and up). All are played as King of the Hill against CPU cars.
+	/// </summary>
+	public static Mission[] Missions = new Mission[]{
+		PoolMission(17, MissionPoolType.Classic, "smash_x_helmets", Mission.EndConditionType.SmashHelmets, 3, 100, null),
+		PoolMission(25, MissionPoolType.Classic, "collect_x_items", Mission.EndConditionType.CollectItems, 3, 150, delegate(Mission m)
+			{
+				// A new star appears where the last one was taken; the third wins the round.
+				m.collectableLayouts = new string[]{ "Stars3" };
+				m.collectableObject = "Star";
+				m.collectablesSpawnInOrder = true;
+				m.roundSettingsOverride.winByCollectingItems = true;
+				m.roundSettingsOverride.itemsToCollect = 3;
+				m.roundSettingsOverride.spawnEnemies = 0;
+				m.rewards = new Mission.Reward[]{ new Mission.Reward(Mission.RewardType.Coins, 150, 0), new Mission.Reward(Mission.RewardType.Level, 2, 0) };
+			}),
+		PoolMission(26, MissionPoolType.Classic, "smash_x_helmets_in_the_dark", Mission.EndConditionType.SmashHelmets, 2, 150, delegate(Mission m)
+			{
+				m.roundSettingsOverride.headLightsOn = true;
+			}),
+		PoolMission(27, MissionPoolType.Classic, "smash_x_helmets", Mission.EndConditionType.SmashHelmets, 5, 200, delegate(Mission m)
+			{
+				m.epic = true;
+			}),
+		PoolMission(106, MissionPoolType.Christmas, "smash_x_helmets", Mission.EndConditionType.SmashHelmets, 3, 150, null),
+		PoolMission(113, MissionPoolType.Christmas, "score_x_points", Mission.EndConditionType.KothScore, 4, 150, null),
+		PoolMission(120, MissionPoolType.Christmas, "collect_x_items", Mission.EndConditionType.CollectItems, 3, 200, delegate(Mission m)
+			{
+				m.collectableLayouts = new string[]{ "Stars3" };
+				m.collectableObject = "Star";
+				m.roundSettingsOverride.winByCollectingItems = true;
+				m.roundSettingsOverride.itemsToCollect = 3;
+				m.roundSettingsOverride.spawnEnemies = 0;
+			}),
+		PoolMission(124, MissionPoolType.Christmas, "defeat_krampus", Mission.EndConditionType.KillSpecificEnemy, 1, 300, delegate(Mission m)
+			{
+				// Krampus (car 88) comes first, then small cars in turn; he takes three hits, and
+				// while his shield is up the small cars come every three seconds
+				// (KrampusHelmetBehaviour, KothScene).
+				m.epic = true;
+				m.summonP2CarsAndHelmetsInOrder = true;
+				m.carPoolP2 = new ArrayList{ 88, 1, 2, 1, 2, 1, 2 };
+				m.alternativeCarPoolP2 = new ArrayList{ 1, 2 };
+				m.customSpawnInterval = 3f;
+				m.specificCarToKill = 88;
+				m.roundSettingsOverride.spawnInterval = 10f;
+				m.roundSettingsOverride.suddenDeathEnabled = false;
+			}),
+		PoolMission(301, MissionPoolType.Halloween, "smash_x_helmets_in_the_dark", Mission.EndConditionType.SmashHelmets, 2, 100, delegate(Mission m)
+			{
+				m.roundSettingsOverride.headLightsOn = true;
+			}),
+		PoolMission(302, MissionPoolType.Halloween, "collect_x_items", Mission.EndConditionType.CollectItems, 3, 150, delegate(Mission m)
+			{
+				m.collectableLayouts = new string[]{ "Stars3" };
+				m.collectableObject = "Star";
+				m.roundSettingsOverride.winByCollectingItems = true;
+				m.roundSettingsOverride.itemsToCollect = 3;
+				m.roundSettingsOverride.spawnEnemies = 0;
+			}),
+		PoolMission(303, MissionPoolType.Halloween, "smash_x_helmets", Mission.EndConditionType.SmashHelmets, 4, 200, null),
+		PoolMission(401, MissionPoolType.Dinosaurs, "smash_x_helmets", Mission.EndConditionType.SmashHelmets, 2, 100, null),
+		PoolMission(402, MissionPoolType.Dinosaurs, "score_x_points", Mission.EndConditionType.KothScore, 3, 150, null),
+		PoolMission(405, MissionPoolType.Dinosaurs, "smash_x_helmets", Mission.EndConditionType.SmashHelmets, 4, 200, null),
+		PoolMission(509, MissionPoolType.Aliens, "smash_x_helmets", Mission.EndConditionType.SmashHelmets, 2, 100, delegate(Mission m)
+			{
+				// The saucer over this arena pulls the cars up with its beam.
+				m.levelPool = new ArrayList{ 50 };
+			}),
+		PoolMission(510, MissionPoolType.Aliens, "collect_x_items", Mission.EndConditionType.CollectItems, 3, 150, delegate(Mission m)
+			{
+				m.collectableLayouts = new string[]{ "Stars3" };
+				m.collectableObject = "Star";
+				m.roundSettingsOverride.winByCollectingItems = true;
+				m.roundSettingsOverride.itemsToCollect = 3;
+				m.roundSettingsOverride.spawnEnemies = 0;
+			}),
+		PoolMission(511, MissionPoolType.Aliens, "smash_x_helmets", Mission.EndConditionType.SmashHelmets, 4, 200, delegate(Mission m)
+			{
+				m.levelPool = new ArrayList{ 50 };
+			}),
+		PoolMission(601, MissionPoolType.Motordrome, "smash_x_helmets", Mission.EndConditionType.SmashHelmets, 2, 100, null),
+		PoolMission(602, MissionPoolType.Motordrome, "score_x_points", Mission.EndConditionType.KothScore, 3, 150, null),
+		PoolMission(603, MissionPoolType.Motordrome, "smash_x_helmets", Mission.EndConditionType.SmashHelmets, 4, 200, null),
+		PoolMission(20001, MissionPoolType.Classic, "smash_x_helmets", Mission.EndConditionType.SmashHelmets, 3, 200, null),
+		PoolMission(20002, MissionPoolType.Classic, "score_x_points", Mission.EndConditionType.KothScore, 4, 200, null),
+		PoolMission(20003, MissionPoolType.Classic, "smash_x_helmets_in_the_dark", Mission.EndConditionType.SmashHelmets, 4, 200, delegate(Mission m)
+			{
+				m.roundSettingsOverride.headLightsOn = true;
+			})
+	};
 
-	public static MissionPool[] MissionPools = new MissionPool[]{};
-	
+	/// <summary>
+	/// The pools in the ring. Classic is open from the start; the others open for coins. Classic,
+	/// Halloween and Dinosaurs have hardcore missions.
+	/// </summary>
+	public static MissionPool[] MissionPools = new MissionPool[]{
+		PoolOfMissions(MissionPoolType.Classic, "pool_classic_name", 0, null, true, 17, 25, 26, 27),
+		PoolOfMissions(MissionPoolType.Dinosaurs, "pool_dinosaurs_name", 500, null, true, 401, 402, 405),
+		PoolOfMissions(MissionPoolType.Aliens, "pool_aliens_name", 500, null, false, 509, 510, 511),
+		PoolOfMissions(MissionPoolType.Halloween, "pool_halloween_name", 500, null, true, 301, 302, 303),
+		PoolOfMissions(MissionPoolType.Christmas, "pool_christmas_name", 1000, "music_christmas", false, 106, 113, 120, 124),
+		PoolOfMissions(MissionPoolType.Motordrome, "pool_motordrome_name", 1000, null, false, 601, 602, 603)
+	};
+
+	/// <summary>
+	/// A King of the Hill mission on arena 1 against CPU cars 1 to 3: its name key is
+	/// "mission&lt;id&gt;_name", its description the given key filled with the amount, its one win
+	/// condition the amount of the given type, its reward the coins. The action changes the rest.
+	/// </summary>
+	static Mission PoolMission(int id, MissionPoolType pool, string description, Mission.EndConditionType type, int amount, int coins, Action<Mission> action)
+	{
+		return Mission.MissionWithAction(delegate(Mission m)
+		{
+			m.id = id;
+			m.poolId = pool;
+			m.players = 1;
+			m.gameMode = Utils.GameMode.Koth;
+			m.missionName = "mission" + id + "_name";
+			m.missionDescription = description;
+			m.missionDescriptionReplaceStrings = new string[]{ amount.ToString() };
+			m.levelPool = new ArrayList{ 1 };
+			m.carPoolP2 = new ArrayList{ 1, 2, 3 };
+			m.endConditions = new Mission.EndCondition[]{ new Mission.EndCondition(true, type, amount) };
+			m.rewards = new Mission.Reward[]{ new Mission.Reward(Mission.RewardType.Coins, coins, 0) };
+			m.roundSettingsOverride = new RoundSettings(Utils.GameMode.Koth);
+			if(action != null)
+				action(m);
+		});
+	}
+
+	/// <summary>
+	/// A pool of the given missions, shown on the mission cards "Menus/CardMission". With hardcore,
+	/// each mission gets a hardcore version (id + 1000) that asks for twice as much and pays
+	/// twice as much.
+	/// </summary>
+	static MissionPool PoolOfMissions(MissionPoolType id, string nameKey, int unlockPrice, string musicFile, bool hardcore, params int[] missionIds)
+	{
+		return MissionPool.PoolWithAction(delegate(MissionPool pool)
+		{
+			pool.id = id;
+			pool.nameKey = nameKey;
+			pool.cardName = "Mission";
+			pool.musicFile = musicFile;
+			pool.unlockPrice = unlockPrice;
+			pool.locked = unlockPrice > 0;
+			pool.missions = new List<Mission>();
+			foreach(int missionId in missionIds)
+			{
+				Mission mission = GetMissionByID(missionId);
+				if(hardcore)
+				{
+					Mission hard = mission.instantiatedMission();
+					hard.id = missionId + 1000;
+					hard.missionName = "mission" + missionId + "_hc_name";
+					hard.endConditions[0].amountRequired *= 2;
+					hard.missionDescriptionReplaceStrings = new string[]{ hard.endConditions[0].amountRequired.ToString() };
+					hard.rewards[0].value *= 2;
+					if(hard.roundSettingsOverride.winByCollectingItems)
+						hard.roundSettingsOverride.itemsToCollect *= 2;
+					mission.hardcoreVersion = hard;
+				}
+				pool.missions.Add(mission);
+			}
+		});
+	}
+
+	/// <summary>
+	/// A day's challenge: the amount of one kind of result, paying coins.
+	/// </summary>
+	static Serializer.DailyChallenge DailyChallengeFor(string descriptionKey, Mission.EndConditionType type, int amount, int coins)
+	{
+		Serializer.DailyChallenge challenge = new Serializer.DailyChallenge();
+		challenge.descriptionKey = descriptionKey;
+		challenge.missionName = descriptionKey;
+		challenge.descriptionReplaceStrings = new string[]{ amount.ToString() };
+		challenge.endConditions = new Mission.EndCondition[]{ new Mission.EndCondition(true, type, amount) };
+		challenge.rewards = new Mission.Reward[]{ new Mission.Reward(Mission.RewardType.Coins, coins, 0) };
+		return challenge;
+	}
 	 
 	public static void LoadCarData()
 	{

@@ -69,6 +69,7 @@ public class SuperstarStadiumMenu : MenuScreenBase {
 
 	public override void DidEnterMenu() {
 		base.DidEnterMenu();
+		StartCoroutine(ShowNewMissionAfterSeconds(0.5f));
 	}
 
 	// Use this for initialization
@@ -178,6 +179,11 @@ public class SuperstarStadiumMenu : MenuScreenBase {
 		{
 			//testing mode
 			scrollViewItem.mission = SingletonBase<GameManager>.Instance.GetDailyMission(SingletonBase<GameManager>.Instance.dailyMissionTestDate);
+		}
+		else
+		{
+			// Face down until the flip (ShowNewMissionAfterSeconds) shows today's mission.
+			scrollViewItem.mission = null;
 		}
 		scrollViewItem.locked = false;
 		scrollViewItem.ResetCardInfo();

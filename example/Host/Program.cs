@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 
 static class Program
@@ -102,11 +103,44 @@ static class Program
             case "set": SetMember(c[1], string.Join(" ", c.Skip(2))); break;
             case "get": Console.WriteLine(c[1] + " = " + GetMember(c[1])); break;
             case "swipe": Swipe(Find(c[1]), int.Parse(c[2])); break;
+            case "peer": Peer(c); break;
             case "show": Show(); break;
             case "quit": return false;
             default: Console.WriteLine("unknown command: " + c[0]); break;
         }
         return true;
+    }
+
+    /// <summary>
+    /// The other device of an online match: "peer join" joins our host, "peer host" hosts a game that
+    /// our search finds, "peer leave" drops its link. "peer <method> [args]" is a message it sends: the
+    /// method runs on its player object here (e.g. "peer CmdSetControls 1"; int arrays as 1,2,3).
+    /// </summary>
+    static void Peer(string[] c)
+    {
+        switch (c[1])
+        {
+            case "join": Player.AddRemotePeer(); Player.Step(); return;
+            case "host": Player.StartRemoteHost(); return;
+            case "leave":
+                if (NetworkServer.active) Player.RemoveRemotePeer(); else Player.StopRemoteHost();
+                Player.Step();
+                return;
+        }
+        Multiplayer peer = NetworkServer.active ? MyNetworkManager.ClientPlayers.FirstOrDefault() : MyNetworkManager.HostPlayer;
+        if (peer == null) throw new ArgumentException("no peer player");
+        MethodInfo m = typeof(Multiplayer).GetMethod(c[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        if (m == null) throw new ArgumentException("no method " + c[1]);
+        ParameterInfo[] ps = m.GetParameters();
+        var values = new object[ps.Length];
+        for (int i = 0; i < ps.Length; i++)
+        {
+            Type t = ps[i].ParameterType;
+            string v = c[i + 2];
+            values[i] = t == typeof(int[]) ? (object)v.Split(',').Select(int.Parse).ToArray()
+                : t.IsEnum ? Enum.Parse(t, v) : Convert.ChangeType(v, t, System.Globalization.CultureInfo.InvariantCulture);
+        }
+        m.Invoke(peer, values);
     }
 
     /// <summary>
@@ -180,6 +214,8 @@ static class Program
         sb.AppendLine("scene: " + SceneManager.GetActiveScene().name);
         if (LocalizationManager.Instance != null) sb.AppendLine("language: " + LocalizationManager.Instance.GetCurrentLanguage());
         if (GameManager.Instance != null) sb.AppendLine("coins: " + GameManager.Instance.PlayerData.coins);
+        if (NetworkServer.active) sb.AppendLine("online: host" + (Player.RemotePeer != null && Player.RemotePeer.isConnected ? ", peer joined" : ""));
+        else if (NetworkClient.active) sb.AppendLine("online: client");
         BaseScene scene = UnityEngine.Object.FindObjectOfType<BaseScene>();
         if (scene != null && scene.mapScript != null)
         {

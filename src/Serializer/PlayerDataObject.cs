@@ -84,6 +84,12 @@ namespace Serializer
 		public SerializableSet<int> openHelmetIds = new SerializableSet<int> ();
 		[OptionalField]
 		public List<MissionPool> missionPools;
+		[OptionalField]
+		public DateTime newDailyChallengeTime;
+		[OptionalField]
+		public int dailyRewardDay;
+		[OptionalField]
+		public DateTime lastDailyRewardDate;
 
 		/// <summary>
 		/// Statistics and Settings are created here; playerProfile, dailyChallenge and

@@ -110,6 +110,9 @@ namespace Serializer
 			set {
 				this.gamesWon1PScore = value;
 				GameManager gameManager = GameManager.Instance;
+				if (gameManager.CurrentDailyChallenge != null) {
+					gameManager.CurrentDailyChallenge.IncreaseConditionTypeBy (Mission.EndConditionType.WinGames, 1);
+				}
 			}
 		}
 

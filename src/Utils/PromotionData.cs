@@ -40,6 +40,20 @@ namespace Utils
                     request.specialContentType = ReplayVideoRequest.SpecialContentType.None;
                 });
                 item.dismissable = true;
+            }),
+            // The vote for the next sport, until the player has voted.
+            PromotionItem.ItemWithAction(item =>
+            {
+                item.id = 3;
+                item.textKeys = new[] { "vote_for_new_sport" };
+                item.btn1TextKey = "vote";
+                item.btn1Delegate = menu =>
+                {
+                    SingletonBase<GameManager>.Instance.PromotionManager.DismissPromotionItem();
+                    menu.TransitionToNextScreen(Menus.VoteForNewSport);
+                };
+                item.canShow = () => !SingletonBase<GameManager>.Instance.PlayerData.seenGuideItems.Contains("BoxingBasketballVote");
+                item.dismissable = true;
             })
         };
     }

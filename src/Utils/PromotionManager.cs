@@ -40,6 +40,8 @@ namespace Utils
 
         public void SetupNextPromotionItem()
         {
+            // An earlier pick that was never shown must not outlive the conditions it was made under.
+            nextItem = null;
             int currentIndex = SingletonBase<GameManager>.Instance.PlayerData.seenPromotionItemsCount;
 
             int totalPriorityPoints = 0;

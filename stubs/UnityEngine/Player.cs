@@ -203,6 +203,8 @@ namespace UnityEngine
             var go = obj as GameObject;
             if (go != null)
             {
+                // As in Unity, the whole hierarchy is disabled before any of it is destroyed.
+                if (go.inScene && go.activeInHierarchy) Deactivate(go);
                 foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
                 foreach (Component c in go.components.ToArray()) DestroyComponent(c);
                 go.destroyed = true;

@@ -144,7 +144,7 @@ public class MenuTests : GameTest
             tiles.Cast<Transform>().Select(t => t.gameObject).Single(t => Text(t, "Title") == title).transform.Find("Value").GetComponent<Text>().text;
         Assert.Equal("3", value("SINGLE PLAYER MATCHES PLAYED"));
         Assert.Equal("2/11    18.2%", value("CARS UNLOCKED"));
-        Assert.Equal("1/2    50.0%", value("ARENAS UNLOCKED"));
+        Assert.Equal("1/4    25.0%", value("ARENAS UNLOCKED"));
 
         BackKey();
         Gm.PlayerData.statistics.GamesPlayed1PScore = 4;
@@ -161,8 +161,8 @@ public class MenuTests : GameTest
         OpenMenu();
         Press("Canvas/Main/SettingsButton");
         GameObject[] rows = Find("Canvas/Settings/ScrollView/Content").transform.Cast<Transform>().Select(t => t.gameObject).ToArray();
-        Assert.Equal(new[] { "MUSIC", "SOUNDS", "REPLAYS" }, rows.Select(r => Text(r, "Text")));
-        Assert.All(rows, r => Assert.Equal("toggle_off_up", r.transform.Find("Button/Image").GetComponent<Image>().sprite.name));
+        Assert.Equal(new[] { "MUSIC", "SOUNDS", "REPLAYS", "RESTORE PURCHASES" }, rows.Select(r => Text(r, "Text")));
+        Assert.All(rows.Take(3), r => Assert.Equal("toggle_off_up", r.transform.Find("Button/Image").GetComponent<Image>().sprite.name));
 
         Assert.True(Player.Click(rows[0].transform.Find("Button").gameObject));
         AudioManager.Instance.audioMixer.GetFloat("ambientVol", out volume);

@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.Linq;
+using Analytics;
+using GameAnalyticsSDK;
+using UnityEngine;
+using UnityEngine.UI;
+using Utils;
+using Xunit;
+using Achievement = AchievementManager.AchievementType;
+
+/// <summary>Job 16: achievements through Google Play Games, analytics through GameAnalytics and Flurry; PlayFab's id.</summary>
+public class ServicesTests : MatchTest
+{
+    [Fact]
+    public void ASharedReplayIsReportedAsAnAchievementAndInTheAnalytics()
+    {
+        Start("Menu");
+        Gm.EveryplayManager.IsEnabled = true;
+        Play(GameMode.Koth);
+        Player.Run(2f);
+        Assert.True(Player.Contact(Car(1).Helmet.gameObject, GameObject.Find("Level1(Clone)/Ground")));
+        Player.Run(3f);
+        Assert.True(Player.Click(GameObject.Find("HUD/SliderPanel/ViewReplayBar/Button")));
+        // The player shares the clip from Everyplay's player.
+        Everyplay.ShowSharingModal();
+        Player.Step();
+
+        Assert.Equal(100.0, Social.RecordedProgress["ACHIEVEMENT_ID_4"]);
+        Assert.Contains(GameAnalytics.RecordedEvents, e => e.ToString() == "NewDesignEvent(Game:Replay Selected)");
+        Assert.Contains(GameAnalytics.RecordedEvents, e => e.ToString() == "NewDesignEvent(Everyplay:Video Upload Complete)");
+        Assert.Contains(Flurry.RecordedEvents, e => e.Name == "Video Upload Complete");
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void ProgressCountsTowardsEachTierAndIsLostBeforeSignIn()
+    {
+        Start("Menu");
+        new AchievementManager().SetAchievementValue(Achievement.CompleteMissions, 5);
+        Player.Step();
+        Assert.Empty(Social.RecordedProgress);
+
+        AchievementManager achievements = Gm.AchievementManager;
+        achievements.SetAchievementValue(Achievement.WinSoccerGames, 5);
+        achievements.CompleteAchievementType(Achievement.UseUpgradePoints, 200);
+        Player.Step();
+        IDictionary<string, double> progress = Social.RecordedProgress;
+        Assert.Equal(50.0, progress["ACHIEVEMENT_ID_1"]);
+        Assert.Equal(2.5, progress["ACHIEVEMENT_ID_2"]);
+        Assert.Equal(100.0, progress["ACHIEVEMENT_ID_9"]);
+        Assert.False(progress.ContainsKey("ACHIEVEMENT_ID_8"));
+    }
+
+    [Fact]
+    public void AnEventIsNamedByItsHierarchyAndParametersAndCarriesItsValue()
+    {
+        Start("Menu");
+        GameAnalytics.NewDesignEvent("before");
+        AnalyticsController.Event("Buy", new[] { "Shop", "Coins" }, new Dictionary<string, string> { { "value", "3.5" }, { "pack", "small" }, { "from", "menu" } });
+        AnalyticsController.Event("Voted", null, new Dictionary<string, string> { { "New Sport 1", "Boxing" } });
+
+        Assert.Equal(new[] { "NewDesignEvent(Shop:Coins:Buy:from - menu:pack - small, 3.5)", "NewDesignEvent(Voted)" },
+            GameAnalytics.RecordedEvents.SkipWhile(e => e.ToString() != "NewDesignEvent(before)").Skip(1).Select(e => e.ToString()));
+        Assert.Equal(new[] { "Buy", "Voted" }, Flurry.RecordedEvents.Skip(Flurry.RecordedEvents.Count - 2).Select(e => e.Name));
+        Assert.Equal("3.5", Flurry.RecordedEvents[Flurry.RecordedEvents.Count - 2].Parameters["value"]);
+    }
+
+    [Fact]
+    public void PlayFabLogsInAtTheStartAndTheSettingsShowItsId()
+    {
+        Start("Menu");
+        Player.Step(5);
+        Assert.True(Gm.PlayfabManager.Initialized);
+        Assert.Matches("^[0-9A-F]{16}$", Gm.PlayerData.playfabID);
+        Assert.True(Player.Click(GameObject.Find("Canvas/Main/SettingsButton")));
+        Player.Step(5);
+        Assert.Equal("id: " + Gm.PlayerData.playfabID, GameObject.Find("Canvas/Settings").transform.Find("PlayfabIDText").GetComponent<Text>().text);
+    }
+}

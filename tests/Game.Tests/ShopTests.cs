@@ -1,0 +1,80 @@
+using System.Linq;
+using GameAnalyticsSDK;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Job 12: the coin shop, through the store stand-in (every purchase unpaid unless a test approves it).</summary>
+public class ShopTests : MatchTest
+{
+    const string Sku = DriveAheadStoreAssets.IAP_850_COIN_BUNDLE_PROD_ID;
+
+    static void OpenShop()
+    {
+        Start("Menu");
+        Player.Step(5);
+        Assert.True(Player.Click(GameObject.Find("Canvas/Main/ShopButton")));
+        Player.Step(5);
+    }
+
+    static string Text(string path)
+    {
+        return GameObject.Find(path).GetComponent<Text>().text;
+    }
+
+    [Fact]
+    public void TheShopShowsThePacksAPurchaseEndsUnpaidAndAPaidOneCreditsItsPackOnce()
+    {
+        OpenShop();
+        Assert.Equal(new[] { "850", "2800", "7500", "17000", "30000" }, Enumerable.Range(1, 5).Select(i => Text("Canvas/IAPShop/Pack" + i + "/Amount")));
+        Assert.All(Enumerable.Range(1, 5), i => Assert.Equal("$0.99", Text("Canvas/IAPShop/Pack" + i + "/Price")));
+
+        Assert.True(Player.Click(GameObject.Find("Canvas/IAPShop/Pack1/BuyButton")));
+        Player.Step(3);
+        Assert.False(Gm.IAPManager.ProcessingPayment());
+        Assert.Equal(0, Gm.PlayerData.coins);
+
+        // Paid, but PlayFab cannot validate the receipt here: still nothing is credited.
+        StandardPurchasingModule.ApproveNextPurchaseForTest();
+        Assert.True(Player.Click(GameObject.Find("Canvas/IAPShop/Pack1/BuyButton")));
+        Player.Step(3);
+        Assert.False(Gm.IAPManager.ProcessingPayment());
+        Assert.Equal(0, Gm.PlayerData.coins);
+
+        // As a validated receipt would.
+        Gm.IAPManager.ProvideContent(Sku, null, null);
+        Player.Step(2);
+        Assert.Equal(850, Gm.PlayerData.coins);
+        Assert.Equal(850, Saved().coins);
+        Assert.Equal(2, Gm.GetRewardMultiplier());
+        Assert.Single(Object.FindObjectsOfType<Popup>(), p => p.titleObj.GetComponent<Text>().text == "850");
+        Assert.Contains(GameAnalytics.RecordedEvents, e => e.Method == "NewBusinessEvent" && e.Arguments.SequenceEqual(new object[] { "USD", 99, "CoinPack", Sku, "cart" }));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void OnlyOnePurchaseRunsAtATime()
+    {
+        OpenShop();
+        Assert.True(Gm.IAPManager.BuyItem(Sku));
+        Assert.False(Gm.IAPManager.BuyItem(DriveAheadStoreAssets.IAP_2800_COIN_BUNDLE_PROD_ID));
+        Player.Step();
+        Assert.True(Gm.IAPManager.BuyItem(Sku));
+    }
+
+    [Fact]
+    public void RestoreFromTheSettingsLeavesThePurchasesAsTheyAre()
+    {
+        Start("Menu");
+        Player.Step(5);
+        Assert.True(Player.Click(GameObject.Find("Canvas/Main/SettingsButton")));
+        Player.Step(5);
+        Transform row = GameObject.Find("Canvas/Settings/ScrollView/Content").transform.GetChild(3);
+        Assert.Equal("RESTORE PURCHASES", row.Find("Text").GetComponent<Text>().text);
+        Assert.True(Player.Click(row.Find("Button").gameObject));
+        Player.Step(3);
+        Assert.Equal(0, Gm.PlayerData.coins);
+        Assert.Empty(Player.Exceptions);
+    }
+}
