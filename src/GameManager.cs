@@ -361,7 +361,11 @@ public class GameManager : SingletonBase<GameManager>
         if (!OpenItems(type).Contains(id))
         {
             OpenItems(type).Add(id);
-            PlayerData.statistics.charactersUnlocked += type == ItemType.Car ? 1 : 0;
+            if (type == ItemType.Car)
+            {
+                PlayerData.statistics.charactersUnlocked++;
+                AchievementManager.SetAchievementValue(AchievementManager.AchievementType.UnlockCharacters, PlayerData.statistics.charactersUnlocked);
+            }
         }
         if (saveGame)
         {
@@ -566,6 +570,7 @@ public class GameManager : SingletonBase<GameManager>
         if (firstTime)
         {
             PlayerData.statistics.MissionCompleted++;
+            AchievementManager.SetAchievementValue(AchievementManager.AchievementType.CompleteMissions, PlayerData.statistics.MissionCompleted);
         }
         SaveGame();
     }
