@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -40,6 +41,45 @@ public abstract class GameTest : IDisposable
     {
         SceneManager.LoadScene(scene);
         Player.Step();
+    }
+
+    protected static GameObject Find(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        Assert.True(go != null, "no active object at " + path);
+        return go;
+    }
+
+    /// <summary>Taps and lets the screen transition end.</summary>
+    protected static void Press(string path)
+    {
+        Assert.True(Player.Click(Find(path)), "not pressed: " + path);
+        Player.Step(5);
+    }
+
+    protected static string ActiveScreen()
+    {
+        return string.Join(",", UnityEngine.Object.FindObjectsOfType<MenuScreenBase>().Select(s => s.name).ToArray());
+    }
+
+    /// <summary>
+    /// A finger drags the list by whole items (positive: to the next ones), holds still and lifts,
+    /// so the list snaps to the item without sliding on.
+    /// </summary>
+    protected static void Swipe(string list, int items)
+    {
+        Vector2 at = Find(list).transform.position;
+        // The first few pixels only start the scroll.
+        Vector2 started = at + Vector2.left * 4 * Mathf.Sign(items);
+        Vector2 to = started + Vector2.left * 70 * items;
+        Player.SetTouch(1, at, TouchPhase.Began);
+        Player.Step();
+        Player.SetTouch(1, started, TouchPhase.Moved);
+        Player.Step();
+        Player.SetTouch(1, to, TouchPhase.Moved);
+        Player.Step(8);
+        Player.SetTouch(1, to, TouchPhase.Ended);
+        Player.Step(20);
     }
 
     /// <summary>Quits and starts again on the same save folder.</summary>

@@ -20,51 +20,12 @@ public class MenuTests : GameTest
         Player.Step(5);
     }
 
-    static GameObject Find(string path)
-    {
-        GameObject go = GameObject.Find(path);
-        Assert.True(go != null, "no active object at " + path);
-        return go;
-    }
-
-    /// <summary>Taps and lets the screen transition end.</summary>
-    static void Press(string path)
-    {
-        Assert.True(Player.Click(Find(path)), "not pressed: " + path);
-        Player.Step(5);
-    }
-
     static void BackKey()
     {
         Player.SetKey(KeyCode.Escape, true);
         Player.Step();
         Player.SetKey(KeyCode.Escape, false);
         Player.Step(5);
-    }
-
-    static string ActiveScreen()
-    {
-        return string.Join(",", Object.FindObjectsOfType<MenuScreenBase>().Select(s => s.name).ToArray());
-    }
-
-    /// <summary>
-    /// A finger drags the list by whole items (positive: to the next ones), holds still and lifts,
-    /// so the list snaps to the item without sliding on.
-    /// </summary>
-    static void Swipe(string list, int items)
-    {
-        Vector2 at = Find(list).transform.position;
-        // The first few pixels only start the scroll.
-        Vector2 started = at + Vector2.left * 4 * Mathf.Sign(items);
-        Vector2 to = started + Vector2.left * 70 * items;
-        Player.SetTouch(1, at, TouchPhase.Began);
-        Player.Step();
-        Player.SetTouch(1, started, TouchPhase.Moved);
-        Player.Step();
-        Player.SetTouch(1, to, TouchPhase.Moved);
-        Player.Step(8);
-        Player.SetTouch(1, to, TouchPhase.Ended);
-        Player.Step(20);
     }
 
     /// <summary>The item a list shows in its centre.</summary>

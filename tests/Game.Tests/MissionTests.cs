@@ -22,42 +22,9 @@ public abstract class MenuMatchTest : MatchTest
         Player.Step(5);
     }
 
-    protected static GameObject Find(string path)
-    {
-        GameObject go = GameObject.Find(path);
-        Assert.True(go != null, "no active object at " + path);
-        return go;
-    }
-
-    protected static void Press(string path)
-    {
-        Assert.True(Player.Click(Find(path)), "not pressed: " + path);
-        Player.Step(5);
-    }
-
     protected static string Text(string path)
     {
         return Find(path).GetComponent<Text>().text;
-    }
-
-    protected static string ActiveScreen()
-    {
-        return string.Join(",", UnityEngine.Object.FindObjectsOfType<MenuScreenBase>().Select(s => s.name).ToArray());
-    }
-
-    protected static void Swipe(string list, int items)
-    {
-        Vector2 at = Find(list).transform.position;
-        Vector2 started = at + Vector2.left * 4 * Mathf.Sign(items);
-        Vector2 to = started + Vector2.left * 70 * items;
-        Player.SetTouch(1, at, TouchPhase.Began);
-        Player.Step();
-        Player.SetTouch(1, started, TouchPhase.Moved);
-        Player.Step();
-        Player.SetTouch(1, to, TouchPhase.Moved);
-        Player.Step(8);
-        Player.SetTouch(1, to, TouchPhase.Ended);
-        Player.Step(20);
     }
 
     /// <summary>From the main screen to the mission ring of the Classic pool.</summary>
