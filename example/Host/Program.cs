@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using NtpStandIn;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
@@ -19,10 +20,12 @@ static class Program
     {
         string dataFolder = Path.Combine(Environment.CurrentDirectory, "save");
         TextReader input = Console.In;
+        int? ntpDays = null;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--data" && i + 1 < args.Length) dataFolder = args[++i];
             else if (args[i] == "--log") Player.Log = Console.Error;
+            else if (args[i] == "--ntp" && i + 1 < args.Length) ntpDays = int.Parse(args[++i]);
             else input = File.OpenText(args[i]);
         }
 
@@ -35,8 +38,20 @@ static class Program
         BaseScene.GameStateChanged += e => Console.WriteLine("match: " + e);
         BaseScene.SuddenDeathTimerTick += left => { if (left == -1) Console.WriteLine("sudden death"); };
         bool saved = File.Exists(Path.Combine(Player.persistentDataPath, GameManager.SaveFileName));
+        if (ntpDays != null)
+        {
+            // The NTP stand-in on a free port of this machine, its clock that many days ahead; the
+            // game's clock asks it instead of its own host.
+            var ntp = new NtpServer { Offset = TimeSpan.FromDays(ntpDays.Value) };
+            Networking.NtpClient.server = "127.0.0.1";
+            Networking.NtpClient.port = ntp.Start();
+        }
         SceneManager.LoadScene(FirstScene);
         Player.Step();
+        // The game's clock polls on a thread of its own from GameManager's Awake, and frames take no
+        // real time here: wait (up to 5 s) until its answer has reached the game.
+        for (int t = 0; ntpDays != null && t < 500 && Math.Abs((GameManager.Instance.GetServerOrDeviceTime() - DateTime.Now.AddDays(ntpDays.Value)).TotalMinutes) > 1; t++)
+            System.Threading.Thread.Sleep(10);
         Console.WriteLine(saved ? "save: read" : "save: new");
         Show();
 
@@ -175,19 +190,17 @@ static class Program
         return go;
     }
 
-    /// <summary>Sets a GameManager field or property by dotted path, as the menus do (e.g. matchSettings.p2AIOn).</summary>
+    /// <summary>
+    /// Sets a match setting as the menus do (e.g. matchSettings.p2AIOn); anything else (the save, the
+    /// services) only the game itself changes, so it is refused.
+    /// </summary>
     static void SetMember(string path, string value)
     {
-        object owner = GameManager.Instance;
         string[] names = path.Split('.');
-        for (int i = 0; i < names.Length - 1; i++) owner = Member(owner, names[i]);
-        const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        FieldInfo f = owner.GetType().GetField(names[names.Length - 1], all);
-        PropertyInfo p = f == null ? owner.GetType().GetProperty(names[names.Length - 1], all) : null;
-        if (f == null && p == null) throw new ArgumentException("no member " + path);
-        Type type = f != null ? f.FieldType : p.PropertyType;
-        object v = type.IsEnum ? Enum.Parse(type, value) : Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
-        if (f != null) f.SetValue(owner, v); else p.SetValue(owner, v, null);
+        FieldInfo f = names.Length == 2 && names[0] == "matchSettings" ? typeof(GameManager.MatchSettings).GetField(names[1]) : null;
+        if (f == null) { Console.WriteLine("refused: set " + path + " (set writes only the match settings, matchSettings.<member>)"); return; }
+        Type type = f.FieldType;
+        f.SetValue(GameManager.Instance.matchSettings, type.IsEnum ? Enum.Parse(type, value) : Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture));
     }
 
     /// <summary>A GameManager value by dotted path (e.g. PlayerData.statistics.GamesWon1PScore).</summary>

@@ -4,13 +4,17 @@ using System.Net.Sockets;
 
 namespace Networking {
 	public class NtpClient {
+		// The server GetNetworkTime() asks; the start may point it at a server of this machine.
+		public static string server = "pool.ntp.org";
+		public static int port = 123;
+
 		/// <summary>
 		///     This function queries a NTP server and returns the current network time
 		/// </summary>
 		/// <returns>The network time, converted to local time</returns>
 		public static DateTime GetNetworkTime() {
 			try {
-				return GetNetworkTime("pool.ntp.org");   
+				return GetNetworkTime(server);   
 			} catch (Exception) {
 				// Any failure, including DNS, socket errors or timeouts, gives DateTime.MinValue,
 				// which callers must treat as no network time.
@@ -34,7 +38,7 @@ namespace Networking {
 			}
 
 			// Create an endpoint to connect to
-			var ep = new IPEndPoint(addresses[0], 123);
+			var ep = new IPEndPoint(addresses[0], port);
 			var time = GetNetworkTime(ep);
 			return time;
 		}

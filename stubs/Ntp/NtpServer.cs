@@ -1,5 +1,6 @@
 // Stand-in for an NTP time server (there is no network time source here): a small SNTP server on UDP at
-// 127.0.0.1 that answers client requests with this machine's UTC time, plus an offset a test may set.
+// 127.0.0.1 that answers client requests with this machine's UTC time, plus an offset that the start
+// (--ntp <days>) or a test sets.
 using System;
 using System.Net;
 using System.Net.Sockets;
@@ -13,31 +14,20 @@ namespace NtpStandIn
 
         Socket _socket;
         Thread _thread;
-        int _answered;
 
         /// <summary>Added to the machine's clock in every answer.</summary>
         public TimeSpan Offset { get; set; }
 
-        /// <summary>The port it listens on (0 when stopped).</summary>
-        public int Port { get; private set; }
-
-        /// <summary>How many requests it has answered.</summary>
-        public int RequestsAnswered { get { return _answered; } }
-
-        /// <summary>The endpoint to hand to Networking.NtpClient.GetNetworkTime(IPEndPoint).</summary>
-        public IPEndPoint EndPoint { get { return new IPEndPoint(IPAddress.Loopback, Port); } }
-
-        /// <summary>Starts listening on 127.0.0.1 at the given port (0 picks a free one) and returns the port.</summary>
-        public int Start(int port = 0)
+        /// <summary>Starts listening on a free port of 127.0.0.1 and returns the port.</summary>
+        public int Start()
         {
             if (_socket != null) throw new InvalidOperationException("The NTP server is already running.");
             _socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-            _socket.Bind(new IPEndPoint(IPAddress.Loopback, port));
-            Port = ((IPEndPoint)_socket.LocalEndPoint).Port;
+            _socket.Bind(new IPEndPoint(IPAddress.Loopback, 0));
             Socket socket = _socket;
             _thread = new Thread(() => Serve(socket)) { IsBackground = true, Name = "NtpServer" };
             _thread.Start();
-            return Port;
+            return ((IPEndPoint)socket.LocalEndPoint).Port;
         }
 
         public void Stop()
@@ -48,7 +38,6 @@ namespace NtpStandIn
             socket.Close();
             _thread.Join(1000);
             _thread = null;
-            Port = 0;
         }
 
         public void Dispose() { Stop(); }
@@ -67,7 +56,7 @@ namespace NtpStandIn
                 // Only client requests (mode 3) of at least the 48-byte header are answered.
                 if (length < 48 || (buffer[0] & 0x07) != 3) continue;
                 byte[] reply = Reply(buffer);
-                try { socket.SendTo(reply, from); Interlocked.Increment(ref _answered); }
+                try { socket.SendTo(reply, from); }
                 catch (SocketException) { }
                 catch (ObjectDisposedException) { return; }
             }

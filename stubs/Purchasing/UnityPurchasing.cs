@@ -1,8 +1,8 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): there is no store here. Initialization succeeds with the
 // configured products on the next frame; every purchase is answered on the next frame as unpaid
 // (OnPurchaseFailed with PaymentDeclined) unless a test called StandardPurchasingModule.ApproveNextPurchaseForTest().
-// The store plays Google Play's part (store-specific ids and receipts in Google Play's form). Prices: every
-// product is offered at 0.99 USD ("$0.99"), its title is its product id and its description is empty.
+// The store plays Google Play's part (store-specific ids and receipts in Google Play's form). It has no price
+// list: a product comes with no price or currency, its title is its product id and its description is empty.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -178,7 +178,7 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             Product[] products = builder.products
-                .Select(d => new Product(d, new ProductMetadata("$0.99", d.id, "", "USD", 0.99m)))
+                .Select(d => new Product(d, new ProductMetadata(null, d.id, "", null, 0m)))
                 .ToArray();
             Player.NextFrame(() =>
             {

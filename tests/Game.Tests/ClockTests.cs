@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Networking;
 using NtpStandIn;
 using Xunit;
@@ -9,13 +10,21 @@ using Xunit;
 public class ClockTests : GameTest
 {
     [Fact]
-    public void NtpClientReadsTheServersTime()
+    public void TheGamesClockTakesTheServersTime()
     {
         using (var server = new NtpServer { Offset = TimeSpan.FromDays(3) })
         {
-            server.Start();
-            DateTime time = NtpClient.GetNetworkTime(server.EndPoint);
-            Assert.InRange((time - DateTime.Now.AddDays(3)).TotalSeconds, -5, 5);
+            NtpClient.server = "127.0.0.1";
+            NtpClient.port = server.Start();
+            try
+            {
+                Start("Menu");
+                // The clock polls on a thread of its own.
+                Func<double> off = () => (GameManager.Instance.GetServerOrDeviceTime() - DateTime.Now.AddDays(3)).TotalSeconds;
+                for (int i = 0; i < 500 && Math.Abs(off()) > 5; i++) Thread.Sleep(10);
+                Assert.InRange(off(), -5, 5);
+            }
+            finally { NtpClient.server = "pool.ntp.org"; NtpClient.port = 123; }
         }
     }
 

@@ -28,7 +28,6 @@ public class ShopTests : MatchTest
     {
         OpenShop();
         Assert.Equal(new[] { "850", "2800", "7500", "17000", "30000" }, Enumerable.Range(1, 5).Select(i => Text("Canvas/IAPShop/Pack" + i + "/Amount")));
-        Assert.All(Enumerable.Range(1, 5), i => Assert.Equal("$0.99", Text("Canvas/IAPShop/Pack" + i + "/Price")));
 
         Assert.True(Player.Click(GameObject.Find("Canvas/IAPShop/Pack1/BuyButton")));
         Player.Step(3);
@@ -49,7 +48,7 @@ public class ShopTests : MatchTest
         Assert.Equal(850, Saved().coins);
         Assert.Equal(2, Gm.GetRewardMultiplier());
         Assert.Single(Object.FindObjectsOfType<Popup>(), p => p.titleObj.GetComponent<Text>().text == "850");
-        Assert.Contains(GameAnalytics.RecordedEvents, e => e.Method == "NewBusinessEvent" && e.Arguments.SequenceEqual(new object[] { "USD", 99, "CoinPack", Sku, "cart" }));
+        Assert.Contains(GameAnalytics.RecordedEvents, e => e.Method == "NewBusinessEvent" && e.Arguments.SequenceEqual(new object[] { null, 0, "CoinPack", Sku, "cart" }));
         Assert.Empty(Player.Exceptions);
     }
 
