@@ -55,6 +55,7 @@ public class BaseScene : MonoBehaviour {
     protected bool _paused = false;
     protected float _suddenDeathTimer;
     protected float _gameTimer;
+    private float _gameStartTime = -1;
 
     protected ScoreCounter _scoreCounter;
     protected GameManager _gman;
@@ -410,6 +411,7 @@ public class BaseScene : MonoBehaviour {
     public void StartGame() {
         Debug.Log("Game started");
         OnGameStateChanged(GameStateEvent.GameStarted);
+        _gameStartTime = Time.time;
 
         if (_gman.matchSettings.p1Car != 0) {
             Statistics stat = _gman.PlayerData.statistics;
@@ -477,6 +479,7 @@ public class BaseScene : MonoBehaviour {
 
         GameManager.Instance.EveryplayManager.StopRecording();
         OnGameStateChanged(GameStateEvent.GameStarted);
+        _gameStartTime = Time.time;
         RestartRound();
         if (_paused) {
             Unpause();
@@ -1091,6 +1094,10 @@ public class BaseScene : MonoBehaviour {
 
     protected virtual void EndGame() {
         OnGameStateChanged(GameStateEvent.GameEnded);
+        // Online matches never call StartGame and are not counted; Time.time stands still while paused.
+        if (_gameStartTime >= 0 && !_gman.matchSettings.demoMode) {
+            _gman.PlayerData.statistics.TotalPlayTimeHours += (Time.time - _gameStartTime) / 3600f;
+        }
         UpdatePlayerStatistics();
 
         Debug.Log("Game ended!");

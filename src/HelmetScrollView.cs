@@ -138,8 +138,7 @@ public class HelmetScrollView : ScrollViewBehavior,  ScrollViewBehavior.Listener
 
         CarSelectionScrollViewItem item = gObj.GetComponent<CarSelectionScrollViewItem>();
 
-        // Helmets have no locked state in this list.
-        item.CreateScrollViewItem(name, sprites, hasButton, sprites.Length > 1, false, Utils.ItemType.Helmet, isBlue);
+        item.CreateScrollViewItem(name, sprites, hasButton, sprites.Length > 1, objectId != 0 && !GameManager.Instance.PlayerData.openHelmetIds.Contains(objectId), Utils.ItemType.Helmet, isBlue);
         item.objectId = objectId;
 
         return gObj;
@@ -158,6 +157,8 @@ public class HelmetScrollView : ScrollViewBehavior,  ScrollViewBehavior.Listener
         {
             GameManager.Instance.matchSettings.p2Helmet = carItem.objectId;
         }
+
+        UnlockedItemSelected = carItem.objectId == 0 || GameManager.Instance.PlayerData.openHelmetIds.Contains(carItem.objectId);
     }
 
     public override void ScrollUpdate()

@@ -48,7 +48,7 @@ public class StaticDataObjects
 		new AchievementCondition(Utils.ItemType.Car, 56, Utils.AchievementConditionType.GamesPlayed1PScore, 0, 100, 
 		    delegate()
 			{
-			    int numGamesRemaining = 100 - SingletonBase<GameManager>.Instance.PlayerData.statistics.GamesWon1PScore;
+			    int numGamesRemaining = 100 - SingletonBase<GameManager>.Instance.PlayerData.statistics.GamesPlayed1PScore;
 			    if(numGamesRemaining < 0)
 			        numGamesRemaining = 0;
 			    return SingletonBase<LocalizationManager>.Instance.GetFormattedString("monstercannon_description", numGamesRemaining.ToString());

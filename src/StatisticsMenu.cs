@@ -109,8 +109,7 @@ public class StatisticsMenu : MenuScreenBase {
             var carsPercentage = (((float)unlockedCarsCount / (float)availableCarsCount) * 100);
             Debug.Log("unlocked cars: " + unlockedCarsCount + " available cars: " + availableCarsCount + " percentage " + carsPercentage);
 
-            // The helmet count is always 0 here, so this row always shows 0 unlocked.
-            var unlockedHelmetsCount = 0;
+            var unlockedHelmetsCount = this._gman.PlayerData.openHelmetIds.Count;
             var availableHelmetsCount = this._gman.GetAllUnlockableItems(Utils.ItemType.Helmet, Utils.UnlockedBy.Achievement).Count +
                                         this._gman.GetAllUnlockableItems(Utils.ItemType.Helmet, Utils.UnlockedBy.SlotMachine).Count +
                                         this._gman.GetAllUnlockableItems(Utils.ItemType.Helmet, Utils.UnlockedBy.IAP).Count;

@@ -3,6 +3,7 @@
 // and once the ones under Resources/Scenes/Persistent/), loads the first scene and then plays typed
 // commands, one per line, from standard input or a file.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -166,13 +167,33 @@ static class Program
         if (scene != null && (parts[0] == "P1" || parts[0] == "P2"))
         {
             CarBehavior car = scene.cars.FirstOrDefault(x => "P" + x.GetPlayer() == parts[0]);
-            Transform t = car == null ? null : parts.Length == 1 ? car.transform : car.transform.Find(parts[1]);
+            Transform t = car == null ? null : parts.Length == 1 ? car.transform : Walk(car.transform.Cast<Transform>(), parts[1]);
             if (t == null) throw new ArgumentException("no car part at " + path);
             return t.gameObject;
         }
-        GameObject go = GameObject.Find(path);
-        if (go == null) throw new ArgumentException("no active object at " + path);
+        GameObject go = !path.Contains("]") ? GameObject.Find(path)
+            : Walk(UnityEngine.Object.FindObjectsOfType<Transform>().Where(x => x.parent == null), path)?.gameObject;
+        if (go == null || !go.activeInHierarchy) throw new ArgumentException("no active object at " + path);
         return go;
+    }
+
+    /// <summary>
+    /// Follows a path down from the given objects; "name[n]" is the n-th active one of same-named
+    /// siblings, from 1 (a list shows only its active items).
+    /// </summary>
+    static Transform Walk(IEnumerable<Transform> children, string path)
+    {
+        Transform t = null;
+        foreach (string part in path.Split('/'))
+        {
+            int open = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
+            string name = open < 0 ? part : part.Substring(0, open);
+            int n = open < 0 ? 1 : int.Parse(part.Substring(open + 1, part.Length - open - 2));
+            t = children.Where(x => x.name == name && (open < 0 || x.gameObject.activeInHierarchy)).Skip(n - 1).FirstOrDefault();
+            if (t == null) return null;
+            children = t.Cast<Transform>();
+        }
+        return t;
     }
 
     /// <summary>Sets a GameManager field or property by dotted path, as the menus do (e.g. matchSettings.p2AIOn).</summary>

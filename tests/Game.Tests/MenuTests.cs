@@ -65,6 +65,16 @@ public class MenuTests : GameTest
         BackKey();
         Assert.Null(Object.FindObjectOfType<Popup>());
         Assert.Equal("CarSelection", ActiveScreen());
+
+        // Car 56 comes with 100 single player matches played, won or not.
+        Gm.PlayerData.statistics.GamesPlayed1PScore = 3;
+        Swipe(CarSelection + "ScrollViewCarsBlue", 1);
+        car = Shown(CarSelection + "ScrollViewCarsBlue");
+        Assert.Equal(56, car.objectId);
+        Assert.True(Player.Click(car.infobuttonObj));
+        Player.Step();
+        Assert.Equal("Play 97 more single player matches to unlock", Text(Object.FindObjectOfType<Popup>().gameObject, "Description"));
+        BackKey();
         BackKey();
         Assert.Equal("ModeSelection", ActiveScreen());
         Assert.Empty(Player.Exceptions);
@@ -106,13 +116,35 @@ public class MenuTests : GameTest
         Assert.Equal("3", value("SINGLE PLAYER MATCHES PLAYED"));
         Assert.Equal("2/11    18.2%", value("CARS UNLOCKED"));
         Assert.Equal("1/4    25.0%", value("ARENAS UNLOCKED"));
+        Assert.Equal("5/10    50.0%", value("HELMETS UNLOCKED"));
 
         BackKey();
         Gm.PlayerData.statistics.GamesPlayed1PScore = 4;
         Gm.AddItemToPlayersCollection(Utils.ItemType.Car, 3, true);
+        Gm.AddItemToPlayersCollection(Utils.ItemType.Helmet, 78, true);
         Press("Canvas/Main/StatisticsButton");
         Assert.Equal("4", value("SINGLE PLAYER MATCHES PLAYED"));
         Assert.Equal("3/11    27.3%", value("CARS UNLOCKED"));
+        Assert.Equal("6/10    60.0%", value("HELMETS UNLOCKED"));
+    }
+
+    [Fact]
+    public void AMatchAddsItsPlayedTimeInHoursLeavingOutThePause()
+    {
+        OpenMenu();
+        Press("Canvas/Main/PlayButton");
+        Press("Canvas/ModeSelection/KothButton");
+        Press(CarSelection + "StartGameButton");
+        Assert.True(Player.Click(Find("HUD/Tutorial/PlayButton")));
+        Player.Run(30f);
+        Press("HUD/PauseButton");
+        Player.Step(600);
+        Press("HUD/PauseButton");
+        Player.Run(6f);
+        CarBehavior p1 = Object.FindObjectOfType<BaseScene>().cars.Single(c => c.GetPlayer() == 1);
+        Assert.True(Player.Contact(p1.Helmet.gameObject, Object.FindObjectOfType<Arena>().transform.Find("Ground").gameObject));
+        Player.Run(3f);
+        Assert.InRange(Gm.PlayerData.statistics.TotalPlayTimeHours * 3600, 36f, 40f);
     }
 
     [Fact]
@@ -193,6 +225,24 @@ public class MenuTests : GameTest
         Press(CarSelection + "StartGameButton");
         Assert.Equal("Game", SceneManager.GetActiveScene().name);
         Assert.False(Gm.matchSettings.p2AIOn);
+    }
+
+    [Fact]
+    public void ALockedHelmetShowsLockedAndBlocksPlay()
+    {
+        OpenMenu();
+        Press("Canvas/Main/PlayButton");
+        Press("Canvas/ModeSelection/ClassicButton");
+        Press(CarSelection + "ChooseHelmetButton");
+        Swipe(CarSelection + "ScrollViewHelmetsBlue", 8);
+        Assert.Equal(78, Gm.matchSettings.p1Helmet);
+        Assert.Equal("LOCKED", Text(Shown(CarSelection + "ScrollViewHelmetsBlue").gameObject, "Name"));
+        Assert.False(Player.Click(Find(CarSelection + "StartGameButton")));
+
+        Swipe(CarSelection + "ScrollViewHelmetsBlue", -3);
+        Assert.Equal(5, Gm.matchSettings.p1Helmet);
+        Press(CarSelection + "StartGameButton");
+        Assert.Equal("Game", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
