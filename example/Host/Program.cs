@@ -3,6 +3,7 @@
 // and once the ones under Resources/Scenes/Persistent/), loads the first scene and then plays typed
 // commands, one per line, from standard input or a file.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -158,10 +159,6 @@ static class Program
         m.Invoke(peer, values);
     }
 
-    /// <summary>
-    /// An object by path; a path starting with "P1" or "P2" starts at that player's first car in play,
-    /// as both cars may come from the same prefab.
-    /// </summary>
     /// <summary>A finger drags a list by whole items (70 px each; positive: to the next ones), holds still and lifts.</summary>
     static void Swipe(GameObject list, int items)
     {
@@ -174,6 +171,10 @@ static class Program
         Player.SetTouch(1, to, TouchPhase.Ended); Player.Step(20);
     }
 
+    /// <summary>
+    /// An object by path; a path starting with "P1" or "P2" starts at that player's first car in play,
+    /// as both cars may come from the same prefab.
+    /// </summary>
     static GameObject Find(string path)
     {
         string[] parts = path.Split(new[] { '/' }, 2);
@@ -181,13 +182,33 @@ static class Program
         if (scene != null && (parts[0] == "P1" || parts[0] == "P2"))
         {
             CarBehavior car = scene.cars.FirstOrDefault(x => "P" + x.GetPlayer() == parts[0]);
-            Transform t = car == null ? null : parts.Length == 1 ? car.transform : car.transform.Find(parts[1]);
+            Transform t = car == null ? null : parts.Length == 1 ? car.transform : Walk(car.transform.Cast<Transform>(), parts[1]);
             if (t == null) throw new ArgumentException("no car part at " + path);
             return t.gameObject;
         }
-        GameObject go = GameObject.Find(path);
-        if (go == null) throw new ArgumentException("no active object at " + path);
+        GameObject go = !path.Contains("]") ? GameObject.Find(path)
+            : Walk(UnityEngine.Object.FindObjectsOfType<Transform>().Where(x => x.parent == null), path)?.gameObject;
+        if (go == null || !go.activeInHierarchy) throw new ArgumentException("no active object at " + path);
         return go;
+    }
+
+    /// <summary>
+    /// Follows a path down from the given objects; "name[n]" is the n-th active one of same-named
+    /// siblings, from 1 (a list shows only its active items).
+    /// </summary>
+    static Transform Walk(IEnumerable<Transform> children, string path)
+    {
+        Transform t = null;
+        foreach (string part in path.Split('/'))
+        {
+            int open = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
+            string name = open < 0 ? part : part.Substring(0, open);
+            int n = open < 0 ? 1 : int.Parse(part.Substring(open + 1, part.Length - open - 2));
+            t = children.Where(x => x.name == name && (open < 0 || x.gameObject.activeInHierarchy)).Skip(n - 1).FirstOrDefault();
+            if (t == null) return null;
+            children = t.Cast<Transform>();
+        }
+        return t;
     }
 
     /// <summary>
