@@ -208,7 +208,7 @@ public class BallLauncher : MonoBehaviour, IWaypointTrigger
 		if (Balls.Count > 0)
 		{
 			GameObject ball = Balls.Dequeue();	// get reference from Queue
-			ball.transform.parent = null;	// reset parant
+			ball.transform.parent = transform.parent;	// back into the arena, so the ball goes with the match
 			ball.GetComponent<Rigidbody2D>().isKinematic = false;	// reanable physics (we can turn it off and on to change position via code)
 			
 			ball.GetComponent<Rigidbody2D>().velocity = direction * CannonShootForce;	// shoot ball

@@ -102,7 +102,11 @@ public class DailyChallengePopUpScript : MonoBehaviour
 		while ((GameManager.Instance.PlayerData.waitingForNewLevel == true))
 		{
 			timerOn = true;
-			SetTimerLabel();
+			if (SetTimerLabel())
+			{
+				resetState();
+				UpdateChallengeDetails();
+			}
 			yield return CoroutineUtils.WaitForUnscaledSeconds(1.0f);
 		}
 		timerOn = false;
@@ -144,6 +148,8 @@ public class DailyChallengePopUpScript : MonoBehaviour
 			// update rewards
 			CoinIcon.enabled = true;
 			UpgradeIcon.GetComponent<UpgradeImageSelector>().SetImage(GameManager.Instance.PlayerData.dailySportsChallenge.rewards[0].characterId);
+			challengeDetailsReward.transform.parent.gameObject.SetActive(true);
+			challengeDetailsTimeText.transform.parent.gameObject.SetActive(false);
 
 		}
 		else

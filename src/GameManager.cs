@@ -179,6 +179,7 @@ public class GameManager : SingletonBase<GameManager>
             }
             if (PlayerData != null)
             {
+                PlayerData.openHelmetIds.UnionWith(startHelmetIds);
                 SaveGame();
             }
         }

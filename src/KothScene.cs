@@ -89,8 +89,11 @@ public class KothScene : BaseScene {
     }
 
     private void EnemyKilled(CarBehavior car) {
-        _score++;
-        OnPlayerScored(1, _score, false);
+        // A collect mission scores only the items collected (BaseScene.ItemCollected).
+        if (!_roundSettings.winByCollectingItems) {
+            _score++;
+            OnPlayerScored(1, _score, false);
+        }
 
         if (!_gman.matchSettings.demoMode) {
             _gman.PlayerData.statistics.HelmetSmashed++;

@@ -76,6 +76,10 @@ public class DailyTests : MenuMatchTest
         Assert.False(Gm.PlayerData.waitingForNewLevel);
         Assert.NotSame(challenge, Gm.PlayerData.dailySportsChallenge);
         Assert.Equal(0, Gm.PlayerData.dailySportsChallenge.endConditions[0].amountComplete);
+        // The open panel shows the new challenge with its reward, without the old countdown.
+        Assert.Equal("0/" + Gm.PlayerData.dailySportsChallenge.endConditions[0].amountRequired, Text("Canvas/Main/DailyChallengePanel/Details/Status"));
+        Assert.Null(GameObject.Find("Canvas/Main/DailyChallengePanel/Details/Time"));
+        Find("Canvas/Main/DailyChallengePanel/Details/Reward");
         Assert.Empty(Player.Exceptions);
     }
 

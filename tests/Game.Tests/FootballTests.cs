@@ -62,8 +62,27 @@ public class FootballTests : MatchTest
         Assert.False(sc.ball.GetComponent<Collider2D>().enabled);
         Assert.Equal("LaunchPosition", sc.ball.transform.parent.name);
         Player.Run(5f);
-        Assert.Null(sc.ball.transform.parent);
+        Assert.Equal(sc.transform.parent, sc.ball.transform.parent);
         Assert.NotEqual(Vector2.zero, sc.ball.GetComponent<Rigidbody2D>().velocity);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void OnRetryTheBallsInFlightGoWithTheOldMatchAndTheNewMatchCountsItsGoals()
+    {
+        PlayFootball();
+        Gm.matchLength = 2;
+        ScoreCounter sc = Counter;
+        Goal(sc.ball, sc.redGoal);
+        Goal(sc.ball, sc.blueGoal);
+        // The match ball and both sudden-death balls are in flight.
+        Player.Run(8f);
+        Assert.Equal(3, Object.FindObjectsOfType<BallExplosion>().Count(b => b.GetComponent<Collider2D>().enabled));
+
+        Press("HUD/RetryButton");
+        Assert.Single(Object.FindObjectsOfType<BallExplosion>());
+        Goal(GameObject.Find("Ball"), Counter.redGoal);
+        Assert.Equal(1, Gm.footballScore1);
         Assert.Empty(Player.Exceptions);
     }
 

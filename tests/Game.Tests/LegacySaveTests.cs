@@ -80,6 +80,7 @@ public class LegacySaveTests : MatchTest
         Assert.Equal(12, Gm.PlayerData.statistics.gamesWon1PScore);
         Assert.Equal(1500, Saved().coins);
         Assert.Equal(new[] { 1, 2, 55 }, Saved().openCarIds);
+        Assert.Equal(Gm.startHelmetIds, Saved().openHelmetIds);
         Assert.Empty(Player.Exceptions);
     }
 

@@ -110,6 +110,25 @@ public class MissionTests : MenuMatchTest
     }
 
     [Fact]
+    public void InACollectMissionOnlyTheStarsCount()
+    {
+        OpenMenu();
+        OpenClassicPool();
+        Gm.CurrentMissionPool.missions[0].instantiatedMission().SetConditionTypeUpTo(Mission.EndConditionType.SmashHelmets, 3);
+        Swipe("Canvas/MissionSelection/Ring", 1);
+        Assert.Equal(25, Gm.currentMission.id);
+        Press("Canvas/MissionSelection/PlayButton");
+        TapTutorial();
+
+        HitHelmet(2, Car(1).Body.gameObject);
+        Assert.Equal("0/3", Text("HUD/KothModeUI/Score"));
+        Assert.True(Player.Contact(Car(1).Body.gameObject, Find("Star(Clone)")));
+        Player.Step();
+        Assert.Equal("1/3", Text("HUD/KothModeUI/Score"));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
     public void AnUnlockConditionReachedByTheStatisticsShowsItsItemWhenTheMenuOpens()
     {
         Play(GameMode.Classic, s =>
