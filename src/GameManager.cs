@@ -192,6 +192,7 @@ public class GameManager : SingletonBase<GameManager>
         else if (PlayerData.openHelmetIds == null)
         {
             PlayerData.openHelmetIds = new SerializableSet<int>();
+            PlayerData.openHelmetIds.UnionWith(startHelmetIds);
         }
     }
 
