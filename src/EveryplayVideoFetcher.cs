@@ -53,6 +53,17 @@ public class EveryplayVideoFetcher : MonoBehaviour
     }
 
     /// <summary>
+    /// Plays the video found, if any.
+    /// </summary>
+    public void PlayVideo()
+    {
+        if (VideoId != null)
+        {
+            Everyplay.PlayVideoWithURL(VideosUrl + "/" + VideoId);
+        }
+    }
+
+    /// <summary>
     /// The answer is a list of videos in the order asked for; the first one is taken.
     /// </summary>
     private void RequestReady(string response)

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 
@@ -104,6 +105,7 @@ static class Program
             case "get": Console.WriteLine(c[1] + " = " + GetMember(c[1])); break;
             case "swipe": Swipe(Find(c[1]), int.Parse(c[2])); break;
             case "peer": Peer(c); break;
+            case "ad": Advertisement.NextResult = (ShowResult)Enum.Parse(typeof(ShowResult), c[1], true); break;
             case "show": Show(); break;
             case "quit": return false;
             default: Console.WriteLine("unknown command: " + c[0]); break;

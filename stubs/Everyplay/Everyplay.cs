@@ -1,10 +1,12 @@
 // Stand-in for the Everyplay Unity SDK (the static Everyplay class): nothing is captured or shown, and there is
-// no network. It keeps the recording state and raises the SDK's events; each finished recording becomes a video
-// of a local table (with the metadata set for it), which the REST calls (MakeRequest) answer from. Every call
-// made to it is recorded in Everyplay.RecordedCalls for tests; the videos are in Everyplay.RecordedVideos.
+// no network. It keeps the recording state; each finished recording becomes a video of a local table (with the
+// metadata set for it), kept in Everyplay.json in the save folder so that the next start finds it, which the
+// REST calls (MakeRequest) answer from. Every call made to it is recorded in Everyplay.RecordedCalls for tests
+// and written to the log; the videos are in Everyplay.RecordedVideos.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -12,30 +14,13 @@ using UnityEngine;
 
 public static class Everyplay
 {
-    public delegate void WasClosedDelegate();
-    public delegate void ReadyForRecordingDelegate(bool enabled);
-    public delegate void RecordingStartedDelegate();
-    public delegate void RecordingStoppedDelegate();
-    public delegate void ThumbnailReadyAtTextureIdDelegate(int textureId, bool portrait);
-    public delegate void ThumbnailTextureReadyDelegate(Texture2D texture, bool portrait);
-    public delegate void UploadDidStartDelegate(int videoId);
-    public delegate void UploadDidProgressDelegate(int videoId, float progress);
     public delegate void UploadDidCompleteDelegate(int videoId);
     public delegate void RequestReadyDelegate(string response);
     public delegate void RequestFailedDelegate(string error);
     public delegate void ThumbnailLoadReadyDelegate(Texture2D texture);
     public delegate void ThumbnailLoadFailedDelegate(string error);
 
-    /// <summary>Raised when the Everyplay view (player or sharing) closes.</summary>
-    public static event WasClosedDelegate WasClosed;
-    /// <summary>Raised with true on the first frame after the SDK is first used: recording is available.</summary>
-    public static event ReadyForRecordingDelegate ReadyForRecording;
-    public static event RecordingStartedDelegate RecordingStarted;
-    public static event RecordingStoppedDelegate RecordingStopped;
-    public static event ThumbnailReadyAtTextureIdDelegate ThumbnailReadyAtTextureId;
-    public static event ThumbnailTextureReadyDelegate ThumbnailTextureReady;
-    public static event UploadDidStartDelegate UploadDidStart;
-    public static event UploadDidProgressDelegate UploadDidProgress;
+    /// <summary>Raised when a shared video has been uploaded; nothing is shared here.</summary>
     public static event UploadDidCompleteDelegate UploadDidComplete;
 
     /// <summary>One call made to the SDK: the method name and its arguments.</summary>
@@ -44,57 +29,58 @@ public static class Everyplay
         public string Method { get; private set; }
         public object[] Arguments { get; private set; }
         internal RecordedCall(string method, object[] arguments) { Method = method; Arguments = arguments; }
-        public override string ToString() { return Method + "(" + string.Join(", ", Arguments.Select(a => a == null ? "null" : a.ToString())) + ")"; }
-    }
-
-    /// <summary>A finished recording: its id, length in seconds, metadata, and whether it was shared (uploaded).</summary>
-    public class LocalVideo
-    {
-        public int Id { get; internal set; }
-        public float Length { get; internal set; }
-        public DateTime CreatedAt { get; internal set; }
-        public Dictionary<string, object> Metadata { get; internal set; }
-        public bool Uploaded { get; internal set; }
-        public string Url { get { return "https://everyplay.com/videos/" + Id; } }
-        public string ThumbnailUrl { get { return "https://api.everyplay.com/videos/" + Id + "/thumbnail"; } }
+        public override string ToString()
+        {
+            return Method + "(" + string.Join(", ", Arguments.Select(a => a == null ? "null" : a is string ? a.ToString() : JsonConvert.SerializeObject(a))) + ")";
+        }
     }
 
     const string ApiHost = "https://api.everyplay.com";
+    const string FileName = "Everyplay.json";
     static readonly List<RecordedCall> _calls = new List<RecordedCall>();
-    static readonly List<LocalVideo> _videos = new List<LocalVideo>();
     static readonly Dictionary<string, object> _metadata = new Dictionary<string, object>();
+    static List<JObject> _videos;
     static bool _recording, _paused;
     static float _recordStart, _pausedAt, _pausedTotal;
-    static LocalVideo _last;
-    static int _thumbnailTextureId;
-    static Texture2D _thumbnailTexture;
 
-    static Everyplay()
-    {
-        Player.ResetHooks.Add(Clear);
-        Player.NextFrame(() => { if (ReadyForRecording != null) ReadyForRecording(true); });
-    }
+    static Everyplay() { Player.ResetHooks.Add(Clear); }
 
     static void Clear()
     {
-        _calls.Clear(); _videos.Clear(); _metadata.Clear();
+        _calls.Clear(); _metadata.Clear();
+        _videos = null;
         _recording = _paused = false;
-        _last = null;
-        _thumbnailTextureId = 0;
-        _thumbnailTexture = null;
     }
 
     /// <summary>The calls made so far (the stand-in's record for tests; cleared by Player.Reset()).</summary>
     public static IList<RecordedCall> RecordedCalls { get { return _calls.AsReadOnly(); } }
 
-    /// <summary>The finished recordings, oldest first (the stand-in's local video table).</summary>
-    public static IList<LocalVideo> RecordedVideos { get { return _videos.AsReadOnly(); } }
+    /// <summary>The finished recordings, oldest first, as the REST calls answer them (the stand-in's local video table).</summary>
+    public static IList<JObject> RecordedVideos { get { return Videos.AsReadOnly(); } }
 
-    static void Record(string method, params object[] args) { _calls.Add(new RecordedCall(method, args)); }
+    /// <summary>The table, read from the save folder when first needed after a start.</summary>
+    static List<JObject> Videos
+    {
+        get
+        {
+            if (_videos != null) return _videos;
+            string path = Path.Combine(Application.persistentDataPath, FileName);
+            _videos = File.Exists(path)
+                ? JsonConvert.DeserializeObject<List<JObject>>(File.ReadAllText(path), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None })
+                : new List<JObject>();
+            return _videos;
+        }
+    }
+
+    static void Record(string method, params object[] args)
+    {
+        var call = new RecordedCall(method, args);
+        _calls.Add(call);
+        Player.LogCall("Everyplay", call.ToString());
+    }
 
     // ---- Recording ----
 
-    public static bool IsSupported() { return true; }
     public static bool IsRecordingSupported() { return true; }
     public static bool IsRecording() { return _recording; }
     public static bool IsPaused() { return _recording && _paused; }
@@ -107,7 +93,6 @@ public static class Everyplay
         _paused = false;
         _recordStart = Time.unscaledTime;
         _pausedTotal = 0f;
-        if (RecordingStarted != null) RecordingStarted();
     }
 
     public static void PauseRecording()
@@ -132,65 +117,40 @@ public static class Everyplay
         if (!_recording) return;
         if (_paused) _pausedTotal += Time.unscaledTime - _pausedAt;
         _recording = _paused = false;
-        _last = new LocalVideo
+        int id = Videos.Count + 1;
+        object title;
+        _metadata.TryGetValue("title", out title);
+        Videos.Add(new JObject
         {
-            Id = _videos.Count + 1,
-            Length = Time.unscaledTime - _recordStart - _pausedTotal,
-            CreatedAt = DateTime.UtcNow,
-            Metadata = new Dictionary<string, object>(_metadata)
-        };
-        _videos.Add(_last);
-        if (RecordingStopped != null) RecordingStopped();
+            { "id", id },
+            { "title", title == null ? "" : Convert.ToString(title, CultureInfo.InvariantCulture) },
+            { "url", "https://everyplay.com/videos/" + id },
+            { "thumbnail_url", ApiHost + "/videos/" + id + "/thumbnail" },
+            { "created_at", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture) },
+            { "length", Math.Round(Time.unscaledTime - _recordStart - _pausedTotal, 2) },
+            { "views", 0 },
+            { "likes_count", 0 },
+            { "user", new JObject { { "id", 1 }, { "username", "player" } } },
+            { "metadata", JObject.FromObject(_metadata) }
+        });
+        _metadata.Clear();
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, FileName), JsonConvert.SerializeObject(Videos, Formatting.Indented));
     }
 
-    /// <summary>
-    /// Metadata goes to the recording being made; when none is being made, to the last finished one and to the
-    /// next one (values are kept until overwritten).
-    /// </summary>
-    public static void SetMetadata(string key, object value)
-    {
-        Record("SetMetadata", key, value);
-        PutMetadata(key, value);
-    }
-
+    /// <summary>Metadata goes to the recording being made, or when none is, to the next one; it ends with that recording.</summary>
     public static void SetMetadata(Dictionary<string, object> dict)
     {
         Record("SetMetadata", dict);
-        if (dict != null) foreach (KeyValuePair<string, object> kv in dict) PutMetadata(kv.Key, kv.Value);
-    }
-
-    static void PutMetadata(string key, object value)
-    {
-        if (key == null) return;
-        _metadata[key] = value;
-        if (!_recording && _last != null) _last.Metadata[key] = value;
+        if (dict != null) foreach (KeyValuePair<string, object> kv in dict) _metadata[kv.Key] = kv.Value;
     }
 
     // ---- Thumbnails ----
-
-    public static void SetThumbnailTargetTextureId(int textureId) { Record("SetThumbnailTargetTextureId", textureId); _thumbnailTextureId = textureId; }
-
-    public static void SetThumbnailTargetTexture(Texture2D texture) { Record("SetThumbnailTargetTexture", texture); _thumbnailTexture = texture; }
-
-    /// <summary>While recording, fills the thumbnail targets (blank) and raises their events on the next frame.</summary>
-    public static void TakeThumbnail()
-    {
-        Record("TakeThumbnail");
-        if (!_recording) return;
-        int id = _thumbnailTextureId;
-        Texture2D texture = _thumbnailTexture;
-        Player.NextFrame(() =>
-        {
-            if (id != 0 && ThumbnailReadyAtTextureId != null) ThumbnailReadyAtTextureId(id, false);
-            if (texture != null && ThumbnailTextureReady != null) ThumbnailTextureReady(texture, false);
-        });
-    }
 
     /// <summary>Gives a blank texture for a local video's thumbnail address; any other address fails.</summary>
     public static void LoadThumbnailFromUrl(string url, ThumbnailLoadReadyDelegate successCallback, ThumbnailLoadFailedDelegate failedCallback)
     {
         Record("LoadThumbnailFromUrl", url);
-        bool known = _videos.Any(v => v.ThumbnailUrl == url);
+        bool known = Videos.Any(v => (string)v["thumbnail_url"] == url);
         Player.NextFrame(() =>
         {
             if (known) { if (successCallback != null) successCallback(new Texture2D(160, 90) { name = url }); }
@@ -200,45 +160,10 @@ public static class Everyplay
 
     // ---- Views ----
 
-    /// <summary>Plays the last recording (nothing is shown); the view closes on the next frame.</summary>
-    public static void PlayLastRecording()
-    {
-        Record("PlayLastRecording");
-        if (_last != null) CloseLater();
-    }
+    /// <summary>Plays the last recording (nothing is shown).</summary>
+    public static void PlayLastRecording() { Record("PlayLastRecording"); }
 
-    /// <summary>Shares the last recording: it is uploaded, with the upload events on the next frame, then the view closes.</summary>
-    public static void ShowSharingModal()
-    {
-        Record("ShowSharingModal");
-        LocalVideo video = _last;
-        if (video == null) return;
-        Player.NextFrame(() =>
-        {
-            if (!video.Uploaded)
-            {
-                if (UploadDidStart != null) UploadDidStart(video.Id);
-                if (UploadDidProgress != null) UploadDidProgress(video.Id, 1f);
-                video.Uploaded = true;
-                if (UploadDidComplete != null) UploadDidComplete(video.Id);
-            }
-            if (WasClosed != null) WasClosed();
-        });
-    }
-
-    public static void PlayVideoWithURL(string url)
-    {
-        Record("PlayVideoWithURL", url);
-        CloseLater();
-    }
-
-    public static void PlayVideoWithDictionary(Dictionary<string, object> dict)
-    {
-        Record("PlayVideoWithDictionary", dict);
-        CloseLater();
-    }
-
-    static void CloseLater() { Player.NextFrame(() => { if (WasClosed != null) WasClosed(); }); }
+    public static void PlayVideoWithURL(string url) { Record("PlayVideoWithURL", url); }
 
     // ---- REST API ----
 
@@ -284,13 +209,13 @@ public static class Everyplay
         int id;
         if (parts.Length >= 2 && parts[parts.Length - 2] == "videos" && int.TryParse(parts[parts.Length - 1], out id))
         {
-            LocalVideo video = _videos.FirstOrDefault(v => v.Id == id);
+            JObject video = Videos.FirstOrDefault(v => (int)v["id"] == id);
             if (video == null) throw new Exception("Not found: " + url);
-            return ToJson(video).ToString(Formatting.None);
+            return video.ToString(Formatting.None);
         }
         if (parts[parts.Length - 1] != "videos") throw new Exception("Not found: " + url);
 
-        IEnumerable<JObject> videos = _videos.Select(ToJson).ToList();
+        IEnumerable<JObject> videos = Videos;
         string text;
         if (args.TryGetValue("filter", out text) && text.Length > 0)
         {
@@ -311,25 +236,6 @@ public static class Everyplay
         if (args.TryGetValue("offset", out text)) int.TryParse(text, out offset);
         if (args.TryGetValue("limit", out text) && !int.TryParse(text, out limit)) limit = int.MaxValue;
         return new JArray(videos.Skip(Math.Max(0, offset)).Take(Math.Max(0, limit))).ToString(Formatting.None);
-    }
-
-    static JObject ToJson(LocalVideo v)
-    {
-        object title;
-        v.Metadata.TryGetValue("title", out title);
-        return new JObject
-        {
-            { "id", v.Id },
-            { "title", title == null ? "" : Convert.ToString(title, CultureInfo.InvariantCulture) },
-            { "url", v.Url },
-            { "thumbnail_url", v.ThumbnailUrl },
-            { "created_at", v.CreatedAt.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture) },
-            { "length", Math.Round(v.Length, 2) },
-            { "views", 0 },
-            { "likes_count", 0 },
-            { "user", new JObject { { "id", 1 }, { "username", "player" } } },
-            { "metadata", JObject.FromObject(v.Metadata) }
-        };
     }
 
     /// <summary>A key "a.b" names a nested field; values match when their JSON texts (strings unquoted) are equal.</summary>

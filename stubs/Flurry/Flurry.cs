@@ -1,6 +1,8 @@
 // Stand-in for the Flurry Analytics Unity plugin (namespace Analytics: MonoSingleton<T>, Flurry,
-// EventRecordStatus): nothing is sent; every logged event is recorded in Flurry.RecordedEvents for tests.
+// EventRecordStatus): nothing is sent; every logged event is recorded in Flurry.RecordedEvents for tests, and
+// each call is written to the log.
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using UnityEngine;
 
 namespace Analytics
@@ -55,6 +57,7 @@ namespace Analytics
 
         public EventRecordStatus LogEvent(string eventName, Dictionary<string, string> parameters)
         {
+            Player.LogCall("Flurry", "LogEvent(" + eventName + (parameters == null ? "" : ", " + JsonConvert.SerializeObject(parameters)) + ")");
             if (string.IsNullOrEmpty(eventName)) return EventRecordStatus.Failed;
             if (parameters != null && parameters.Count > MaxParameters) return EventRecordStatus.ParamsCountExceeded;
             _events.Add(new RecordedEvent(eventName, parameters == null ? null : new Dictionary<string, string>(parameters)));

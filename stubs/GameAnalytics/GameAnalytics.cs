@@ -1,5 +1,5 @@
 // Stand-in for the GameAnalytics Unity SDK (GameAnalyticsSDK): nothing is sent; every event is recorded in
-// GameAnalytics.RecordedEvents, in order, for tests to read.
+// GameAnalytics.RecordedEvents, in order, for tests to read, and written to the log.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -24,7 +24,11 @@ namespace GameAnalyticsSDK
         /// <summary>The events recorded so far (the stand-in's record for tests; cleared by Player.Reset()).</summary>
         public static IList<RecordedEvent> RecordedEvents { get { return _events.AsReadOnly(); } }
 
-        static void Record(string method, params object[] args) { _events.Add(new RecordedEvent(method, args)); }
+        static void Record(string method, params object[] args)
+        {
+            _events.Add(new RecordedEvent(method, args));
+            Player.LogCall("GameAnalytics", _events[_events.Count - 1].ToString());
+        }
 
         public static void NewDesignEvent(string eventName) { Record("NewDesignEvent", eventName); }
 

@@ -1,6 +1,6 @@
 // Stand-in for the Google Play Games plugin (GooglePlayGames, GooglePlayGames.BasicApi): there is no Play
 // Games service here. Activate makes it Social.Active; it signs in a local player on the next frame and
-// records achievement progress through Social (Social.RecordedProgress).
+// records achievement progress through Social (Social.RecordedProgress). Each call is written to the log.
 using System;
 using GooglePlayGames.BasicApi;
 using UnityEngine;
@@ -30,11 +30,13 @@ namespace GooglePlayGames
 
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
+            Player.LogCall("PlayGamesPlatform", "InitializeInstance()");
             _instance = new PlayGamesPlatform { _configuration = configuration };
         }
 
         public static PlayGamesPlatform Activate()
         {
+            Player.LogCall("PlayGamesPlatform", "Activate()");
             Social.Active = Instance;
             return Instance;
         }

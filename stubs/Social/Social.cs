@@ -1,8 +1,10 @@
 // Stand-in for UnityEngine.Social and UnityEngine.SocialPlatforms: the active platform (Unity's Local one,
 // or Google Play Games once activated) authenticates a local user on the next frame and keeps, per
-// achievement id, the highest progress reported, readable through Social.RecordedProgress.
+// achievement id, the highest progress reported, readable through Social.RecordedProgress. Each sign-in and
+// report is written to the log.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
@@ -35,6 +37,7 @@ namespace UnityEngine.SocialPlatforms
 
         public void Authenticate(Action<bool> callback)
         {
+            Player.LogCall("Social", "Authenticate(" + id + ")");
             Player.NextFrame(() =>
             {
                 authenticated = true;
@@ -85,6 +88,7 @@ namespace UnityEngine
         internal static void Record(ILocalUser user, string achievementID, double progress, Action<bool> callback)
         {
             bool ok = user.authenticated && !string.IsNullOrEmpty(achievementID);
+            Player.LogCall("Social", "ReportProgress(" + achievementID + ", " + progress.ToString(CultureInfo.InvariantCulture) + ")" + (ok ? "" : ": refused"));
             if (ok)
             {
                 double old;

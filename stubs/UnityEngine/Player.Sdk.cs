@@ -1,5 +1,6 @@
 // Part of the headless player used by the SDK stand-ins (store, ads, services): answers that the real
-// SDKs deliver asynchronously are queued here and delivered on a later frame, after Update.
+// SDKs deliver asynchronously are queued here and delivered on a later frame, after Update; the calls the
+// service stand-ins receive are written to the log.
 using System;
 using System.Collections.Generic;
 
@@ -23,6 +24,9 @@ namespace UnityEngine
             }
             _sdkCallbacks.Add(new SdkCallback { frame = Time.frameCount, action = action });
         }
+
+        /// <summary>Writes one line to the log for a call that an SDK stand-in received.</summary>
+        internal static void LogCall(string sdk, string call) { if (Log != null) Log.WriteLine(sdk + ": " + call); }
 
         static void RunSdkCallbacks()
         {

@@ -44,6 +44,17 @@ public class AdsTests : MatchTest
     }
 
     [Fact]
+    public void ASkippedAdGivesNoCowBall()
+    {
+        PlayFootball();
+        Advertisement.NextResult = ShowResult.Skipped;
+        Assert.True(Player.Click(GameObject.Find(Drone + "/UseCowBallButton")));
+        Player.Step();
+        Assert.False(Gm.adWatched);
+        Assert.NotEqual("cow_ball", ScoreCounter.currentBall.GetComponent<SpriteRenderer>().sprite?.name);
+    }
+
+    [Fact]
     public void DecliningTheCowBallStartsTheMatchAndTheDroneIsPutAwayAfterItLeaves()
     {
         PlayFootball();

@@ -86,11 +86,10 @@ public class ReplayTests : MatchTest
         Gm.EveryplayManager.IsEnabled = true;
         PlayKothToTheEnd();
         Assert.True(Player.Click(GameObject.Find("HUD/BackButton")));
-        Player.Step();
-        // The game loads the promotion's video when it starts; Everyplay's table lives only as long
-        // as this run, so the load is asked for again now that it holds the match.
-        Gm.PromotionManager.PreloadItems();
-        Player.Step(3);
+        // The next start loads the promotion's video from the recordings of this one; the menus
+        // opened once it has loaded offer it.
+        Restart("Menu");
+        Player.Step(2);
         Start("Menu");
         Player.Step(40);
 
@@ -129,24 +128,26 @@ public class ReplayTests : MatchTest
     }
 
     [Fact]
-    public void TheMissionVideoQueryFindsTheRecordingsOfItsMission()
+    public void TheDailyMissionScreenFindsAndPlaysTheVideoOfItsMission()
     {
         Start("Menu");
+        Gm.PlayerData.lastDailyRewardDate = Gm.GetServerOrDeviceTime();
+        Player.Step(5);
         EveryplayManager everyplay = Gm.EveryplayManager;
         everyplay.IsEnabled = true;
-        foreach (int id in new[] { 5, 6 })
+        // Today's mission is recorded, then a match that is no mission.
+        Serializer.Mission today = Gm.GetDailyMission(Gm.GetServerOrDeviceTime()).instantiatedMission();
+        today.active = true;
+        foreach (Serializer.Mission mission in new[] { today, null })
         {
-            Gm.currentMission = new Serializer.Mission { id = id, active = true };
+            Gm.currentMission = mission;
             everyplay.StartRecording();
             everyplay.StopRecording();
         }
-        var go = new GameObject("Query");
-        EveryplayVideoFetcher fetcher = go.AddComponent<EveryplayVideoFetcher>();
-        MissionVideoQuery query = go.AddComponent<MissionVideoQuery>();
-        query.GetVideoForMission(5, false);
-        Player.Step(3);
+        Press("Canvas/Main/SuperstarStadiumButton");
+        Player.Run(1.5f);
+        Press("Canvas/SuperstarStadium/Replay/Button");
 
-        Assert.Equal("1", fetcher.VideoId);
-        Assert.NotNull(fetcher.Texture);
+        Assert.Equal("PlayVideoWithURL(https://api.everyplay.com/videos/1)", Everyplay.RecordedCalls.Last().ToString());
     }
 }

@@ -12,27 +12,6 @@ using Achievement = AchievementManager.AchievementType;
 public class ServicesTests : MatchTest
 {
     [Fact]
-    public void ASharedReplayIsReportedAsAnAchievementAndInTheAnalytics()
-    {
-        Start("Menu");
-        Gm.EveryplayManager.IsEnabled = true;
-        Play(GameMode.Koth);
-        Player.Run(2f);
-        Assert.True(Player.Contact(Car(1).Helmet.gameObject, GameObject.Find("Level1(Clone)/Ground")));
-        Player.Run(3f);
-        Assert.True(Player.Click(GameObject.Find("HUD/SliderPanel/ViewReplayBar/Button")));
-        // The player shares the clip from Everyplay's player.
-        Everyplay.ShowSharingModal();
-        Player.Step();
-
-        Assert.Equal(100.0, Social.RecordedProgress["ACHIEVEMENT_ID_4"]);
-        Assert.Contains(GameAnalytics.RecordedEvents, e => e.ToString() == "NewDesignEvent(Game:Replay Selected)");
-        Assert.Contains(GameAnalytics.RecordedEvents, e => e.ToString() == "NewDesignEvent(Everyplay:Video Upload Complete)");
-        Assert.Contains(Flurry.RecordedEvents, e => e.Name == "Video Upload Complete");
-        Assert.Empty(Player.Exceptions);
-    }
-
-    [Fact]
     public void ProgressCountsTowardsEachTierAndIsLostBeforeSignIn()
     {
         Start("Menu");
