@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Text;
 using NtpStandIn;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 
@@ -120,6 +121,7 @@ static class Program
             case "get": Console.WriteLine(c[1] + " = " + GetMember(c[1])); break;
             case "swipe": Swipe(Find(c[1]), int.Parse(c[2])); break;
             case "peer": Peer(c); break;
+            case "ad": Advertisement.NextResult = (ShowResult)Enum.Parse(typeof(ShowResult), c[1], true); break;
             case "show": Show(); break;
             case "quit": return false;
             default: Console.WriteLine("unknown command: " + c[0]); break;
