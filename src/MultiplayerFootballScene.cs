@@ -15,6 +15,7 @@ public partial class MultiplayerFootballScene : FootballScene
     /// </summary>
     protected override void Start()
     {
+        GameManager.Instance.matchSettings.demoMode = false;
         Initialize();
         if (NetworkServer.active)
         {

@@ -112,22 +112,35 @@ static class Program
     }
 
     /// <summary>
-    /// The other device of an online match: "peer join" joins our host, "peer host" hosts a game that
-    /// our search finds, "peer leave" drops its link. "peer <method> [args]" is a message it sends: the
-    /// method runs on its player object here (e.g. "peer CmdSetControls 1"; int arrays as 1,2,3).
+    /// The other device of an online match: "peer join" joins our host, "peer host [mode] [version]"
+    /// hosts a game that our search finds (by default of our mode and version), "peer leave" drops its
+    /// link. As the server of a game we joined: "peer spawn <asset> <x> <y>" spawns an object here,
+    /// "peer move <path> <x> <y>" sends where that object's bodies are (its first body at x y),
+    /// "peer rate <n>" sets the packets per second we hear from it. "peer <method> [args]" is a message
+    /// it sends: the method runs on its player object here, or, for the RPCs its server sends to ours,
+    /// on ours (e.g. "peer CmdSetControls 1"; int arrays as 1,2,3, vectors as x,y).
     /// </summary>
     static void Peer(string[] c)
     {
         switch (c[1])
         {
             case "join": Player.AddRemotePeer(); Player.Step(); return;
-            case "host": Player.StartRemoteHost(); return;
+            case "host":
+                // Its broadcast, as NetworkConnector makes it: "<mode>|<version>".
+                Player.StartRemoteHost(broadcastData: c.Length > 2 ? c[2] + "|" + (c.Length > 3 ? c[3] : CurrentBundleVersion.version) : null);
+                return;
             case "leave":
                 if (NetworkServer.active) Player.RemoveRemotePeer(); else Player.StopRemoteHost();
                 Player.Step();
                 return;
+            case "spawn": Player.RemoteSpawn(NetworkHash128.Parse(c[2]), new Vector3(float.Parse(c[3]), float.Parse(c[4]), 0f)); Player.Step(); return;
+            case "rate": Player.RemotePacketRate = int.Parse(c[2]); return;
+            case "move": PeerMove(c[2], float.Parse(c[3]), float.Parse(c[4])); return;
         }
-        Multiplayer peer = NetworkServer.active ? MyNetworkManager.ClientPlayers.FirstOrDefault() : MyNetworkManager.HostPlayer;
+        // The server sends these to the client's own player object (the game's SpawnCars, HelmetHit, Mine).
+        bool toOurs = new[] { "RpcPrepareClientForRound", "RpcHelmetHit", "RpcActivateSuddenDeah", "RpcTriggerMine" }.Contains(c[1]);
+        Multiplayer peer = NetworkServer.active ? MyNetworkManager.ClientPlayers.FirstOrDefault()
+            : toOurs ? GameManager.Instance.multiplayerSettings.player : MyNetworkManager.HostPlayer;
         if (peer == null) throw new ArgumentException("no peer player");
         MethodInfo m = typeof(Multiplayer).GetMethod(c[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         if (m == null) throw new ArgumentException("no method " + c[1]);
@@ -138,9 +151,33 @@ static class Program
             Type t = ps[i].ParameterType;
             string v = c[i + 2];
             values[i] = t == typeof(int[]) ? (object)v.Split(',').Select(int.Parse).ToArray()
+                : t == typeof(Vector2) ? new Vector2(float.Parse(v.Split(',')[0]), float.Parse(v.Split(',')[1]))
                 : t.IsEnum ? Enum.Parse(t, v) : Convert.ChangeType(v, t, System.Globalization.CultureInfo.InvariantCulture);
         }
         m.Invoke(peer, values);
+    }
+
+    /// <summary>
+    /// The peer's syncer of the object sends where its bodies are: as they were spawned, moved so that
+    /// the first is at x y. It sends each 0.05 s (AdvancedSyncTransform's interval) for 0.15 s; as the
+    /// object is drawn 0.1 s behind, it is then there.
+    /// </summary>
+    static void PeerMove(string path, float x, float y)
+    {
+        GameObject go = Find(path);
+        SyncTransform sync = go.GetComponent<SyncTransform>();
+        const BindingFlags inside = BindingFlags.Instance | BindingFlags.NonPublic;
+        var spawned = (SyncTransform.TransformInfo[])typeof(SyncTransform).GetField("startTransforms", inside).GetValue(sync);
+        float[] zero = new float[spawned.Length];
+        object[] positions = { spawned.Select(b => b.position.x - spawned[0].position.x + x).ToArray(),
+            spawned.Select(b => b.position.y - spawned[0].position.y + y).ToArray(), spawned.Select(b => b.rotation).ToArray(), zero, zero };
+        for (int i = 0; i < 3; i++)
+        {
+            typeof(SyncTransform).GetMethod("RpcProvidePositionToClient", inside).Invoke(sync, positions);
+            Player.Step(3);
+        }
+        Vector3 at = go.GetComponentInChildren<Rigidbody2D>().transform.position;
+        Console.WriteLine(path + " at " + at.x.ToString("F0") + " " + at.y.ToString("F0"));
     }
 
     /// <summary>
@@ -215,7 +252,11 @@ static class Program
         if (LocalizationManager.Instance != null) sb.AppendLine("language: " + LocalizationManager.Instance.GetCurrentLanguage());
         if (GameManager.Instance != null) sb.AppendLine("coins: " + GameManager.Instance.PlayerData.coins);
         if (NetworkServer.active) sb.AppendLine("online: host" + (Player.RemotePeer != null && Player.RemotePeer.isConnected ? ", peer joined" : ""));
-        else if (NetworkClient.active) sb.AppendLine("online: client");
+        else if (NetworkClient.active)
+        {
+            NetworkLagIndicator lag = UnityEngine.Object.FindObjectOfType<NetworkLagIndicator>();
+            sb.AppendLine("online: client" + (Time.timeScale == 0f ? ", paused" : "") + (lag != null && lag.lagIndicatorImageObj.activeSelf ? ", lag indicator" : ""));
+        }
         BaseScene scene = UnityEngine.Object.FindObjectOfType<BaseScene>();
         if (scene != null && scene.mapScript != null)
         {

@@ -22,6 +22,7 @@ namespace UnityEngine.Networking
         sealed class RemoteHost
         {
             public string address;
+            public string broadcastData;
             public bool ready;
             public NetworkClient client;
             public uint nextNetId = 1;
@@ -67,10 +68,10 @@ namespace UnityEngine.Networking
 
         // ---- This process's client joins a remote host ----
 
-        internal static void StartHost(string address, bool readyToBegin)
+        internal static void StartHost(string address, bool readyToBegin, string broadcastData)
         {
             StopHost();
-            _host = new RemoteHost { address = address, ready = readyToBegin };
+            _host = new RemoteHost { address = address, ready = readyToBegin, broadcastData = broadcastData };
         }
 
         internal static void StopHost()
@@ -86,13 +87,13 @@ namespace UnityEngine.Networking
             if (m != null) Net.Deliver(() => m.OnClientDisconnect(conn));
         }
 
-        /// <summary>The broadcast a waiting remote host sends, as this discovery would send it as a server.</summary>
+        /// <summary>The broadcast a waiting remote host sends: its own data, or as this discovery would send it as a server.</summary>
         internal static bool Broadcast(NetworkDiscovery listener, out string address, out string data)
         {
             address = data = null;
             if (_host == null || _host.client != null) return false;
             address = _host.address;
-            data = listener.ServerData(address);
+            data = _host.broadcastData ?? listener.ServerData(address);
             return true;
         }
 

@@ -25,11 +25,12 @@ namespace UnityEngine
         /// Another device hosts a match and waits for a player: NetworkDiscovery clients hear its
         /// broadcast (from the given address), and NetworkManager.StartClient connects to it on the
         /// next frame. The host's player and ours are then spawned here (isServer false); with
-        /// readyToBegin its lobby player is ready, so ours being ready starts the play scene.
+        /// readyToBegin its lobby player is ready, so ours being ready starts the play scene. Its
+        /// broadcast carries broadcastData (by default what the hearing discovery itself would send).
         /// </summary>
-        public static void StartRemoteHost(string address = Remote.DefaultHostAddress, bool readyToBegin = true)
+        public static void StartRemoteHost(string address = Remote.DefaultHostAddress, bool readyToBegin = true, string broadcastData = null)
         {
-            Remote.StartHost(address, readyToBegin);
+            Remote.StartHost(address, readyToBegin, broadcastData);
         }
 
         /// <summary>The remote host goes away: a client connected to it gets OnClientDisconnect.</summary>

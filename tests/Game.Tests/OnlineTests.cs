@@ -147,6 +147,8 @@ public class OnlineTests : MatchTest
         HostAndPeerJoins("WifiFootballButton");
         Gm.matchLength = 2;
         Assert.Equal(94, Scene.mapScript.id);
+        // The host's car is one it owns, not one picked by difficulty.
+        Assert.Contains(Car(1).id, Gm.PlayerData.openCarIds);
         ScoreCounter sc = Object.FindObjectOfType<ScoreCounter>();
         foreach (GameObject goal in new[] { sc.redGoal, sc.blueGoal, sc.redGoal })
         {
@@ -215,6 +217,11 @@ public class OnlineTests : MatchTest
         }
         Assert.Equal(1f, Time.timeScale);
         Assert.False(flag.activeSelf);
+
+        // The host's car hits our helmet (player 2's): its server's hit is replayed and scored here.
+        Gm.multiplayerSettings.player.RpcHelmetHit(2, Car(2).Helmet.transform.position);
+        Player.Step(10);
+        Assert.Equal(new[] { "P1 1" }, Events.Where(e => e.StartsWith("P")));
         Assert.Empty(Player.Exceptions);
     }
 }
