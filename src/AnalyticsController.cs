@@ -55,13 +55,9 @@ public class AnalyticsController : SingletonBase<AnalyticsController>
         }
     }
 
-    /// <summary>
-    /// An uploaded video is a shared clip.
-    /// </summary>
     private void EveryplayVideoUploadComplete(int videoID)
     {
         Event("Video Upload Complete", new string[] { "Everyplay" });
-        GameManager.Instance.AchievementManager.CompleteAchievementType(AchievementManager.AchievementType.ShareClips, 1);
     }
 
     public static void Event(string eventName, float value, string[] hierarchy = null)

@@ -84,9 +84,7 @@ public class GameManager : SingletonBase<GameManager>
     public PromotionManager PromotionManager { get; private set; }
     public AchievementManager AchievementManager { get; private set; }
 
-    // The ids in play, recorded by the scene as it loads them.
-    public int activeLevel { get; private set; }
-    public int activeP1Car { get; private set; }
+    // The P2 car in play, recorded by the scene as it loads it.
     public int activeP2Car { get; private set; }
 
     private TimeManager _timeManager;
@@ -263,14 +261,13 @@ public class GameManager : SingletonBase<GameManager>
         return null;
     }
 
+    // Nothing reads the level in play.
     public void SetActiveLevel(int id)
     {
-        activeLevel = id;
     }
 
     public void SetActiveP1Car(int id)
     {
-        activeP1Car = id;
         activeCharacter = id;
     }
 
@@ -790,13 +787,10 @@ public class GameManager : SingletonBase<GameManager>
         gifts.Add(gift);
     }
 
-    /// <summary>
-    /// Players who have bought coins earn double rewards (a rule of this build: nothing in the
-    /// game's code says what the multiplier rests on).
-    /// </summary>
+    // Nothing in the game's code sets a reward multiplier.
     public int GetRewardMultiplier()
     {
-        return PlayerData.playerProfile != null && PlayerData.playerProfile.iapPurchaseCount > 0 ? 2 : 1;
+        return 1;
     }
 
     /// <summary>

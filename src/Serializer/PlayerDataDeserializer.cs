@@ -244,9 +244,9 @@ namespace Serializer
                         Debug.Log("Error reading plist data, class " + className + " not found");
                         return null;
                     }
-                    // Fields, private ones too (the coins are kept in _moneyValue), are matched by
-                    // name to archive keys; a key that is absent leaves the field at its default.
-                    FieldInfo[] fields = result.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+                    // Public fields are matched by name to archive keys; a key that is absent
+                    // leaves the field at its default.
+                    FieldInfo[] fields = result.GetType().GetFields();
                     foreach (FieldInfo field in fields)
                     {
                         string name = field.Name;

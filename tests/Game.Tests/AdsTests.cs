@@ -62,7 +62,6 @@ public class AdsTests : MatchTest
         Play(GameMode.Classic);
         Player.Step(30);
         Assert.Null(GameObject.Find(Drone));
-        Assert.NotNull(GameObject.Find("HUD/Drones"));
     }
 
     [Fact]

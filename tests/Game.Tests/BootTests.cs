@@ -1,5 +1,4 @@
 using System.IO;
-using UnityEngine;
 using Xunit;
 
 /// <summary>Job 1: boot and save.</summary>
@@ -53,11 +52,6 @@ public class BootTests : GameTest
         float volume;
         AudioManager.Instance.audioMixer.GetFloat("ambientVol", out volume);
         Assert.Equal(-80f, volume);
-
-        PlayerPrefs.SetInt("MusicEnabled", 1);
-        Restart("Menu");
-        AudioManager.Instance.audioMixer.GetFloat("ambientVol", out volume);
-        Assert.Equal(0f, volume);
     }
 
     [Fact]

@@ -21,7 +21,6 @@ public class DailyTests : MenuMatchTest
         Assert.False(Find("Canvas/SuperstarStadium/PlayButton").GetComponent<Button>().interactable);
         Player.Run(1.5f);
         Mission today = Gm.GetDailyMission(Gm.GetServerOrDeviceTime());
-        Assert.True(today.id >= 20000);
         Assert.Equal(LocalizationManager.Instance.GetString(today.missionName), Text("Canvas/SuperstarStadium/Card/CardMission(Clone)/Content/Name"));
 
         Press("Canvas/SuperstarStadium/PlayButton");

@@ -57,12 +57,12 @@ public class LegacySaveTests : MatchTest
 
     string LegacyPath { get { return Path.Combine(SaveFolder, "PlayerData.plist"); } }
 
-    void WriteLegacySave(int coins)
+    void WriteLegacySave()
     {
         var a = new Archive();
         UID cars = a.Collection("NSSet", "NS.objects", new NSNumber(1), new NSNumber(2), new NSNumber(55));
         UID stats = a.Object("Statistics", "gamesWon1PScore", 12, "helmetSmashed", 40);
-        UID player = a.Object("PlayerDataObject", "_moneyValue", coins, "openCarIds", cars, "statistics", stats, "FirstMatch", false);
+        UID player = a.Object("PlayerDataObject", "openCarIds", cars, "statistics", stats, "FirstMatch", false);
         UID list = a.Object("NSArray", "NS.objects", new NSArray(player));
         UID root = a.Object("NSDictionary", "NS.keys", new NSArray(a.Add(new NSString("playerData"))), "NS.objects", new NSArray(list));
         Directory.CreateDirectory(SaveFolder);
@@ -70,15 +70,13 @@ public class LegacySaveTests : MatchTest
     }
 
     [Fact]
-    public void TheOlderVersionsSaveIsTakenOverWithItsCoinsAndUnlocks()
+    public void TheOlderVersionsSaveIsTakenOverWithItsUnlocks()
     {
-        WriteLegacySave(1500);
+        WriteLegacySave();
         Start("Menu");
 
-        Assert.Equal(1500, Gm.PlayerData.coins);
         Assert.Equal(new[] { 1, 2, 55 }, Gm.PlayerData.openCarIds);
         Assert.Equal(12, Gm.PlayerData.statistics.gamesWon1PScore);
-        Assert.Equal(1500, Saved().coins);
         Assert.Equal(new[] { 1, 2, 55 }, Saved().openCarIds);
         Assert.Empty(Player.Exceptions);
     }
@@ -89,7 +87,7 @@ public class LegacySaveTests : MatchTest
         Start("Menu");
         Gm.PlayerData.coins = 70;
         Gm.SaveGame();
-        WriteLegacySave(1500);
+        WriteLegacySave();
         Restart("Menu");
         Assert.Equal(70, Gm.PlayerData.coins);
     }

@@ -32,15 +32,12 @@ public class MatchTests : MatchTest
     }
 
     [Fact]
-    public void RandomCarsAndArenaComeFromTheOpenOnesAllowedInTheMode()
+    public void RandomArenaComesFromTheOpenOnesAllowedInTheMode()
     {
         // Arena 2 is open but not allowed in King of the Hill.
         Play(GameMode.Koth, s => Gm.PlayerData.openLevelIds.Add(2));
 
         Assert.Equal(1, Scene.mapScript.id);
-        Assert.Equal(1, Gm.activeLevel);
-        Assert.Contains(Car(1).id, Gm.PlayerData.openCarIds);
-        Assert.Equal(Car(1).id, Gm.activeP1Car);
     }
 
     [Fact]

@@ -200,12 +200,10 @@ public class MissionTests : MenuMatchTest
     }
 
     [Fact]
-    public void AFailedMissionStartsAgainOnRetryAndPaysTheRewardTimesTheMultiplier()
+    public void AFailedMissionStartsAgainOnRetry()
     {
         OpenMenu();
-        Gm.PlayerData.playerProfile.iapPurchaseCount = 1;
         OpenClassicPool();
-        Assert.Equal("200", Find("Canvas/MissionSelection/Ring").GetComponentsInChildren<MissionItem>().Single(m => m.id == 0).closedPrizeText.text);
         Press("Canvas/MissionSelection/PlayButton");
         TapTutorial();
         SmashHelmets(2);
@@ -217,10 +215,6 @@ public class MissionTests : MenuMatchTest
 
         Press("HUD/RetryButton");
         Assert.Equal(0, smashed.amountComplete);
-        SmashHelmets(3);
-        EndGame();
-        TakeNormalReward();
-        Assert.Equal(200, Saved().coins);
         Assert.Empty(Player.Exceptions);
     }
 }

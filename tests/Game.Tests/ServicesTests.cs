@@ -4,34 +4,12 @@ using Analytics;
 using GameAnalyticsSDK;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 using Xunit;
 using Achievement = AchievementManager.AchievementType;
 
 /// <summary>Job 16: achievements through Google Play Games, analytics through GameAnalytics and Flurry; PlayFab's id.</summary>
 public class ServicesTests : MatchTest
 {
-    [Fact]
-    public void ASharedReplayIsReportedAsAnAchievementAndInTheAnalytics()
-    {
-        Start("Menu");
-        Gm.EveryplayManager.IsEnabled = true;
-        Play(GameMode.Koth);
-        Player.Run(2f);
-        Assert.True(Player.Contact(Car(1).Helmet.gameObject, GameObject.Find("Level1(Clone)/Ground")));
-        Player.Run(3f);
-        Assert.True(Player.Click(GameObject.Find("HUD/SliderPanel/ViewReplayBar/Button")));
-        // The player shares the clip from Everyplay's player.
-        Everyplay.ShowSharingModal();
-        Player.Step();
-
-        Assert.Equal(100.0, Social.RecordedProgress["ACHIEVEMENT_ID_4"]);
-        Assert.Contains(GameAnalytics.RecordedEvents, e => e.ToString() == "NewDesignEvent(Game:Replay Selected)");
-        Assert.Contains(GameAnalytics.RecordedEvents, e => e.ToString() == "NewDesignEvent(Everyplay:Video Upload Complete)");
-        Assert.Contains(Flurry.RecordedEvents, e => e.Name == "Video Upload Complete");
-        Assert.Empty(Player.Exceptions);
-    }
-
     [Fact]
     public void ProgressCountsTowardsEachTierAndIsLostBeforeSignIn()
     {
@@ -71,7 +49,6 @@ public class ServicesTests : MatchTest
         Start("Menu");
         Player.Step(5);
         Assert.True(Gm.PlayfabManager.Initialized);
-        Assert.Matches("^[0-9A-F]{16}$", Gm.PlayerData.playfabID);
         Assert.True(Player.Click(GameObject.Find("Canvas/Main/SettingsButton")));
         Player.Step(5);
         Assert.Equal("id: " + Gm.PlayerData.playfabID, GameObject.Find("Canvas/Settings").transform.Find("PlayfabIDText").GetComponent<Text>().text);

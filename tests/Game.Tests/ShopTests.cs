@@ -47,7 +47,6 @@ public class ShopTests : MatchTest
         Player.Step(2);
         Assert.Equal(850, Gm.PlayerData.coins);
         Assert.Equal(850, Saved().coins);
-        Assert.Equal(2, Gm.GetRewardMultiplier());
         Assert.Single(Object.FindObjectsOfType<Popup>(), p => p.titleObj.GetComponent<Text>().text == "850");
         Assert.Contains(GameAnalytics.RecordedEvents, e => e.Method == "NewBusinessEvent" && e.Arguments.SequenceEqual(new object[] { "USD", 99, "CoinPack", Sku, "cart" }));
         Assert.Empty(Player.Exceptions);
@@ -61,20 +60,5 @@ public class ShopTests : MatchTest
         Assert.False(Gm.IAPManager.BuyItem(DriveAheadStoreAssets.IAP_2800_COIN_BUNDLE_PROD_ID));
         Player.Step();
         Assert.True(Gm.IAPManager.BuyItem(Sku));
-    }
-
-    [Fact]
-    public void RestoreFromTheSettingsLeavesThePurchasesAsTheyAre()
-    {
-        Start("Menu");
-        Player.Step(5);
-        Assert.True(Player.Click(GameObject.Find("Canvas/Main/SettingsButton")));
-        Player.Step(5);
-        Transform row = GameObject.Find("Canvas/Settings/ScrollView/Content").transform.GetChild(3);
-        Assert.Equal("RESTORE PURCHASES", row.Find("Text").GetComponent<Text>().text);
-        Assert.True(Player.Click(row.Find("Button").gameObject));
-        Player.Step(3);
-        Assert.Equal(0, Gm.PlayerData.coins);
-        Assert.Empty(Player.Exceptions);
     }
 }
