@@ -7,7 +7,5 @@ namespace UnityStandardAssets.CrossPlatformInput
     public static class CrossPlatformInputManager
     {
         public static float GetAxis(string name) { return Input.GetAxis(name); }
-
-        public static bool GetButton(string name) { return Input.GetButton(name); }
     }
 }

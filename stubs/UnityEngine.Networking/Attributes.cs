@@ -28,12 +28,8 @@ namespace UnityEngine.Networking
     [AttributeUsage(AttributeTargets.Method)]
     public class ServerAttribute : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Method)]
-    public class ClientAttribute : Attribute { }
-
     public class Channels
     {
         public const int DefaultReliable = 0;
-        public const int DefaultUnreliable = 1;
     }
 }

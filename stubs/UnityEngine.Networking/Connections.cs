@@ -47,8 +47,6 @@ namespace UnityEngine.Networking
         public int connectionId = -1;
         public bool isReady;
         public string address;
-        public float lastMessageTime;
-        public NetworkError lastError;
 
         public NetworkConnection() { }
         internal NetworkConnection(Kind kind, int connectionId, string address)
@@ -58,7 +56,6 @@ namespace UnityEngine.Networking
             this.address = address;
             hostId = kind == Kind.LocalToClient || kind == Kind.LocalToServer ? -1 : 0;
             m_Connected = true;
-            lastMessageTime = Time.realtimeSinceStartup;
         }
 
         public List<PlayerController> playerControllers { get { return m_PlayerControllers; } }

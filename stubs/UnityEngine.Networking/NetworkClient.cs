@@ -25,20 +25,16 @@ namespace UnityEngine.Networking
         {
             s_Clients.Add(this);
             active = true;
-            serverIp = "";
         }
 
         public static List<NetworkClient> allClients { get { return s_Clients; } }
         public static bool active { get; private set; }
 
         public NetworkConnection connection { get; private set; }
-        public string serverIp { get; private set; }
-        public int serverPort { get; private set; }
         public bool isConnected { get { return connection != null && connection.isConnected; } }
 
         internal void ConnectLocal(NetworkConnection serverSide)
         {
-            serverIp = "localServer";
             connection = new NetworkConnection(NetworkConnection.Kind.LocalToServer, serverSide.connectionId, "localServer");
         }
 
@@ -48,8 +44,6 @@ namespace UnityEngine.Networking
         /// </summary>
         public void Connect(string serverIp, int serverPort)
         {
-            this.serverIp = serverIp;
-            this.serverPort = serverPort;
             connection = new NetworkConnection(NetworkConnection.Kind.RemoteServer, 1, serverIp);
             connection.SetConnected(false);
             m_Connecting = true;
@@ -70,7 +64,6 @@ namespace UnityEngine.Networking
             {
                 m_Connecting = false;
                 conn.SetConnected(true);
-                conn.lastMessageTime = Time.realtimeSinceStartup;
                 Remote.Joined(this);
                 NetworkManager m = manager;
                 if (m != null) Net.Deliver(() => m.OnClientConnect(conn));
@@ -78,7 +71,6 @@ namespace UnityEngine.Networking
             else if (Time.realtimeSinceStartup >= m_ConnectDeadline)
             {
                 m_Connecting = false;
-                conn.lastError = NetworkError.Timeout;
                 NetworkManager m = manager;
                 if (m != null) Net.Deliver(() => m.OnClientDisconnect(conn));
             }
@@ -120,10 +112,7 @@ namespace UnityEngine.Networking
         static ClientScene() { Net.Hook(); }
 
         public static List<PlayerController> localPlayers { get { return s_LocalPlayers; } }
-        public static bool ready { get { return s_IsReady; } }
-        public static NetworkConnection readyConnection { get { return s_ReadyConnection; } }
         public static Dictionary<NetworkInstanceId, NetworkIdentity> objects { get { return s_Objects; } }
-        public static Dictionary<NetworkHash128, GameObject> prefabs { get { return s_Prefabs; } }
         internal static bool HasSpawnHandler(NetworkHash128 assetId) { return s_SpawnHandlers.ContainsKey(assetId); }
 
         /// <summary>Registers a prefab under its own asset id, for spawning on this client.</summary>
@@ -161,15 +150,6 @@ namespace UnityEngine.Networking
             RegisterSpawnHandler(id.assetId, spawnHandler, unspawnHandler);
         }
 
-        public static void UnregisterPrefab(GameObject prefab)
-        {
-            NetworkIdentity id = PrefabIdentity(prefab);
-            if (id == null) return;
-            s_Prefabs.Remove(id.assetId);
-            s_SpawnHandlers.Remove(id.assetId);
-            s_UnspawnHandlers.Remove(id.assetId);
-        }
-
         public static void RegisterSpawnHandler(NetworkHash128 assetId, SpawnDelegate spawnHandler, UnSpawnDelegate unspawnHandler)
         {
             if (spawnHandler == null || unspawnHandler == null)
@@ -179,12 +159,6 @@ namespace UnityEngine.Networking
             }
             s_SpawnHandlers[assetId] = spawnHandler;
             s_UnspawnHandlers[assetId] = unspawnHandler;
-        }
-
-        public static void UnregisterSpawnHandler(NetworkHash128 assetId)
-        {
-            s_SpawnHandlers.Remove(assetId);
-            s_UnspawnHandlers.Remove(assetId);
         }
 
         public static void ClearSpawners()
@@ -310,7 +284,7 @@ namespace UnityEngine.Networking
                 if (old.unetView != null && !ReferenceEquals(old.unetView, id)) old.unetView.SetNotLocalPlayer();
             }
             s_LocalPlayers.Add(new PlayerController(id.gameObject, playerControllerId));
-            id.SetLocalPlayer(s_ReadyConnection, playerControllerId);
+            id.SetLocalPlayer(playerControllerId);
         }
 
         internal static void SetNotReady()

@@ -4,16 +4,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 
 namespace UnityEngine.Networking
 {
-    public struct NetworkBroadcastResult
-    {
-        public string serverAddress;
-        public byte[] broadcastData;
-    }
-
     [DisallowMultipleComponent]
     [AddComponentMenu("Network/NetworkDiscovery")]
     public class NetworkDiscovery : MonoBehaviour
@@ -25,27 +18,17 @@ namespace UnityEngine.Networking
 
         static NetworkDiscovery() { Net.Hook(); }
 
-        public int broadcastPort { get; set; } = 47777;
-        public int broadcastKey { get; set; } = 2222;
-        public int broadcastVersion { get; set; } = 1;
-        public int broadcastSubVersion { get; set; } = 1;
-        public int broadcastInterval { get; set; } = 1000;
-        public bool useNetworkManager { get; set; }
+        public int broadcastKey { get; } = 2222;
+        public int broadcastVersion { get; } = 1;
+        public int broadcastSubVersion { get; } = 1;
+        public int broadcastInterval { get; } = 1000;
+        public bool useNetworkManager { get; }
         public string broadcastData { get; set; } = "HELLO";
         public bool showGUI { get; set; } = true;
-        public int offsetX { get; set; }
-        public int offsetY { get; set; }
 
         [NonSerialized] int m_HostId = -1;
         [NonSerialized] bool m_Running, m_IsServer, m_IsClient, m_Initialized;
         [NonSerialized] float m_NextReceive;
-        [NonSerialized] Dictionary<string, NetworkBroadcastResult> m_BroadcastsReceived;
-
-        public int hostId { get { return m_HostId; } set { m_HostId = value; } }
-        public bool running { get { return m_Running; } set { m_Running = value; } }
-        public bool isServer { get { return m_IsServer; } set { m_IsServer = value; } }
-        public bool isClient { get { return m_IsClient; } set { m_IsClient = value; } }
-        public Dictionary<string, NetworkBroadcastResult> broadcastsReceived { get { return m_BroadcastsReceived; } }
 
         public bool Initialize()
         {
@@ -81,11 +64,7 @@ namespace UnityEngine.Networking
             m_Running = true;
             m_IsServer = server;
             m_IsClient = !server;
-            if (!server)
-            {
-                m_BroadcastsReceived = new Dictionary<string, NetworkBroadcastResult>();
-                m_NextReceive = Time.realtimeSinceStartup;
-            }
+            if (!server) m_NextReceive = Time.realtimeSinceStartup;
             s_Running.Add(this);
             return true;
         }
@@ -124,7 +103,6 @@ namespace UnityEngine.Networking
 
         void Receive(string fromAddress, string data)
         {
-            m_BroadcastsReceived[fromAddress] = new NetworkBroadcastResult { serverAddress = fromAddress, broadcastData = Encoding.UTF8.GetBytes(data) };
             try { OnReceivedBroadcast(fromAddress, data); }
             catch (Exception e) { Player.ReportException(e); }
         }

@@ -11,23 +11,19 @@ namespace UnityEngine.Networking
     public sealed class NetworkIdentity : MonoBehaviour
     {
         NetworkHash128 m_AssetId;
-        bool m_ServerOnly;
         bool m_LocalPlayerAuthority;
 
         [NonSerialized] NetworkInstanceId m_NetId;
-        [NonSerialized] bool m_IsServer, m_IsClient, m_IsLocalPlayer, m_HasAuthority;
+        [NonSerialized] bool m_IsServer, m_IsClient, m_HasAuthority;
         [NonSerialized] short m_PlayerId = -1;
-        [NonSerialized] NetworkConnection m_ConnectionToServer, m_ConnectionToClient;
+        [NonSerialized] NetworkConnection m_ConnectionToClient;
 
         public NetworkInstanceId netId { get { return m_NetId; } }
         public bool isServer { get { return m_IsServer && NetworkServer.active; } }
         public bool isClient { get { return m_IsClient; } }
-        public bool isLocalPlayer { get { return m_IsLocalPlayer; } }
         public bool hasAuthority { get { return m_HasAuthority; } }
         public short playerControllerId { get { return m_PlayerId; } }
-        public NetworkConnection connectionToServer { get { return m_ConnectionToServer; } }
         public NetworkConnection connectionToClient { get { return m_ConnectionToClient; } }
-        public bool serverOnly { get { return m_ServerOnly; } set { m_ServerOnly = value; } }
         public bool localPlayerAuthority { get { return m_LocalPlayerAuthority; } set { m_LocalPlayerAuthority = value; } }
 
         /// <summary>
@@ -84,11 +80,9 @@ namespace UnityEngine.Networking
             m_PlayerId = playerControllerId;
         }
 
-        internal void SetLocalPlayer(NetworkConnection toServer, short playerControllerId)
+        internal void SetLocalPlayer(short playerControllerId)
         {
-            m_IsLocalPlayer = true;
             m_PlayerId = playerControllerId;
-            m_ConnectionToServer = toServer;
             bool had = m_HasAuthority;
             if (m_LocalPlayerAuthority) m_HasAuthority = true;
             if (!had && m_HasAuthority) Each(Behaviours(), b => b.OnStartAuthority());
@@ -97,8 +91,6 @@ namespace UnityEngine.Networking
 
         internal void SetNotLocalPlayer()
         {
-            m_IsLocalPlayer = false;
-            m_ConnectionToServer = null;
             // On a host the server keeps its own view of authority.
             if (!(NetworkServer.active && NetworkServer.localClientActive)) m_HasAuthority = false;
         }
@@ -111,9 +103,9 @@ namespace UnityEngine.Networking
         internal void ResetState()
         {
             m_NetId = NetworkInstanceId.Zero;
-            m_IsServer = m_IsClient = m_IsLocalPlayer = m_HasAuthority = false;
+            m_IsServer = m_IsClient = m_HasAuthority = false;
             m_PlayerId = -1;
-            m_ConnectionToClient = m_ConnectionToServer = null;
+            m_ConnectionToClient = null;
         }
 
         void OnDestroy()
@@ -142,18 +134,9 @@ namespace UnityEngine.Networking
         }
 
         public bool isServer { get { return Identity != null && Identity.isServer; } }
-        public bool isClient { get { return Identity != null && Identity.isClient; } }
-        public bool isLocalPlayer { get { return Identity != null && Identity.isLocalPlayer; } }
         public bool hasAuthority { get { return Identity != null && Identity.hasAuthority; } }
-        public bool localPlayerAuthority { get { return Identity != null && Identity.localPlayerAuthority; } }
-        public NetworkInstanceId netId { get { return Identity == null ? NetworkInstanceId.Zero : Identity.netId; } }
         public short playerControllerId { get { return Identity == null ? (short)-1 : Identity.playerControllerId; } }
-        public NetworkConnection connectionToServer { get { return Identity == null ? null : Identity.connectionToServer; } }
         public NetworkConnection connectionToClient { get { return Identity == null ? null : Identity.connectionToClient; } }
-
-        protected uint syncVarDirtyBits { get { return m_SyncVarDirtyBits; } }
-        public void SetDirtyBit(uint dirtyBit) { m_SyncVarDirtyBits |= dirtyBit; }
-        public void ClearAllDirtyBits() { m_SyncVarDirtyBits = 0; }
 
         public virtual void OnStartServer() { }
         public virtual void OnStartClient() { }
@@ -166,12 +149,6 @@ namespace UnityEngine.Networking
         {
             var s = (NetworkSettingsAttribute)Attribute.GetCustomAttribute(GetType(), typeof(NetworkSettingsAttribute), true);
             return s == null ? Channels.DefaultReliable : s.channel;
-        }
-
-        public virtual float GetNetworkSendInterval()
-        {
-            var s = (NetworkSettingsAttribute)Attribute.GetCustomAttribute(GetType(), typeof(NetworkSettingsAttribute), true);
-            return s == null ? 0.1f : s.sendInterval;
         }
 
         static readonly Dictionary<Type, FieldInfo[]> _syncFields = new Dictionary<Type, FieldInfo[]>();

@@ -10,9 +10,8 @@ namespace UnityEngine.Networking
     [AddComponentMenu("Network/NetworkLobbyManager")]
     public class NetworkLobbyManager : NetworkManager
     {
-        public bool showLobbyGUI { get; set; } = true;
-        public int maxPlayers { get; set; } = 4;
-        public int maxPlayersPerConnection { get; set; } = 1;
+        public int maxPlayers { get; } = 4;
+        public int maxPlayersPerConnection { get; } = 1;
         public int minPlayers { get; set; }
         public NetworkLobbyPlayer lobbyPlayerPrefab { get; set; }
         public GameObject gamePlayerPrefab { get; set; }
@@ -250,13 +249,11 @@ namespace UnityEngine.Networking
         [SyncVar] byte m_Slot;
         [SyncVar] bool m_ReadyToBegin;
 
-        public bool ShowLobbyGUI { get; set; } = true;
         public byte slot { get { return m_Slot; } set { m_Slot = value; } }
         public bool readyToBegin { get { return m_ReadyToBegin; } set { m_ReadyToBegin = value; } }
 
         /// <summary>Tells the server this player is ready to start; when all are, the play scene loads.</summary>
         public void SendReadyToBeginMessage() { SendReady(true); }
-        public void SendNotReadyToBeginMessage() { SendReady(false); }
 
         void SendReady(bool ready)
         {

@@ -17,18 +17,15 @@ namespace UnityEngine.Networking
         static NetworkManager() { Net.Hook(); }
 
         public string networkAddress { get; set; } = "localhost";
-        public int networkPort { get; set; } = 7777;
-        public new bool dontDestroyOnLoad { get; set; } = true;
-        public bool runInBackground { get; set; } = true;
-        public bool autoCreatePlayer { get; set; } = true;
-        public int maxConnections { get; set; } = 4;
-        public GameObject playerPrefab { get; set; }
-        public List<GameObject> spawnPrefabs { get; set; } = new List<GameObject>();
+        public int networkPort { get; } = 7777;
+        public new bool dontDestroyOnLoad { get; } = true;
+        public bool autoCreatePlayer { get; } = true;
+        public GameObject playerPrefab { get; }
+        public List<GameObject> spawnPrefabs { get; } = new List<GameObject>();
         public string offlineScene { get; set; } = "";
-        public string onlineScene { get; set; } = "";
+        public string onlineScene { get; } = "";
 
         [NonSerialized] public NetworkClient client;
-        [NonSerialized] public bool isNetworkActive;
 
         public int numPlayers
         {
@@ -78,7 +75,6 @@ namespace UnityEngine.Networking
             }
             Net.manager = this;
             NetworkServer.Start();
-            isNetworkActive = true;
             OnStartServer();
             string loaded = SceneManager.GetActiveScene().name;
             if (!string.IsNullOrEmpty(onlineScene) && onlineScene != loaded && onlineScene != offlineScene) ServerChangeScene(onlineScene);
@@ -106,7 +102,6 @@ namespace UnityEngine.Networking
         {
             InitializeSingleton();
             Net.manager = this;
-            isNetworkActive = true;
             client = new NetworkClient { manager = this };
             RegisterClientPrefabs();
             client.Connect(networkAddress, networkPort);
@@ -132,7 +127,6 @@ namespace UnityEngine.Networking
             if (!NetworkServer.active) return;
             OnStopServer();
             NetworkServer.Shutdown();
-            isNetworkActive = false;
             networkSceneName = "";
             if (!string.IsNullOrEmpty(offlineScene))
             {
@@ -151,7 +145,6 @@ namespace UnityEngine.Networking
             }
             ClientScene.DestroyAllClientObjects();
             ClientScene.Clear();
-            isNetworkActive = false;
             if (!string.IsNullOrEmpty(offlineScene))
             {
                 networkSceneName = offlineScene;

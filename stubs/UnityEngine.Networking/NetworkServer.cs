@@ -175,14 +175,6 @@ namespace UnityEngine.Networking
             if (id != null) SpawnIdentity(id);
         }
 
-        public static void Spawn(GameObject obj, NetworkHash128 assetId)
-        {
-            NetworkIdentity id = SpawnTarget(obj);
-            if (id == null) return;
-            id.SetDynamicAssetId(assetId);
-            SpawnIdentity(id);
-        }
-
         static void SpawnIdentity(NetworkIdentity id)
         {
             NetworkIdentity known;

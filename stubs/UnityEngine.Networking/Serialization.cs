@@ -1,5 +1,5 @@
-// Stands in for UNET's NetworkWriter, NetworkReader and MessageBase (with the NetworkSystem messages):
-// a real little-endian binary encoding that reads back what was written.
+// Stands in for UNET's NetworkWriter and NetworkReader: a real little-endian binary encoding that reads
+// back what was written.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -22,13 +22,6 @@ namespace UnityEngine.Networking
         int _position;
 
         public NetworkWriter() { }
-        public NetworkWriter(byte[] buffer) { _buffer.AddRange(buffer); }
-
-        public int Position { get { return _position; } }
-        public void SeekZero() { _position = 0; }
-        /// <summary>The bytes written so far.</summary>
-        public byte[] ToArray() { return _buffer.GetRange(0, _position).ToArray(); }
-        public byte[] AsArray() { return ToArray(); }
 
         void Put(byte b)
         {
@@ -75,15 +68,6 @@ namespace UnityEngine.Networking
             Write(id);
         }
         public void Write(NetworkIdentity value) { WritePackedUInt32(value == null || !value.netId.IsSpawnable ? 0u : value.netId.Value); }
-
-        public void Write(MessageBase msg) { msg.Serialize(this); }
-
-        public void WriteBytesAndSize(byte[] buffer, int count)
-        {
-            if (buffer == null || count == 0) { Write((ushort)0); return; }
-            Write((ushort)count);
-            for (int i = 0; i < count; i++) Put(buffer[i]);
-        }
 
         /// <summary>7 bits per byte, low bits first; the high bit says another byte follows.</summary>
         public void WritePackedUInt32(uint value) { WritePackedUInt64(value); }
@@ -135,11 +119,6 @@ namespace UnityEngine.Networking
 
         public NetworkReader() : this(new byte[0]) { }
         public NetworkReader(byte[] buffer) { _buffer = buffer ?? new byte[0]; }
-        public NetworkReader(NetworkWriter writer) : this(writer.ToArray()) { }
-
-        public int Position { get { return _position; } }
-        public int Length { get { return _buffer.Length; } }
-        public void SeekZero() { _position = 0; }
 
         byte Take()
         {
@@ -181,11 +160,6 @@ namespace UnityEngine.Networking
             _position += count;
             return result;
         }
-        public byte[] ReadBytesAndSize()
-        {
-            int count = ReadUInt16();
-            return count == 0 ? new byte[0] : ReadBytes(count);
-        }
 
         public Vector2 ReadVector2() { return new Vector2(ReadSingle(), ReadSingle()); }
         public Vector3 ReadVector3() { return new Vector3(ReadSingle(), ReadSingle(), ReadSingle()); }
@@ -208,13 +182,6 @@ namespace UnityEngine.Networking
         {
             NetworkIdentity id = ReadNetworkIdentity();
             return id == null ? null : id.gameObject;
-        }
-
-        public TMsg ReadMessage<TMsg>() where TMsg : MessageBase, new()
-        {
-            var msg = new TMsg();
-            msg.Deserialize(this);
-            return msg;
         }
 
         public uint ReadPackedUInt32()
@@ -263,33 +230,10 @@ namespace UnityEngine.Networking
             throw new NotSupportedException("UNET cannot deserialize a [SyncVar] of type " + type.FullName);
         }
     }
-
-    public abstract class MessageBase
-    {
-        public virtual void Deserialize(NetworkReader reader) { }
-        public virtual void Serialize(NetworkWriter writer) { }
-    }
 }
 
 namespace UnityEngine.Networking.NetworkSystem
 {
-    public class EmptyMessage : MessageBase { }
-
-    public class IntegerMessage : MessageBase
-    {
-        public int value;
-        public IntegerMessage() { }
-        public IntegerMessage(int v) { value = v; }
-        public override void Deserialize(NetworkReader reader) { value = reader.ReadInt32(); }
-        public override void Serialize(NetworkWriter writer) { writer.Write(value); }
-    }
-
-    public class StringMessage : MessageBase
-    {
-        public string value;
-        public StringMessage() { }
-        public StringMessage(string v) { value = v; }
-        public override void Deserialize(NetworkReader reader) { value = reader.ReadString(); }
-        public override void Serialize(NetworkWriter writer) { writer.Write(value); }
-    }
+    // The game names this namespace in a using.
+    public class EmptyMessage { }
 }

@@ -33,8 +33,6 @@ namespace UnityEngine.UI
 
     public class Shadow : BaseMeshEffect
     {
-        const float MaxDistance = 600f;
-
         [SerializeField] Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
         [SerializeField] Vector2 m_EffectDistance = new Vector2(1f, -1f);
         [SerializeField] bool m_UseGraphicAlpha = true;
@@ -42,27 +40,16 @@ namespace UnityEngine.UI
         public Color effectColor
         {
             get { return m_EffectColor; }
-            set { m_EffectColor = value; if (graphic != null) graphic.SetVerticesDirty(); }
         }
 
-        /// <summary>The shadow's offset, each axis kept within ±600 as Unity does.</summary>
         public Vector2 effectDistance
         {
             get { return m_EffectDistance; }
-            set
-            {
-                value.x = Mathf.Clamp(value.x, -MaxDistance, MaxDistance);
-                value.y = Mathf.Clamp(value.y, -MaxDistance, MaxDistance);
-                if (m_EffectDistance == value) return;
-                m_EffectDistance = value;
-                if (graphic != null) graphic.SetVerticesDirty();
-            }
         }
 
         public bool useGraphicAlpha
         {
             get { return m_UseGraphicAlpha; }
-            set { m_UseGraphicAlpha = value; if (graphic != null) graphic.SetVerticesDirty(); }
         }
 
         /// <summary>Adds an offset, shadow-coloured copy of every triangle, drawn before the original.</summary>

@@ -23,7 +23,7 @@ namespace UnityEngine.EventSystems
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
+    public interface IInitializePotentialDragHandler : IEventSystemHandler { }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
@@ -41,18 +41,13 @@ namespace UnityEngine.EventSystems
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public int pointerId { get; set; }
         public InputButton button { get; set; }
         /// <summary>Screen position of the pointer, in pixels.</summary>
         public Vector2 position { get; set; }
-        /// <summary>Movement since the last event.</summary>
-        public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
         public bool eligibleForClick { get; set; }
-        public bool dragging { get; set; }
     }
 
     /// <summary>The scene's event system: keeps the selected object and sends select/deselect.</summary>
@@ -68,10 +63,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current
         {
             get { return _systems.Count > 0 ? _systems[0] : null; }
-            set
-            {
-                if (_systems.Remove(value)) _systems.Insert(0, value);
-            }
         }
 
         public GameObject currentSelectedGameObject { get { return _selected; } }

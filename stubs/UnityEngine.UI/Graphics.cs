@@ -23,9 +23,6 @@ namespace UnityEngine.UI
         readonly List<UIVertex> _verts = new List<UIVertex>();
         readonly List<int> _indices = new List<int>();
 
-        public int currentVertCount { get { return _verts.Count; } }
-        public int currentIndexCount { get { return _indices.Count; } }
-
         public void Clear() { _verts.Clear(); _indices.Clear(); }
         public void AddVert(UIVertex v) { _verts.Add(v); }
         public void AddTriangle(int idx0, int idx1, int idx2) { _indices.Add(idx0); _indices.Add(idx1); _indices.Add(idx2); }
@@ -45,8 +42,6 @@ namespace UnityEngine.UI
             _verts.AddRange(verts);
             for (int i = 0; i + 2 < verts.Count; i += 3) AddTriangle(start + i, start + i + 1, start + i + 2);
         }
-
-        internal List<UIVertex> Vertices() { return new List<UIVertex>(_verts); }
 
         /// <summary>A quad of the rect in the given colour: four vertices and two triangles.</summary>
         internal void AddQuad(Rect r, Color32 color)
@@ -73,7 +68,6 @@ namespace UnityEngine.UI
         }
 
         [SerializeField] Color m_Color = Color.white;
-        [NonSerialized] List<UIVertex> _mesh = new List<UIVertex>();
 
         public virtual Color color
         {
@@ -82,9 +76,6 @@ namespace UnityEngine.UI
         }
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }
-
-        /// <summary>The vertices of the last rebuild (after the mesh effects).</summary>
-        internal List<UIVertex> mesh { get { return _mesh ?? (_mesh = new List<UIVertex>()); } }
 
         public virtual void SetVerticesDirty()
         {
@@ -127,7 +118,6 @@ namespace UnityEngine.UI
                 foreach (BaseMeshEffect effect in GetComponents<BaseMeshEffect>()) effect.ModifyMesh(vh);
             }
             catch (Exception e) { Player.ReportException(e); }
-            _mesh = vh.Vertices();
         }
     }
 
@@ -186,12 +176,6 @@ namespace UnityEngine.UI
         {
             get { return m_Font; }
             set { if (m_Font == value) return; m_Font = value; SetVerticesDirty(); }
-        }
-
-        public int fontSize
-        {
-            get { return m_FontSize; }
-            set { if (m_FontSize == value) return; m_FontSize = value; SetVerticesDirty(); }
         }
 
         /// <summary>One quad per visible character, half the font size wide, left to right, one row per line.</summary>

@@ -66,7 +66,7 @@ namespace UnityEngine.UI
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         [SerializeField] float m_Spacing;
-        public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
+        public float spacing { get { return m_Spacing; } }
     }
 
     /// <summary>Children are placed left to right from the left edge, spacing apart; a child with an

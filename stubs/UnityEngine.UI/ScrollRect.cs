@@ -23,8 +23,8 @@ namespace UnityEngine.UI
         [NonSerialized] bool _dragging;
         [NonSerialized] Vector2 _pointerStartLocal, _contentStart, _prevPosition;
 
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-        public Vector2 velocity { get { return _velocity; } set { _velocity = value; } }
+        public RectTransform content { get { return m_Content; } }
+        public Vector2 velocity { get { return _velocity; } }
         public void StopMovement() { _velocity = Vector2.zero; }
 
         RectTransform viewRect { get { return m_Viewport != null ? m_Viewport : transform as RectTransform; } }
@@ -34,12 +34,6 @@ namespace UnityEngine.UI
             _dragging = false;
             _velocity = Vector2.zero;
             base.OnDisable();
-        }
-
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            _velocity = Vector2.zero;
         }
 
         public virtual void OnBeginDrag(PointerEventData eventData)

@@ -12,7 +12,6 @@ namespace UnityEngine.UI
     {
         public Sprite highlightedSprite;
         public Sprite pressedSprite;
-        public Sprite disabledSprite;
     }
 
     [RequireComponent(typeof(RectTransform))]

@@ -12,16 +12,10 @@ namespace UnityEngine
     {
         float m_Time, m_Value, m_InTangent, m_OutTangent;
 
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent;
-        }
-
         public float time { get { return m_Time; } set { m_Time = value; } }
         public float value { get { return m_Value; } set { m_Value = value; } }
-        public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
-        public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
+        public float inTangent { get { return m_InTangent; } }
+        public float outTangent { get { return m_OutTangent; } }
     }
 
     [Serializable]
@@ -30,7 +24,6 @@ namespace UnityEngine
         Keyframe[] m_Curve = new Keyframe[0];
 
         public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         /// <summary>A copy of the keys, in time order; setting sorts them.</summary>
         public Keyframe[] keys
@@ -38,21 +31,8 @@ namespace UnityEngine
             get { return (Keyframe[])m_Curve.Clone(); }
             set { m_Curve = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToArray(); }
         }
-        public int length { get { return m_Curve.Length; } }
-        public WrapMode preWrapMode { get; set; } = WrapMode.ClampForever;
-        public WrapMode postWrapMode { get; set; } = WrapMode.ClampForever;
-
-        /// <summary>Adds a key in time order and returns its index, or -1 when a key already has that time.</summary>
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-        public int AddKey(Keyframe key)
-        {
-            if (m_Curve.Any(k => k.time == key.time)) return -1;
-            int index = m_Curve.Count(k => k.time < key.time);
-            var list = m_Curve.ToList();
-            list.Insert(index, key);
-            m_Curve = list.ToArray();
-            return index;
-        }
+        public WrapMode preWrapMode { get; } = WrapMode.ClampForever;
+        public WrapMode postWrapMode { get; } = WrapMode.ClampForever;
 
         public float Evaluate(float time)
         {

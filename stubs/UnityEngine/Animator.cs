@@ -11,21 +11,17 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         readonly int _fullPathHash, _shortNameHash;
-        readonly float _length, _normalizedTime;
+        readonly float _length;
 
-        internal AnimatorStateInfo(string stateName, float length, float normalizedTime)
+        internal AnimatorStateInfo(string stateName, float length)
         {
             _fullPathHash = Animator.StringToHash("Base Layer." + stateName);
             _shortNameHash = Animator.StringToHash(stateName);
             _length = length;
-            _normalizedTime = normalizedTime;
         }
 
         public int fullPathHash { get { return _fullPathHash; } }
-        public int shortNameHash { get { return _shortNameHash; } }
-        public int nameHash { get { return _fullPathHash; } }
         public float length { get { return _length; } }
-        public float normalizedTime { get { return _normalizedTime; } }
         /// <summary>Matches the state's name or its full path ("Base Layer.Name").</summary>
         public bool IsName(string name)
         {
@@ -93,31 +89,14 @@ namespace UnityEngine
         public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
         public void ResetTrigger(int id) { Sync(); _triggers.Remove(id); }
 
-        public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
         public void SetBool(int id, bool value) { if (Sync()) _bools[id] = value; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-        public bool GetBool(int id) { bool v; Sync(); return _bools.TryGetValue(id, out v) && v; }
 
-        public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
-        public void SetFloat(int id, float value) { if (Sync()) _floats[id] = value; }
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-        public float GetFloat(int id) { float v; Sync(); return _floats.TryGetValue(id, out v) ? v : 0f; }
-
-        public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
-        public void SetInteger(int id, int value) { if (Sync()) _ints[id] = value; }
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { int v; Sync(); return _ints.TryGetValue(id, out v) ? v : 0; }
-
-        public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
         public void Play(string stateName, int layer, float normalizedTime)
         {
             if (!Sync() || stateName == null) return;
             int dot = stateName.LastIndexOf('.');
             Enter(dot >= 0 ? stateName.Substring(dot + 1) : stateName, null, normalizedTime);
         }
-        public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
-        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
         public void Play(int stateNameHash, int layer, float normalizedTime) { Play(NameOf(stateNameHash), layer, normalizedTime); }
 
         /// <summary>The current state; an animator that is off answers an empty state, as Unity's does.</summary>
@@ -125,7 +104,7 @@ namespace UnityEngine
         {
             if (!Sync() || _state == null) return default(AnimatorStateInfo);
             float length = Mathf.Max(clipLength, 0f);
-            return new AnimatorStateInfo(_state, length, length > 0f ? _stateTime / length : 0f);
+            return new AnimatorStateInfo(_state, length);
         }
 
         /// <summary>
@@ -186,20 +165,8 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Stands in for a controller with some clips replaced, looked up by the original clip's name.</summary>
+    /// <summary>Stands in for a controller with some clips replaced.</summary>
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
-        readonly Dictionary<string, AnimationClip> _clips = new Dictionary<string, AnimationClip>();
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public AnimationClip this[string name]
-        {
-            get { AnimationClip c; return _clips.TryGetValue(name, out c) ? c : null; }
-            set { _clips[name] = value; }
-        }
-        public AnimationClip this[AnimationClip clip]
-        {
-            get { return this[clip.name]; }
-            set { this[clip.name] = value; }
-        }
     }
 }

@@ -15,8 +15,6 @@ namespace UnityEngine
         float _panStereo;
         public bool loop;
         public bool playOnAwake = true;
-        public bool mute;
-        public float spatialBlend;
         public AudioMixerGroup outputAudioMixerGroup;
 
         [NonSerialized] bool _playing, _paused, _live;
@@ -33,13 +31,6 @@ namespace UnityEngine
         /// <summary>True while the clip (or a one-shot) is playing; false while paused.</summary>
         public bool isPlaying { get { Sync(); return (_playing && !_paused) || _oneShots.Count > 0; } }
 
-        /// <summary>The playback position in seconds.</summary>
-        public float time
-        {
-            get { Sync(); return _time; }
-            set { _time = clip == null ? 0f : Mathf.Clamp(value, 0f, clip.length); }
-        }
-
         public void Play()
         {
             Sync();
@@ -48,12 +39,6 @@ namespace UnityEngine
             _paused = false;
             _time = 0f;
             _delay = 0f;
-        }
-
-        public void PlayDelayed(float delay)
-        {
-            Play();
-            if (_playing) _delay = Mathf.Max(0f, delay);
         }
 
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
@@ -71,9 +56,6 @@ namespace UnityEngine
             _time = _delay = 0f;
             _oneShots.Clear();
         }
-
-        public void Pause() { Sync(); if (_playing) _paused = true; }
-        public void UnPause() { Sync(); _paused = false; }
 
         /// <summary>
         /// Notices enable/disable as Unity does: a source that comes on plays its clip when playOnAwake

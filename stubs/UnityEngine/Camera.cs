@@ -15,12 +15,9 @@ namespace UnityEngine
         public float farClipPlane = 1000f;
         public float depth;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public int cullingMask = -1;
         public RenderTexture targetTexture;
 
-        [NonSerialized] float? _aspect;
-        [NonSerialized] Matrix4x4? _projection, _worldToCamera;
+        [NonSerialized] Matrix4x4? _projection;
 
         static Camera() { ComponentLoop.Ensure(); }
 
@@ -43,33 +40,26 @@ namespace UnityEngine
         {
             get { return new Rect(rect.x * TargetWidth, rect.y * TargetHeight, rect.width * TargetWidth, rect.height * TargetHeight); }
         }
-        public int pixelWidth { get { return (int)pixelRect.width; } }
-        public int pixelHeight { get { return (int)pixelRect.height; } }
 
         public float aspect
         {
             get
             {
-                if (_aspect.HasValue) return _aspect.Value;
                 Rect r = pixelRect;
                 return r.height > 0f ? r.width / r.height : 1f;
             }
-            set { _aspect = value; }
         }
-        public void ResetAspect() { _aspect = null; }
 
         /// <summary>World to camera space: Unity's camera looks down -Z of its own space, ignoring scale.</summary>
         public Matrix4x4 worldToCameraMatrix
         {
             get
             {
-                if (_worldToCamera.HasValue) return _worldToCamera.Value;
                 return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Invert(Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one));
             }
-            set { _worldToCamera = value; }
         }
         public Matrix4x4 cameraToWorldMatrix { get { return Invert(worldToCameraMatrix); } }
-        public void ResetWorldToCameraMatrix() { _worldToCamera = null; }
+        public void ResetWorldToCameraMatrix() { }
 
         /// <summary>The OpenGL-style projection made from the camera's settings, unless one was set.</summary>
         public Matrix4x4 projectionMatrix

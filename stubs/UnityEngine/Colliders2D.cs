@@ -65,21 +65,11 @@ namespace UnityEngine
 
     public class PolygonCollider2D : Collider2D
     {
-        public Vector2[] points { get; set; } = new Vector2[0];
+        public Vector2[] points { get; } = new Vector2[0];
 
         internal override Shape2D Shape()
         {
             return points == null || points.Length < 3 ? null : new Shape2D.Polygon(points.Select(World).ToArray(), true);
-        }
-    }
-
-    public class EdgeCollider2D : Collider2D
-    {
-        public Vector2[] points { get; set; } = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
-
-        internal override Shape2D Shape()
-        {
-            return points == null || points.Length < 2 ? null : new Shape2D.Polygon(points.Select(World).ToArray(), false);
         }
     }
 

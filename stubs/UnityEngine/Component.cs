@@ -12,37 +12,16 @@ namespace UnityEngine
         public GameObject gameObject { get { return _gameObject; } internal set { _gameObject = value; } }
         public Transform transform { get { return _gameObject == null ? null : _gameObject.transform; } }
         public override string name { get { return _gameObject == null ? base.name : _gameObject.name; } set { if (_gameObject != null) _gameObject.name = value; else base.name = value; } }
-        public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
+        public string tag { get { return _gameObject.tag; } }
         public bool CompareTag(string t) { return _gameObject.CompareTag(t); }
 
-        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-        public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
-        public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-        public void GetComponents<T>(List<T> results) { _gameObject.GetComponents(results); }
-        public Component GetComponentInChildren(Type t) { return _gameObject.GetComponentInChildren(t); }
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public Component[] GetComponentsInChildren(Type t) { return _gameObject.GetComponentsInChildren(t); }
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive) { return _gameObject.GetComponentsInChildren(t, includeInactive); }
-        public void GetComponentsInChildren<T>(List<T> results) { _gameObject.GetComponentsInChildren(results); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { _gameObject.GetComponentsInChildren(includeInactive, results); }
-        public Component GetComponentInParent(Type t) { return _gameObject.GetComponentInParent(t); }
         public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>() { return _gameObject.GetComponentsInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
-
-        public void SendMessage(string m) { _gameObject.SendMessage(m); }
-        public void SendMessage(string m, object v) { _gameObject.SendMessage(m, v); }
-        public void SendMessage(string m, SendMessageOptions o) { _gameObject.SendMessage(m, o); }
-        public void SendMessage(string m, object v, SendMessageOptions o) { _gameObject.SendMessage(m, v, o); }
-        public void BroadcastMessage(string m) { _gameObject.BroadcastMessage(m); }
-        public void BroadcastMessage(string m, object v) { _gameObject.BroadcastMessage(m, v); }
-        public void BroadcastMessage(string m, object v, SendMessageOptions o) { _gameObject.BroadcastMessage(m, v, o); }
-        public void SendMessageUpwards(string m, object v = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { _gameObject.SendMessageUpwards(m, v, o); }
     }
 
     public class Behaviour : Component
@@ -67,21 +46,11 @@ namespace UnityEngine
         [NonSerialized] internal readonly List<Coroutine> coroutines = new List<Coroutine>();
         [NonSerialized] internal readonly List<Player.PendingInvoke> invokes = new List<Player.PendingInvoke>();
 
-        public bool useGUILayout { get; set; }
-        public static void print(object message) { Debug.Log(message); }
-
         public void Invoke(string methodName, float time)
         {
             invokes.Add(new Player.PendingInvoke { method = methodName, due = Time.time + time, rate = -1f });
         }
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            invokes.Add(new Player.PendingInvoke { method = methodName, due = Time.time + time, rate = repeatRate });
-        }
         public void CancelInvoke() { invokes.Clear(); }
-        public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
-        public bool IsInvoking() { return invokes.Count > 0; }
-        public bool IsInvoking(string methodName) { return invokes.Exists(i => i.method == methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutine(routine, null); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -92,7 +61,6 @@ namespace UnityEngine
             var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
             return StartCoroutine(e, methodName);
         }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 
         Coroutine StartCoroutine(IEnumerator routine, string methodName)
         {

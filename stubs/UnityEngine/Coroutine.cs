@@ -13,44 +13,8 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float _until;
-        public WaitForSecondsRealtime(float time) { _until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < _until; } }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting { get { return !_predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting { get { return _predicate(); } }
-    }
-
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
-        public bool allowSceneActivation { get; set; }
-    }
 
     public sealed class Coroutine : YieldInstruction
     {

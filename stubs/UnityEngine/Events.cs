@@ -7,9 +7,7 @@ using System.Reflection;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     /// <summary>A call set in the inspector: a method on a target object, with an optional argument.</summary>
     [Serializable]
@@ -49,9 +47,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         public List<PersistentCall> persistentCalls = new List<PersistentCall>();
-        public int GetPersistentEventCount() { return persistentCalls.Count; }
-        public string GetPersistentMethodName(int index) { return persistentCalls[index].method; }
-        public Object GetPersistentTarget(int index) { return persistentCalls[index].target; }
         public void RemoveAllListeners() { ClearRuntime(); }
         internal abstract void ClearRuntime();
         protected void InvokePersistent() { foreach (PersistentCall c in persistentCalls.ToArray()) c.Invoke(); }
@@ -63,42 +58,11 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction> _listeners = new List<UnityAction>();
         List<UnityAction> Listeners { get { return _listeners ?? (_listeners = new List<UnityAction>()); } }
         public void AddListener(UnityAction call) { Listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { Listeners.Remove(call); }
         internal override void ClearRuntime() { Listeners.Clear(); }
         public void Invoke()
         {
             InvokePersistent();
             foreach (UnityAction a in Listeners.ToArray()) a();
-        }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0> : UnityEventBase
-    {
-        [NonSerialized] List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
-        List<UnityAction<T0>> Listeners { get { return _listeners ?? (_listeners = new List<UnityAction<T0>>()); } }
-        public void AddListener(UnityAction<T0> call) { Listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Listeners.Remove(call); }
-        internal override void ClearRuntime() { Listeners.Clear(); }
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent();
-            foreach (UnityAction<T0> a in Listeners.ToArray()) a(arg0);
-        }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0, T1> : UnityEventBase
-    {
-        [NonSerialized] List<UnityAction<T0, T1>> _listeners = new List<UnityAction<T0, T1>>();
-        List<UnityAction<T0, T1>> Listeners { get { return _listeners ?? (_listeners = new List<UnityAction<T0, T1>>()); } }
-        public void AddListener(UnityAction<T0, T1> call) { Listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { Listeners.Remove(call); }
-        internal override void ClearRuntime() { Listeners.Clear(); }
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            InvokePersistent();
-            foreach (UnityAction<T0, T1> a in Listeners.ToArray()) a(arg0, arg1);
         }
     }
 }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -37,11 +36,9 @@ namespace UnityEngine
 
         public Transform transform { get { return _transform; } }
         public GameObject gameObject { get { return this; } }
-        public Scene scene { get { return SceneManager.GetActiveScene(); } }
         internal bool inScene { get { return !isPrefab && !destroyed; } }
 
         public bool activeSelf { get { return _activeSelf; } }
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
         public bool activeInHierarchy
         {
             get { return _activeSelf && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); }
@@ -95,10 +92,8 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return Live().FirstOrDefault(c => type.IsInstanceOfType(c)); }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponent(string type) { return Live().FirstOrDefault(c => c.GetType().Name == type || c.GetType().FullName == type); }
         public Component[] GetComponents(Type type) { return Live().Where(c => type.IsInstanceOfType(c)).ToArray(); }
         public T[] GetComponents<T>() { return Live().OfType<T>().ToArray(); }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
         internal IEnumerable<GameObject> Subtree(bool includeInactive)
         {
@@ -108,14 +103,12 @@ namespace UnityEngine
                 foreach (GameObject g in child.gameObject.Subtree(includeInactive)) yield return g;
         }
 
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
         }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             return Subtree(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray();
@@ -125,11 +118,6 @@ namespace UnityEngine
         {
             return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
         }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
 
         IEnumerable<GameObject> Ancestry()
         {
@@ -140,15 +128,8 @@ namespace UnityEngine
             return Ancestry().Where(g => g.activeInHierarchy || g.isPrefab).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
         }
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            return Ancestry().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
-        }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
@@ -156,17 +137,6 @@ namespace UnityEngine
                 if (c is MonoBehaviour && Player.Call(c, methodName, value)) received = true;
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
-        }
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-        {
-            foreach (GameObject g in Subtree(false).ToArray()) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (GameObject g in Ancestry().ToArray()) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
         }
 
         /// <summary>Finds an active object by name, or by a path of names from a root ("A/B/C").</summary>
@@ -186,7 +156,6 @@ namespace UnityEngine
             }
             return Player.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {

@@ -22,7 +22,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
         public int tapCount { get; set; }
     }
@@ -59,26 +58,11 @@ namespace UnityEngine
         static string Key(KeyCode k) { return "key:" + k; }
         public static bool GetKey(KeyCode key) { return _held.Contains(Key(key)); }
         public static bool GetKeyDown(KeyCode key) { return _down.Contains(Key(key)); }
-        public static bool GetKeyUp(KeyCode key) { return _up.Contains(Key(key)); }
-        public static bool GetKey(string name) { return _held.Contains(name); }
-        public static bool GetKeyDown(string name) { return _down.Contains(name); }
-        public static bool GetKeyUp(string name) { return _up.Contains(name); }
         public static bool GetButton(string buttonName) { return _held.Contains(buttonName); }
-        public static bool GetButtonDown(string buttonName) { return _down.Contains(buttonName); }
-        public static bool GetButtonUp(string buttonName) { return _up.Contains(buttonName); }
         public static float GetAxis(string axisName) { float v; return _axes.TryGetValue(axisName, out v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         public static Vector3 mousePosition { get; internal set; }
-        public static bool anyKey { get { return _held.Count > 0; } }
-        public static bool anyKeyDown { get { return _down.Count > 0; } }
-        public static int touchCount { get { return _touches.Count; } }
         public static Touch[] touches { get { return _touches.ToArray(); } }
-        public static Touch GetTouch(int index) { return _touches[index]; }
-        public static bool multiTouchEnabled { get; set; }
-        public static bool touchSupported { get { return true; } }
-        public static Vector3 acceleration { get { return Vector3.zero; } }
     }
 }

@@ -5,14 +5,6 @@ using System;
 namespace UnityEngine
 {
     [Serializable]
-    public struct JointMotor2D
-    {
-        float m_MotorSpeed, m_MaximumMotorTorque;
-        public float motorSpeed { get { return m_MotorSpeed; } set { m_MotorSpeed = value; } }
-        public float maxMotorTorque { get { return m_MaximumMotorTorque; } set { m_MaximumMotorTorque = value; } }
-    }
-
-    [Serializable]
     public struct JointAngleLimits2D
     {
         float m_LowerAngle, m_UpperAngle;
@@ -32,7 +24,6 @@ namespace UnityEngine
     public class Joint2D : Behaviour
     {
         public Rigidbody2D connectedBody { get; set; }
-        public float breakForce { get; set; } = Mathf.Infinity;
 
         /// <summary>The z angle of this joint's body (or object) less that of the connected body (or the world).</summary>
         internal float RelativeAngle()
@@ -53,10 +44,7 @@ namespace UnityEngine
     {
         [NonSerialized] float? _referenceAngle;
 
-        public bool useMotor { get; set; }
-        public JointMotor2D motor { get; set; } = new JointMotor2D { maxMotorTorque = 10000f };
-        public bool useLimits { get; set; }
-        public JointAngleLimits2D limits { get; set; } = new JointAngleLimits2D { min = 0f, max = 359f };
+        public JointAngleLimits2D limits { get; } = new JointAngleLimits2D { min = 0f, max = 359f };
 
         /// <summary>Degrees turned since the joint first measured the two bodies (Unity's reference angle).</summary>
         public float jointAngle
@@ -72,8 +60,6 @@ namespace UnityEngine
 
     public class WheelJoint2D : AnchoredJoint2D
     {
-        public bool useMotor { get; set; }
-        public JointMotor2D motor { get; set; } = new JointMotor2D { maxMotorTorque = 10000f };
         public JointSuspension2D suspension { get; set; } = new JointSuspension2D { dampingRatio = 0.7f, frequency = 2f, angle = 90f };
     }
 }

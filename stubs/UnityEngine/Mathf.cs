@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
         public const float Epsilon = float.Epsilon;
@@ -15,41 +14,24 @@ namespace UnityEngine
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
         public static float Tan(float f) { return (float)Math.Tan(f); }
-        public static float Asin(float f) { return (float)Math.Asin(f); }
         public static float Acos(float f) { return (float)Math.Acos(f); }
-        public static float Atan(float f) { return (float)Math.Atan(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Abs(float f) { return Math.Abs(f); }
-        public static int Abs(int v) { return Math.Abs(v); }
         public static float Min(float a, float b) { return a < b ? a : b; }
-        public static float Min(params float[] values) { float m = values[0]; foreach (var v in values) m = Math.Min(m, v); return m; }
         public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
-        public static float Max(params float[] values) { float m = values[0]; foreach (var v in values) m = Math.Max(m, v); return m; }
         public static int Max(int a, int b) { return a > b ? a : b; }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-        public static float Exp(float power) { return (float)Math.Exp(power); }
-        public static float Log(float f) { return (float)Math.Log(f); }
-        public static float Log10(float f) { return (float)Math.Log10(f); }
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
-        public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
         public static float Clamp(float value, float min, float max) { return value < min ? min : (value > max ? max : value); }
         public static int Clamp(int value, int min, int max) { return value < min ? min : (value > max ? max : value); }
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
-        public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
-        public static float MoveTowards(float current, float target, float maxDelta)
-        {
-            if (Abs(target - current) <= maxDelta) return target;
-            return current + Sign(target - current) * maxDelta;
-        }
         public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
         public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Abs(t - length); }
         public static float DeltaAngle(float current, float target)
@@ -58,21 +40,11 @@ namespace UnityEngine
             if (d > 180f) d -= 360f;
             return d;
         }
-        public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
         public static float SmoothStep(float from, float to, float t)
         {
             t = Clamp01(t);
             t = -2f * t * t * t + 3f * t * t;
             return to * t + from * (1f - t);
-        }
-        public static bool Approximately(float a, float b)
-        {
-            return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-        }
-        public static bool IsPowerOfTwo(int value) { return (value & (value - 1)) == 0; }
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
-        {
-            return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
         }
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
         {
@@ -101,23 +73,9 @@ namespace UnityEngine
 
         /// <summary>Seeds the generator, so runs are repeatable.</summary>
         public static void InitState(int seed) { _rng = new System.Random(seed); }
-        public static int seed { set { InitState(value); } }
 
         public static float value { get { return (float)_rng.NextDouble(); } }
         public static float Range(float min, float max) { return min + (float)_rng.NextDouble() * (max - min); }
         public static int Range(int min, int max) { return max <= min ? min : _rng.Next(min, max); }
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float a = Range(0f, Mathf.PI * 2f), r = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r);
-            }
-        }
-        public static Vector3 insideUnitSphere
-        {
-            get { Vector2 c = insideUnitCircle; return new Vector3(c.x, c.y, Range(-1f, 1f) * 0f); }
-        }
-        public static Quaternion rotation { get { return Quaternion.Euler(0f, 0f, Range(0f, 360f)); } }
     }
 }

@@ -76,10 +76,7 @@ namespace UnityEngine
         }
 
         public T Call<T>(string methodName, params object[] args) { return Answer<T>(); }
-        public void Call(string methodName, params object[] args) { }
         public T GetStatic<T>(string fieldName) { return Answer<T>(); }
-        public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(); }
-        public void CallStatic(string methodName, params object[] args) { }
         public override string ToString() { return _className; }
     }
 

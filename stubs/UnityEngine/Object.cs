@@ -15,9 +15,7 @@ namespace UnityEngine
         [NonSerialized] internal bool dontDestroyOnLoad;
 
         public virtual string name { get { return _name ?? ""; } set { _name = value; } }
-        public HideFlags hideFlags { get; set; }
         internal void ResetId() { _id = _nextId++; destroyed = false; }
-        public int GetInstanceID() { return _id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override int GetHashCode() { return _id; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed); }
@@ -44,8 +42,6 @@ namespace UnityEngine
         {
             if (Alive(obj)) Player.DestroyNow(obj);
         }
-        public static void DestroyObject(Object obj) { Destroy(obj); }
-        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -59,10 +55,6 @@ namespace UnityEngine
         {
             return Cloner.Clone(original, position, rotation, null, true);
         }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloner.Clone(original, position, rotation, parent, true);
-        }
         public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
         {
@@ -73,15 +65,7 @@ namespace UnityEngine
         {
             return (T)Instantiate((Object)original, position, rotation);
         }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation, parent);
-        }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
-        }
 
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -99,7 +83,4 @@ namespace UnityEngine
         }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSave = 52, HideAndDontSave = 61 }
 }

@@ -17,7 +17,7 @@ namespace UnityEngine
             public Vector3 velocity { get; set; }
             /// <summary>Degrees.</summary>
             public float rotation { get; set; }
-            public float angularVelocity { get; set; }
+            public float angularVelocity { get; }
             /// <summary>Seconds left to live; a particle at zero or below dies on the next step.</summary>
             public float lifetime { get; set; }
             public float startLifetime { get; set; }
@@ -39,7 +39,7 @@ namespace UnityEngine
 
         // Inspector values (Unity's defaults).
         float _duration = 5f;
-        public float duration { get { return _duration; } private set { _duration = value; } }
+        public float duration { get { return _duration; } }
         public bool loop = true;
         public bool playOnAwake = true;
         public bool enableEmission = true;
@@ -64,11 +64,6 @@ namespace UnityEngine
         public EmissionModule emission { get { return new EmissionModule(this); } }
 
         public bool isPlaying { get { Sync(); return _playing && !_paused; } }
-        public bool isPaused { get { Sync(); return _paused; } }
-        public bool isStopped { get { Sync(); return !_playing && !_paused; } }
-        public int particleCount { get { Sync(); return _particles.Count; } }
-        /// <summary>Seconds into the current cycle.</summary>
-        public float time { get { return _time; } set { _time = Mathf.Max(0f, value); } }
 
         IEnumerable<ParticleSystem> Family(bool withChildren)
         {
@@ -79,8 +74,6 @@ namespace UnityEngine
         public void Play(bool withChildren) { foreach (ParticleSystem p in Family(withChildren)) p.PlayThis(); }
         public void Stop() { Stop(true); }
         public void Stop(bool withChildren) { foreach (ParticleSystem p in Family(withChildren)) p.StopThis(); }
-        public void Pause() { Pause(true); }
-        public void Pause(bool withChildren) { foreach (ParticleSystem p in Family(withChildren)) p.PauseThis(); }
         public void Clear() { Clear(true); }
         public void Clear(bool withChildren) { foreach (ParticleSystem p in Family(withChildren)) { p.Sync(); p._particles.Clear(); } }
 
@@ -138,12 +131,6 @@ namespace UnityEngine
             Sync();
             _playing = _paused = _emitting = false;
             _time = 0f;
-        }
-
-        void PauseThis()
-        {
-            Sync();
-            if (_playing || _particles.Count > 0) _paused = true;
         }
 
         /// <summary>

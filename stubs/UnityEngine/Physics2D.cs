@@ -51,7 +51,7 @@ namespace UnityEngine
         /// <summary>Degrees per second.</summary>
         public float angularVelocity { get { return _angularVelocity; } set { _angularVelocity = value; } }
         public float mass { get { return _mass; } set { _mass = Mathf.Max(value, 0.0001f); } }
-        public float drag { get; set; }
+        public float drag { get; }
         public float angularDrag { get; set; } = 0.05f;
         public bool isKinematic { get; set; }
         public RigidbodyConstraints2D constraints { get; set; }
@@ -107,13 +107,12 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
         public float distance { get; internal set; }
-        public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
     /// <summary>What one side of a contact receives; "collider" and "rigidbody" are the other side's.</summary>
     public class Collision2D
     {
-        internal Collider2D collider, otherCollider;
+        internal Collider2D collider;
 
         public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
         public GameObject gameObject { get { return rigidbody != null ? rigidbody.gameObject : collider.gameObject; } }
@@ -164,7 +163,6 @@ namespace UnityEngine
         }
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, Mathf.Infinity, DefaultRaycastLayers); }
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return Raycast(origin, direction, distance, DefaultRaycastLayers); }
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             var best = new RaycastHit2D();
@@ -239,8 +237,8 @@ namespace UnityEngine
 
         static void Notify(Pair p, string message)
         {
-            Send(p.a, message, p.trigger ? (object)p.b : new Collision2D { collider = p.b, otherCollider = p.a });
-            Send(p.b, message, p.trigger ? (object)p.a : new Collision2D { collider = p.a, otherCollider = p.b });
+            Send(p.a, message, p.trigger ? (object)p.b : new Collision2D { collider = p.b });
+            Send(p.b, message, p.trigger ? (object)p.a : new Collision2D { collider = p.a });
         }
 
         /// <summary>Sends to the collider's object and, if different, its rigidbody's object, to disabled scripts too, as Unity does.</summary>

@@ -1,5 +1,5 @@
-// Host-side UI input for the headless player: a tap (Click) and a drag (Drag) on a UI object, sent as
-// the pointer events Unity's input module would send for a touch on that object.
+// Host-side UI input for the headless player: a tap (Click) on a UI object, sent as the pointer events
+// Unity's input module would send for a touch on that object.
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -20,48 +20,6 @@ namespace UnityEngine
             Press(go, e);
             bool clicked = Release(go, e);
             return clicked;
-        }
-
-        /// <summary>
-        /// Drags from one screen point to another over the given number of frames (at least one), playing
-        /// a frame after each move: press, begin drag, one drag event per frame, then release (a click if
-        /// the object pressed is also the one dragged, as Unity sends it) and end drag. Returns whether a
-        /// drag handler (on the object or a parent) received the drag.
-        /// </summary>
-        public static bool Drag(GameObject go, Vector2 from, Vector2 to, int frames = 10)
-        {
-            if (!Reachable(go)) return false;
-            if (frames < 1) frames = 1;
-            PointerEventData e = NewPointer(go, from);
-            Press(go, e);
-            GameObject dragTarget = UIEvents.GetHandler<IDragHandler>(go);
-            e.pointerDrag = dragTarget;
-            if (dragTarget != null)
-            {
-                UIEvents.Execute<IInitializePotentialDragHandler>(dragTarget, h => h.OnInitializePotentialDrag(e));
-                for (int i = 1; i <= frames; i++)
-                {
-                    Vector2 next = Vector2.Lerp(from, to, (float)i / frames);
-                    e.delta = next - e.position;
-                    e.position = next;
-                    if (!e.dragging)
-                    {
-                        UIEvents.Execute<IBeginDragHandler>(dragTarget, h => h.OnBeginDrag(e));
-                        e.dragging = true;
-                    }
-                    // A drag taken by another object than the pressed one cancels the press.
-                    if (e.pointerPress != null && e.pointerPress != dragTarget)
-                    {
-                        UIEvents.Execute<IPointerUpHandler>(e.pointerPress, h => h.OnPointerUp(e));
-                        e.eligibleForClick = false;
-                        e.pointerPress = null;
-                    }
-                    UIEvents.Execute<IDragHandler>(dragTarget, h => h.OnDrag(e));
-                    Step(1);
-                }
-            }
-            Release(go, e);
-            return dragTarget != null;
         }
 
         static bool Reachable(GameObject go)
@@ -89,7 +47,7 @@ namespace UnityEngine
             e.pointerPress = pressed ?? UIEvents.GetHandler<IPointerClickHandler>(go);
         }
 
-        /// <summary>Up to the pressed object, a click when it is still the click handler, end of drag, exit.</summary>
+        /// <summary>Up to the pressed object, a click when it is still the click handler, exit.</summary>
         static bool Release(GameObject go, PointerEventData e)
         {
             bool clicked = false;
@@ -102,8 +60,6 @@ namespace UnityEngine
                     if (b.isActiveAndEnabled && !b.AcceptsClick) clicked = false;
                 UIEvents.Execute<IPointerClickHandler>(clickTarget, h => h.OnPointerClick(e));
             }
-            if (e.pointerDrag != null && e.dragging) UIEvents.Execute<IEndDragHandler>(e.pointerDrag, h => h.OnEndDrag(e));
-            e.dragging = false;
             e.pointerPress = null;
             if (e.pointerEnter != null) UIEvents.ExecuteUpwards<IPointerExitHandler>(e.pointerEnter, h => h.OnPointerExit(e));
             e.pointerEnter = null;

@@ -37,8 +37,6 @@ namespace UnityEngine
         public static TextWriter Log;
         public static readonly List<string> Errors = new List<string>();
         public static readonly List<Exception> Exceptions = new List<Exception>();
-        /// <summary>Set when the game calls Application.Quit.</summary>
-        public static bool QuitRequested;
 
         /// <summary>Application.persistentDataPath; defaults to a folder under the system temp directory.</summary>
         public static string persistentDataPath
@@ -85,7 +83,6 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool pressed) { Input.SetPressed("key:" + key, pressed); }
         public static void SetButton(string name, bool pressed) { Input.SetPressed(name, pressed); }
         public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
-        public static void SetMouse(Vector3 position) { Input.mousePosition = position; }
         public static void SetTouch(int fingerId, Vector2 position, TouchPhase phase)
         {
             Input.SetTouch(new Touch { fingerId = fingerId, position = position, phase = phase, tapCount = 1 });

@@ -1,5 +1,5 @@
 // Stand-in for Unity's renderers (Renderer, SpriteRenderer, MeshRenderer, TrailRenderer,
-// ParticleSystemRenderer), MeshFilter/Mesh, TextMesh and GL: they keep what the game sets and draw nothing.
+// ParticleSystemRenderer), MeshFilter, TextMesh and GL: they keep what the game sets and draw nothing.
 using System;
 
 namespace UnityEngine
@@ -37,8 +37,6 @@ namespace UnityEngine
             }
             set { _sharedMaterial = value; _ownsMaterial = true; }
         }
-
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
     public class SpriteRenderer : Renderer
@@ -46,43 +44,18 @@ namespace UnityEngine
         public Sprite sprite;
         public Color color = Color.white;
         public bool flipX;
-        public bool flipY;
-
-        /// <summary>The sprite's bounds placed by the transform (axis-aligned around the rotated box).</summary>
-        public override Bounds bounds
-        {
-            get
-            {
-                if (sprite == null) return new Bounds(transform.position, Vector3.zero);
-                Bounds local = sprite.bounds;
-                var world = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
-                for (int i = 0; i < 4; i++)
-                {
-                    var corner = new Vector3(i % 2 == 0 ? local.min.x : local.max.x, i < 2 ? local.min.y : local.max.y, 0f);
-                    world.Encapsulate(transform.TransformPoint(corner));
-                }
-                return world;
-            }
-        }
     }
 
     public class MeshRenderer : Renderer { }
     public class TrailRenderer : Renderer { }
     public class ParticleSystemRenderer : Renderer { }
 
-    public class Mesh : Object { }
-
-    public class MeshFilter : Component
-    {
-        public Mesh mesh = new Mesh();
-        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
-    }
+    public class MeshFilter : Component { }
 
     /// <summary>3D text: the text is kept; the MeshRenderer beside it holds the sorting values.</summary>
     public class TextMesh : Component
     {
         public string text = "";
-        public Color color = Color.white;
     }
 
     public static class GL

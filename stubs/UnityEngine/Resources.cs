@@ -21,7 +21,6 @@ namespace UnityEngine
         public static string Root
         {
             get { return _root ?? (_root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources")); }
-            set { _root = value; _cache.Clear(); }
         }
 
         static readonly Type[] ArtTypes =
@@ -108,7 +107,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
         public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
@@ -126,8 +124,6 @@ namespace UnityEngine
         }
 
         public static T GetBuiltinResource<T>(string path) where T : Object { return (T)Placeholder(typeof(T), Path.GetFileNameWithoutExtension(path)); }
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 
     /// <summary>

@@ -71,32 +71,17 @@ namespace UnityEngine
             set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+        public Vector3 up { get { return rotation * Vector3.up; } }
+        public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-        public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(position, rotation, lossyScale); } }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 s = lossyScale, v = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return rotation * Vector3.Scale(lossyScale, v); }
-        public Vector3 InverseTransformVector(Vector3 v)
-        {
-            Vector3 s = lossyScale, r = Quaternion.Inverse(rotation) * v;
-            return new Vector3(Div(r.x, s.x), Div(r.y, s.y), Div(r.z, s.z));
-        }
 
-        public void Translate(Vector3 t) { Translate(t, Space.Self); }
-        public void Translate(Vector3 t, Space space) { position += space == Space.Self ? TransformDirection(t) : t; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public void Translate(float x, float y, float z, Space space) { Translate(new Vector3(x, y, z), space); }
-        public void Translate(Vector3 t, Transform relativeTo) { position += relativeTo != null ? relativeTo.TransformDirection(t) : t; }
         public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
         public void Rotate(Vector3 euler, Space space)
         {
@@ -105,23 +90,13 @@ namespace UnityEngine
             else rotation = q * rotation;
         }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-        public void Rotate(float x, float y, float z, Space space) { Rotate(new Vector3(x, y, z), space); }
-        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-        public void Rotate(Vector3 axis, float angle, Space space)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (space == Space.Self) localRotation = _localRotation * q;
-            else rotation = q * rotation;
-        }
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
             position = point + q * (position - point);
             rotation = q * rotation;
         }
-        public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 worldPosition) { forward = worldPosition - position; }
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp) { LookAt(worldPosition); }
 
         public Transform Find(string n)
         {
@@ -134,11 +109,6 @@ namespace UnityEngine
             return t;
         }
         public Transform FindChild(string n) { return Find(n); }
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t._parent) if (t == p) return true;
-            return false;
-        }
         public int GetSiblingIndex() { return _parent == null ? 0 : _parent.children.IndexOf(this); }
         public void SetSiblingIndex(int index)
         {
@@ -153,9 +123,6 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public enum Edge { Left, Right, Top, Bottom }
-        public enum Axis { Horizontal, Vertical }
-
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
@@ -166,26 +133,12 @@ namespace UnityEngine
             get { return new Vector2(localPosition.x, localPosition.y); }
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
-        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); }
-            set { Vector2 d = value - offsetMin; sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - pivot); }
-        }
         public Vector2 offsetMax
         {
             get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
             set { Vector2 d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); }
         }
         public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            if (axis == Axis.Horizontal) sizeDelta = new Vector2(size, sizeDelta.y); else sizeDelta = new Vector2(sizeDelta.x, size);
-        }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            SetSizeWithCurrentAnchors(edge == Edge.Left || edge == Edge.Right ? Axis.Horizontal : Axis.Vertical, size);
-        }
         public void GetLocalCorners(Vector3[] corners)
         {
             Rect r = rect;

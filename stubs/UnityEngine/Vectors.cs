@@ -12,14 +12,11 @@ namespace UnityEngine
         public static Vector2 zero { get { return new Vector2(0, 0); } }
         public static Vector2 one { get { return new Vector2(1, 1); } }
         public static Vector2 up { get { return new Vector2(0, 1); } }
-        public static Vector2 down { get { return new Vector2(0, -1); } }
         public static Vector2 left { get { return new Vector2(-1, 0); } }
-        public static Vector2 right { get { return new Vector2(1, 0); } }
         public float magnitude { get { return Mathf.Sqrt(x * x + y * y); } }
         public float sqrMagnitude { get { return x * x + y * y; } }
         public Vector2 normalized { get { float m = magnitude; return m > 1E-05f ? this / m : zero; } }
         public void Normalize() { this = normalized; }
-        public void Set(float nx, float ny) { x = nx; y = ny; }
         public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
         public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
         public static float Angle(Vector2 from, Vector2 to)
@@ -29,22 +26,13 @@ namespace UnityEngine
             return Mathf.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
         }
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-        public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) { return a + (b - a) * t; }
-        public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-        {
-            Vector2 d = target - current; float m = d.magnitude;
-            return m <= maxDistanceDelta || m == 0f ? target : current + d / m * maxDistanceDelta;
-        }
         public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
-        public static Vector2 ClampMagnitude(Vector2 v, float max) { return v.sqrMagnitude > max * max ? v.normalized * max : v; }
         public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y)); }
         public static Vector2 Max(Vector2 a, Vector2 b) { return new Vector2(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y)); }
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
         public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-        public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
-        public static Vector2 operator *(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
         public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 9.99999944E-11f; }
         public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
@@ -62,26 +50,15 @@ namespace UnityEngine
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
         public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
-        public float this[int i]
-        {
-            get { return i == 0 ? x : (i == 1 ? y : z); }
-            set { if (i == 0) x = value; else if (i == 1) y = value; else z = value; }
-        }
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
         public static Vector3 up { get { return new Vector3(0, 1, 0); } }
-        public static Vector3 down { get { return new Vector3(0, -1, 0); } }
-        public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
         public static Vector3 right { get { return new Vector3(1, 0, 0); } }
         public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
-        public static Vector3 back { get { return new Vector3(0, 0, -1); } }
         public float magnitude { get { return Mathf.Sqrt(x * x + y * y + z * z); } }
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public Vector3 normalized { get { float m = magnitude; return m > 1E-05f ? this / m : zero; } }
-        public void Normalize() { this = normalized; }
         public void Set(float nx, float ny, float nz) { x = nx; y = ny; z = nz; }
-        public static Vector3 Normalize(Vector3 v) { return v.normalized; }
-        public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
         public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
         public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
         public static float Angle(Vector3 from, Vector3 to)
@@ -91,28 +68,12 @@ namespace UnityEngine
             return Mathf.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
         }
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t) { return Lerp(a, b, t); }
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
         {
             Vector3 d = target - current; float m = d.magnitude;
             return m <= maxDistanceDelta || m == 0f ? target : current + d / m * maxDistanceDelta;
         }
-        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
-        {
-            float vx = currentVelocity.x, vy = currentVelocity.y, vz = currentVelocity.z;
-            var r = new Vector3(Mathf.SmoothDamp(current.x, target.x, ref vx, smoothTime),
-                Mathf.SmoothDamp(current.y, target.y, ref vy, smoothTime), Mathf.SmoothDamp(current.z, target.z, ref vz, smoothTime));
-            currentVelocity = new Vector3(vx, vy, vz);
-            return r;
-        }
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-        public void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
-        public static Vector3 ClampMagnitude(Vector3 v, float max) { return v.sqrMagnitude > max * max ? v.normalized * max : v; }
-        public static Vector3 Project(Vector3 v, Vector3 n) { float d = Dot(n, n); return d < Mathf.Epsilon ? zero : n * Dot(v, n) / d; }
-        public static Vector3 Reflect(Vector3 d, Vector3 n) { return -2f * Dot(n, d) * n + d; }
-        public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z)); }
-        public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z)); }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
@@ -132,12 +93,6 @@ namespace UnityEngine
     {
         public float x, y, z, w;
         public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public static Vector4 zero { get { return new Vector4(); } }
-        public static Vector4 one { get { return new Vector4(1, 1, 1, 1); } }
-        public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0f); }
-        public static implicit operator Vector3(Vector4 v) { return new Vector3(v.x, v.y, v.z); }
-        public static implicit operator Vector4(Vector2 v) { return new Vector4(v.x, v.y, 0f, 0f); }
-        public static implicit operator Vector2(Vector4 v) { return new Vector2(v.x, v.y); }
     }
 
     [Serializable]
@@ -161,11 +116,6 @@ namespace UnityEngine
         }
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float d = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f);
-            return d > 0.999999f ? 0f : Mathf.Acos(d) * 2f * Mathf.Rad2Deg;
-        }
         public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
         public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
         {
@@ -179,12 +129,6 @@ namespace UnityEngine
                 k0 = (float)Math.Sin((1f - t) * th) / sn; k1 = (float)Math.Sin(t * th) / sn;
             }
             return new Quaternion(a.x * k0 + b.x * k1, a.y * k0 + b.y * k1, a.z * k0 + b.z * k1, a.w * k0 + b.w * k1).Normalized();
-        }
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return Slerp(a, b, t); }
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            return angle == 0f ? to : SlerpUnclamped(from, to, Mathf.Min(1f, maxDegreesDelta / angle));
         }
         public static Quaternion FromToRotation(Vector3 from, Vector3 to)
         {
@@ -215,16 +159,8 @@ namespace UnityEngine
                 float ez = (float)Math.Atan2(2f * (w * z + x * y), 1f - 2f * (x * x + z * z)) * Mathf.Rad2Deg;
                 return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
             }
-            set { this = Euler(value); }
         }
         static float Wrap(float a) { a %= 360f; if (a < 0f) a += 360f; if (a >= 359.9999f) a = 0f; return a; }
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            angle = 2f * Mathf.Acos(Mathf.Clamp(w, -1f, 1f)) * Mathf.Rad2Deg;
-            float s = Mathf.Sqrt(1f - w * w);
-            axis = s < 0.0001f ? Vector3.right : new Vector3(x / s, y / s, z / s);
-        }
-        public void Set(float nx, float ny, float nz, float nw) { x = nx; y = ny; z = nz; w = nw; }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
@@ -244,8 +180,6 @@ namespace UnityEngine
                 (xy + wz) * v.x + (1f - (xx + zz)) * v.y + (yz - wx) * v.z,
                 (xz - wy) * v.x + (yz + wx) * v.y + (1f - (xx + yy)) * v.z);
         }
-        public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-        public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
         public bool Equals(Quaternion o) { return x == o.x && y == o.y && z == o.z && w == o.w; }
         public override bool Equals(object o) { return o is Quaternion && Equals((Quaternion)o); }
         public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() ^ z.GetHashCode() ^ w.GetHashCode(); }
@@ -260,29 +194,8 @@ namespace UnityEngine
         public Color(float r, float g, float b) : this(r, g, b, 1f) { }
         public static Color white { get { return new Color(1, 1, 1, 1); } }
         public static Color black { get { return new Color(0, 0, 0, 1); } }
-        public static Color red { get { return new Color(1, 0, 0, 1); } }
-        public static Color green { get { return new Color(0, 1, 0, 1); } }
-        public static Color blue { get { return new Color(0, 0, 1, 1); } }
-        public static Color yellow { get { return new Color(1, 0.92156863f, 0.015686275f, 1); } }
-        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
-        public static Color grey { get { return gray; } }
-        public static Color clear { get { return new Color(0, 0, 0, 0); } }
-        public static Color magenta { get { return new Color(1, 0, 1, 1); } }
-        public static Color cyan { get { return new Color(0, 1, 1, 1); } }
-        public static Color Lerp(Color a, Color b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-        }
-        public static Color operator *(Color c, float d) { return new Color(c.r * d, c.g * d, c.b * d, c.a * d); }
-        public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
-        public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
-        public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
-        public static Color operator /(Color c, float d) { return new Color(c.r / d, c.g / d, c.b / d, c.a / d); }
         public static bool operator ==(Color a, Color b) { return a.Equals(b); }
         public static bool operator !=(Color a, Color b) { return !a.Equals(b); }
-        public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
-        public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
         public bool Equals(Color o) { return r == o.r && g == o.g && b == o.b && a == o.a; }
         public override bool Equals(object o) { return o is Color && Equals((Color)o); }
         public override int GetHashCode() { return r.GetHashCode() ^ g.GetHashCode() ^ b.GetHashCode() ^ a.GetHashCode(); }
@@ -300,7 +213,6 @@ namespace UnityEngine
             return new Color32((byte)Mathf.RoundToInt(Mathf.Clamp01(c.r) * 255f), (byte)Mathf.RoundToInt(Mathf.Clamp01(c.g) * 255f),
                 (byte)Mathf.RoundToInt(Mathf.Clamp01(c.b) * 255f), (byte)Mathf.RoundToInt(Mathf.Clamp01(c.a) * 255f));
         }
-        public static Color32 Lerp(Color32 a, Color32 b, float t) { return Color.Lerp(a, b, t); }
     }
 
     [Serializable]
@@ -308,20 +220,12 @@ namespace UnityEngine
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
-        public float xMin { get { return x; } set { width += x - value; x = value; } }
-        public float yMin { get { return y; } set { height += y - value; y = value; } }
-        public float xMax { get { return x + width; } set { width = value - x; } }
-        public float yMax { get { return y + height; } set { height = value - y; } }
-        public Vector2 position { get { return new Vector2(x, y); } set { x = value.x; y = value.y; } }
-        public Vector2 size { get { return new Vector2(width, height); } set { width = value.x; height = value.y; } }
-        public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
-        public Vector2 min { get { return new Vector2(xMin, yMin); } }
-        public Vector2 max { get { return new Vector2(xMax, yMax); } }
+        public float xMin { get { return x; } }
+        public float yMin { get { return y; } }
+        public float xMax { get { return x + width; } }
+        public float yMax { get { return y + height; } }
+        public Vector2 size { get { return new Vector2(width, height); } }
         public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
-        public bool Contains(Vector3 p) { return Contains((Vector2)p); }
-        public bool Overlaps(Rect o) { return o.xMax > xMin && o.xMin < xMax && o.yMax > yMin && o.yMin < yMax; }
-        public static Rect zero { get { return new Rect(0, 0, 0, 0); } }
         public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
     }
 
@@ -330,31 +234,13 @@ namespace UnityEngine
     {
         public Vector3 center, extents;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-        public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
-        public bool Contains(Vector3 p)
-        {
-            return p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y;
-        }
-        public bool Intersects(Bounds b)
-        {
-            return min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y;
-        }
-        public void Encapsulate(Vector3 p)
-        {
-            Vector3 lo = Vector3.Min(min, p), hi = Vector3.Max(max, p);
-            center = (lo + hi) * 0.5f; extents = (hi - lo) * 0.5f;
-        }
-        public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-        public Vector3 ClosestPoint(Vector3 p) { return Vector3.Min(Vector3.Max(p, min), max); }
+        public Vector3 size { get { return extents * 2f; } }
     }
 
     [Serializable]
     public struct Matrix4x4
     {
         public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
-        public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 }; } }
         public static Matrix4x4 zero { get { return new Matrix4x4(); } }
         public static Matrix4x4 Scale(Vector3 v) { return new Matrix4x4 { m00 = v.x, m11 = v.y, m22 = v.z, m33 = 1 }; }
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -400,15 +286,6 @@ namespace UnityEngine
                     case 12: m30 = value; break; case 13: m31 = value; break; case 14: m32 = value; break; default: m33 = value; break;
                 }
             }
-        }
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        }
-        public Vector3 MultiplyPoint3x4(Vector3 p) { return MultiplyPoint(p); }
-        public Vector3 MultiplyVector(Vector3 p)
-        {
-            return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z, m10 * p.x + m11 * p.y + m12 * p.z, m20 * p.x + m21 * p.y + m22 * p.z);
         }
     }
 }
