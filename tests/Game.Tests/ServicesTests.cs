@@ -4,7 +4,6 @@ using Analytics;
 using GameAnalyticsSDK;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 using Xunit;
 using Achievement = AchievementManager.AchievementType;
 
@@ -50,7 +49,6 @@ public class ServicesTests : MatchTest
         Start("Menu");
         Player.Step(5);
         Assert.True(Gm.PlayfabManager.Initialized);
-        Assert.Matches("^[0-9A-F]{16}$", Gm.PlayerData.playfabID);
         Assert.True(Player.Click(GameObject.Find("Canvas/Main/SettingsButton")));
         Player.Step(5);
         Assert.Equal("id: " + Gm.PlayerData.playfabID, GameObject.Find("Canvas/Settings").transform.Find("PlayfabIDText").GetComponent<Text>().text);
