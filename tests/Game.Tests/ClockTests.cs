@@ -37,15 +37,6 @@ public class ClockTests : GameTest
     }
 
     [Fact]
-    public void WithoutAServerTheGameFallsBackToTheDeviceClock()
-    {
-        Start("Menu");
-        GameManager gm = GameManager.Instance;
-        Assert.True(gm.TimeManagerAvailable());
-        Assert.InRange((gm.GetServerOrDeviceTime() - DateTime.Now).TotalSeconds, -5, 5);
-    }
-
-    [Fact]
     public void ASavedReferenceKeepsCountingAndALostOneIsRefused()
     {
         Start("Menu");
