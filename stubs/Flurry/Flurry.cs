@@ -41,7 +41,6 @@ namespace Analytics
             public string Name { get; private set; }
             public Dictionary<string, string> Parameters { get; private set; }
             internal RecordedEvent(string name, Dictionary<string, string> parameters) { Name = name; Parameters = parameters; }
-            public override string ToString() { return Parameters == null ? Name : Name + " " + string.Join(", ", Parameters); }
         }
 
         // Flurry keeps at most 10 parameters per event.

@@ -22,16 +22,15 @@ namespace GooglePlayGames
     public class PlayGamesPlatform : ISocialPlatform
     {
         static PlayGamesPlatform _instance;
-        readonly LocalUser _user = new LocalUser("g00000000000000000001", "Player");
+        readonly LocalUser _user = new LocalUser("g00000000000000000001");
 
         public static PlayGamesPlatform Instance { get { return _instance ?? (_instance = new PlayGamesPlatform()); } }
         public static bool DebugLogEnabled { get; set; }
-        PlayGamesClientConfiguration _configuration;
 
         public static void InitializeInstance(PlayGamesClientConfiguration configuration)
         {
             Player.LogCall("PlayGamesPlatform", "InitializeInstance()");
-            _instance = new PlayGamesPlatform { _configuration = configuration };
+            _instance = new PlayGamesPlatform();
         }
 
         public static PlayGamesPlatform Activate()

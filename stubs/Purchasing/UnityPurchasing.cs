@@ -2,7 +2,7 @@
 // configured products on the next frame; every purchase is answered on the next frame as unpaid
 // (OnPurchaseFailed with PaymentDeclined) unless a test called StandardPurchasingModule.ApproveNextPurchaseForTest().
 // The store plays Google Play's part (store-specific ids and receipts in Google Play's form). It has no price
-// list: a product comes with no price or currency, its title is its product id and its description is empty.
+// list: a product comes with no price or currency, and its title is its product id.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,7 +43,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
     }
 
     public interface IStoreListener
@@ -92,30 +91,26 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type)
+        public ProductDefinition(string id, string storeSpecificId)
         {
             this.id = id;
             this.storeSpecificId = storeSpecificId;
-            this.type = type;
         }
         public string id { get; private set; }
         public string storeSpecificId { get; private set; }
-        public ProductType type { get; private set; }
     }
 
     public class ProductMetadata
     {
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+        public ProductMetadata(string priceString, string title, string currencyCode, decimal localizedPrice)
         {
             localizedPriceString = priceString;
             localizedTitle = title;
-            localizedDescription = description;
             isoCurrencyCode = currencyCode;
             this.localizedPrice = localizedPrice;
         }
         public string localizedPriceString { get; private set; }
         public string localizedTitle { get; private set; }
-        public string localizedDescription { get; private set; }
         public string isoCurrencyCode { get; private set; }
         public decimal localizedPrice { get; private set; }
     }
@@ -131,7 +126,6 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
         public bool availableToPurchase { get; internal set; }
-        public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
         public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
         public override string ToString() { return definition.id; }
@@ -167,7 +161,7 @@ namespace UnityEngine.Purchasing
         {
             string storeId = (storeIDs == null ? null : storeIDs.For(GooglePlay.Name)) ?? id;
             products.RemoveAll(p => p.id == id);
-            products.Add(new ProductDefinition(id, storeId, type));
+            products.Add(new ProductDefinition(id, storeId));
             return this;
         }
     }
@@ -178,7 +172,7 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             Product[] products = builder.products
-                .Select(d => new Product(d, new ProductMetadata(null, d.id, "", null, 0m)))
+                .Select(d => new Product(d, new ProductMetadata(null, d.id, null, 0m)))
                 .ToArray();
             Player.NextFrame(() =>
             {
@@ -190,7 +184,7 @@ namespace UnityEngine.Purchasing
     }
 
     /// <summary>The store behind the controller: it answers purchases on the next frame.</summary>
-    class LocalStore : IStoreController, IExtensionProvider, IAppleExtensions
+    class LocalStore : IStoreController, IExtensionProvider
     {
         static int _transactions;
         readonly IStoreListener _listener;
@@ -204,8 +198,6 @@ namespace UnityEngine.Purchasing
         }
 
         public ProductCollection products { get { return _products; } }
-
-        public void InitiatePurchase(string productId) { InitiatePurchase(_products.WithID(productId)); }
 
         public void InitiatePurchase(Product product)
         {
@@ -252,7 +244,6 @@ namespace UnityEngine.Purchasing
             string signature;
             using (var sha = SHA256.Create()) signature = Convert.ToBase64String(sha.ComputeHash(Encoding.UTF8.GetBytes(json)));
             string payload = new JObject { { "json", json }, { "signature", signature } }.ToString(Formatting.None);
-            product.transactionID = order;
             product.receipt = new JObject
             {
                 { "Store", GooglePlay.Name },
@@ -265,12 +256,6 @@ namespace UnityEngine.Purchasing
         {
             object self = this;
             return self is T ? (T)self : default(T);
-        }
-
-        /// <summary>Nothing was bought that could be restored: answers success on the next frame.</summary>
-        public void RestoreTransactions(Action<bool> callback)
-        {
-            Player.NextFrame(() => { if (callback != null) callback(true); });
         }
     }
 }

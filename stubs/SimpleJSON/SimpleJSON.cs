@@ -82,7 +82,5 @@ namespace SimpleJSON
             var node = o as JSONNode;
             return ReferenceEquals(o, null) || (!ReferenceEquals(node, null) && node._token.Type == JTokenType.Null);
         }
-
-        public override string ToString() { return _token.ToString(Formatting.None); }
     }
 }

@@ -9,13 +9,7 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
 {
-    public interface IUserProfile
-    {
-        string userName { get; }
-        string id { get; }
-    }
-
-    public interface ILocalUser : IUserProfile
+    public interface ILocalUser
     {
         void Authenticate(Action<bool> callback);
         bool authenticated { get; }
@@ -30,8 +24,7 @@ namespace UnityEngine.SocialPlatforms
     /// <summary>A user of this device: signing in always succeeds, on the next frame.</summary>
     class LocalUser : ILocalUser
     {
-        internal LocalUser(string id, string userName) { this.id = id; this.userName = userName; }
-        public string userName { get; private set; }
+        internal LocalUser(string id) { this.id = id; }
         public string id { get; private set; }
         public bool authenticated { get; private set; }
 
@@ -49,7 +42,7 @@ namespace UnityEngine.SocialPlatforms
     /// <summary>Unity's default platform; it keeps achievements on this device.</summary>
     public class Local : ISocialPlatform
     {
-        readonly LocalUser _user = new LocalUser("0", "Player");
+        readonly LocalUser _user = new LocalUser("0");
         public ILocalUser localUser { get { return _user; } }
 
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)

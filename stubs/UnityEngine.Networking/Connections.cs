@@ -46,14 +46,12 @@ namespace UnityEngine.Networking
         public int hostId = -1;
         public int connectionId = -1;
         public bool isReady;
-        public string address;
 
         public NetworkConnection() { }
-        internal NetworkConnection(Kind kind, int connectionId, string address)
+        internal NetworkConnection(Kind kind, int connectionId)
         {
             this.kind = kind;
             this.connectionId = connectionId;
-            this.address = address;
             hostId = kind == Kind.LocalToClient || kind == Kind.LocalToServer ? -1 : 0;
             m_Connected = true;
         }

@@ -35,7 +35,7 @@ namespace UnityEngine.Networking
 
         internal void ConnectLocal(NetworkConnection serverSide)
         {
-            connection = new NetworkConnection(NetworkConnection.Kind.LocalToServer, serverSide.connectionId, "localServer");
+            connection = new NetworkConnection(NetworkConnection.Kind.LocalToServer, serverSide.connectionId);
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace UnityEngine.Networking
         /// </summary>
         public void Connect(string serverIp, int serverPort)
         {
-            connection = new NetworkConnection(NetworkConnection.Kind.RemoteServer, 1, serverIp);
+            connection = new NetworkConnection(NetworkConnection.Kind.RemoteServer, 1);
             connection.SetConnected(false);
             m_Connecting = true;
             m_ConnectDeadline = Time.realtimeSinceStartup + ConnectTimeout;
@@ -324,17 +324,6 @@ namespace UnityEngine.Networking
             id.SetDynamicAssetId(assetId);
             AddObject(netId, id);
             return go;
-        }
-
-        /// <summary>What a client does when the server destroys an object: its unspawn handler, or Destroy.</summary>
-        internal static void UnSpawnFromServer(NetworkIdentity id)
-        {
-            NetworkHash128 assetId = id.assetId;
-            GameObject go = id.gameObject;
-            Net.Forget(id);
-            UnSpawnDelegate unspawn;
-            if (s_UnspawnHandlers.TryGetValue(assetId, out unspawn)) unspawn(go);
-            else Object.Destroy(go);
         }
 
         /// <summary>The client stopped: its objects and players are gone; the registered prefabs and handlers stay.</summary>

@@ -111,17 +111,17 @@ namespace UnityEngine.Networking
 
         internal static NetworkConnection AddLocalConnection()
         {
-            var conn = new NetworkConnection(NetworkConnection.Kind.LocalToClient, 0, "localClient");
+            var conn = new NetworkConnection(NetworkConnection.Kind.LocalToClient, 0);
             s_Connections[0] = conn;
             localClientActive = true;
             return conn;
         }
 
-        internal static NetworkConnection AddRemoteConnection(string address)
+        internal static NetworkConnection AddRemoteConnection()
         {
             int id = 1;
             while (id < s_Connections.Count && s_Connections[id] != null) id++;
-            var conn = new NetworkConnection(NetworkConnection.Kind.RemoteClient, id, address);
+            var conn = new NetworkConnection(NetworkConnection.Kind.RemoteClient, id);
             if (id == s_Connections.Count) s_Connections.Add(conn); else s_Connections[id] = conn;
             return conn;
         }

@@ -9,7 +9,6 @@ namespace UnityEngine.Networking
 {
     internal static class Remote
     {
-        internal const string PeerAddress = "::ffff:127.0.0.2";
         internal const string DefaultHostAddress = "::ffff:127.0.0.3";
         internal const int DefaultPacketRate = 60;
 
@@ -21,9 +20,7 @@ namespace UnityEngine.Networking
 
         sealed class RemoteHost
         {
-            public string address;
             public string broadcastData;
-            public bool ready;
             public NetworkClient client;
             public uint nextNetId = 1;
             public NetworkLobbyPlayer lobbyPlayer;
@@ -41,11 +38,11 @@ namespace UnityEngine.Networking
 
         // ---- A remote peer joins this process's host ----
 
-        internal static NetworkConnection AddPeer(bool readyToBegin)
+        internal static NetworkConnection AddPeer()
         {
             if (!NetworkServer.active) throw new InvalidOperationException("AddRemotePeer: no server is running; start a host first.");
             if (peer != null && peer.isConnected) throw new InvalidOperationException("AddRemotePeer: a remote peer is already connected.");
-            NetworkConnection conn = NetworkServer.AddRemoteConnection(PeerAddress);
+            NetworkConnection conn = NetworkServer.AddRemoteConnection();
             peer = conn;
             NetworkManager m = Net.manager;
             if (m == null) return conn;
@@ -56,7 +53,7 @@ namespace UnityEngine.Networking
                 Net.Deliver(() => m.OnServerReady(conn));
                 if (conn.isConnected && m.autoCreatePlayer) Net.Deliver(() => m.OnServerAddPlayer(conn, 0));
                 var lobby = m as NetworkLobbyManager;
-                if (conn.isConnected && readyToBegin && lobby != null) Net.Deliver(() => lobby.PeerReadyToBegin(conn));
+                if (conn.isConnected && lobby != null) Net.Deliver(() => lobby.PeerReadyToBegin(conn));
             }
             return conn;
         }
@@ -68,10 +65,10 @@ namespace UnityEngine.Networking
 
         // ---- This process's client joins a remote host ----
 
-        internal static void StartHost(string address, bool readyToBegin, string broadcastData)
+        internal static void StartHost(string broadcastData)
         {
             StopHost();
-            _host = new RemoteHost { address = address, ready = readyToBegin, broadcastData = broadcastData };
+            _host = new RemoteHost { broadcastData = broadcastData };
         }
 
         internal static void StopHost()
@@ -92,7 +89,7 @@ namespace UnityEngine.Networking
         {
             address = data = null;
             if (_host == null || _host.client != null) return false;
-            address = _host.address;
+            address = DefaultHostAddress;
             data = _host.broadcastData ?? listener.ServerData(address);
             return true;
         }
@@ -145,7 +142,7 @@ namespace UnityEngine.Networking
                 {
                     GameObject go = SpawnPlayer(lobby.lobbyPlayerPrefab.gameObject, false, 0);
                     _host.lobbyPlayer = go == null ? null : go.GetComponent<NetworkLobbyPlayer>();
-                    if (_host.lobbyPlayer != null) EnterLobby(lobby, _host.lobbyPlayer, 0, _host.ready);
+                    if (_host.lobbyPlayer != null) EnterLobby(lobby, _host.lobbyPlayer, 0, true);
                 }
                 return;
             }
@@ -224,13 +221,6 @@ namespace UnityEngine.Networking
         {
             if (!Joined()) throw new InvalidOperationException("RemoteSpawn: no client is connected to a remote host.");
             return ClientScene.SpawnFromServer(assetId, position, new NetworkInstanceId(_host.nextNetId++));
-        }
-
-        internal static void UnSpawn(GameObject obj)
-        {
-            if (!Joined()) throw new InvalidOperationException("RemoteUnSpawn: no client is connected to a remote host.");
-            NetworkIdentity id = obj == null ? null : obj.GetComponent<NetworkIdentity>();
-            if (id != null && id.isClient) ClientScene.UnSpawnFromServer(id);
         }
     }
 }

@@ -9,11 +9,11 @@ namespace UnityEngine
         /// <summary>
         /// A second device joins the running host: a connection (id 1) opens on the server,
         /// OnServerConnect runs, the peer reports ready and gets its player (with a lobby manager,
-        /// a lobby player in a free slot; readyToBegin then marks it ready, which starts the play
+        /// a lobby player in a free slot, marked ready, which starts the play
         /// scene when every lobby player is ready). Its objects live in this process with
         /// isLocalPlayer false. Throws when no server runs or a peer is already connected.
         /// </summary>
-        public static NetworkConnection AddRemotePeer(bool readyToBegin = true) { return Remote.AddPeer(readyToBegin); }
+        public static NetworkConnection AddRemotePeer() { return Remote.AddPeer(); }
 
         /// <summary>The remote peer leaves: its slot in NetworkServer.connections empties and OnServerDisconnect runs.</summary>
         public static void RemoveRemotePeer() { Remote.RemovePeer(); }
@@ -23,14 +23,14 @@ namespace UnityEngine
 
         /// <summary>
         /// Another device hosts a match and waits for a player: NetworkDiscovery clients hear its
-        /// broadcast (from the given address), and NetworkManager.StartClient connects to it on the
-        /// next frame. The host's player and ours are then spawned here (isServer false); with
-        /// readyToBegin its lobby player is ready, so ours being ready starts the play scene. Its
+        /// broadcast, and NetworkManager.StartClient connects to it on the
+        /// next frame. The host's player and ours are then spawned here (isServer false);
+        /// its lobby player is ready, so ours being ready starts the play scene. Its
         /// broadcast carries broadcastData (by default what the hearing discovery itself would send).
         /// </summary>
-        public static void StartRemoteHost(string address = Remote.DefaultHostAddress, bool readyToBegin = true, string broadcastData = null)
+        public static void StartRemoteHost(string broadcastData = null)
         {
-            Remote.StartHost(address, readyToBegin, broadcastData);
+            Remote.StartHost(broadcastData);
         }
 
         /// <summary>The remote host goes away: a client connected to it gets OnClientDisconnect.</summary>
@@ -39,13 +39,10 @@ namespace UnityEngine
         /// <summary>The remote host spawns an object on our client: the registered prefab or spawn handler for the asset id makes it.</summary>
         public static GameObject RemoteSpawn(NetworkHash128 assetId, Vector3 position) { return Remote.Spawn(assetId, position); }
 
-        /// <summary>The remote host destroys an object it spawned on our client: its unspawn handler runs, or it is destroyed.</summary>
-        public static void RemoteUnSpawn(GameObject obj) { Remote.UnSpawn(obj); }
-
         /// <summary>Whether ClientScene has a spawn handler registered for the asset id.</summary>
         public static bool IsSpawnHandlerRegistered(NetworkHash128 assetId) { return ClientScene.HasSpawnHandler(assetId); }
 
         /// <summary>Packets per second heard from the remote side (NetworkTransport.GetPacketReceivedRate); 0 makes the link go quiet.</summary>
-        public static int RemotePacketRate { get { return Remote.packetRate; } set { Remote.packetRate = value; } }
+        public static int RemotePacketRate { set { Remote.packetRate = value; } }
     }
 }
