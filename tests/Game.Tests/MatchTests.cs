@@ -14,6 +14,8 @@ public class MatchTests : MatchTest
         Play(GameMode.Classic);
         Assert.True(Car(2).AIControlled);
         Assert.Null(GameObject.Find("HUD/KothModeUI"));
+        ParticleSystem stars = Object.FindObjectOfType<VictoryStars>().GetComponent<ParticleSystem>();
+        Assert.False(stars.isPlaying);
 
         HitHelmet(1, Car(2).Body.gameObject);
         for (int i = 0; i < 5; i++)
@@ -22,6 +24,7 @@ public class MatchTests : MatchTest
 
         Assert.Equal(new[] { "P2 1", "P1 1", "P1 2", "P1 3", "P1 4", "P1 5 wins" }, Events.Where(e => e.StartsWith("P")));
         Assert.Equal("GameEnded", Events.Last());
+        Assert.True(stars.isPlaying);
         Serializer.Statistics saved = Saved().statistics;
         Assert.Equal(1, saved.gamesPlayed1PScore);
         Assert.Equal(1, saved.gamesWon1PScore);
