@@ -58,15 +58,17 @@ public static class Everyplay
     /// <summary>The finished recordings, oldest first, as the REST calls answer them (the stand-in's local video table).</summary>
     public static IList<JObject> RecordedVideos { get { return Videos.AsReadOnly(); } }
 
+    /// <summary>The table's file in the save folder (which a test may change between starts).</summary>
+    static string FilePath { get { return Path.Combine(Application.persistentDataPath, FileName); } }
+
     /// <summary>The table, read from the save folder when first needed after a start.</summary>
     static List<JObject> Videos
     {
         get
         {
             if (_videos != null) return _videos;
-            string path = Path.Combine(Application.persistentDataPath, FileName);
-            _videos = File.Exists(path)
-                ? JsonConvert.DeserializeObject<List<JObject>>(File.ReadAllText(path), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None })
+            _videos = File.Exists(FilePath)
+                ? JsonConvert.DeserializeObject<List<JObject>>(File.ReadAllText(FilePath), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None })
                 : new List<JObject>();
             return _videos;
         }
@@ -134,7 +136,7 @@ public static class Everyplay
             { "metadata", JObject.FromObject(_metadata) }
         });
         _metadata.Clear();
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, FileName), JsonConvert.SerializeObject(Videos, Formatting.Indented));
+        File.WriteAllText(FilePath, JsonConvert.SerializeObject(Videos, Formatting.Indented));
     }
 
     /// <summary>Metadata goes to the recording being made, or when none is, to the next one; it ends with that recording.</summary>
