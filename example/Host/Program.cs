@@ -133,7 +133,8 @@ static class Program
     /// The other device of an online match: "peer join" joins our host, "peer host [mode] [version]"
     /// hosts a game that our search finds (by default of our mode and version), "peer leave" drops its
     /// link. As the server of a game we joined: "peer spawn <asset> <x> <y>" spawns an object here,
-    /// "peer move <path> <x> <y>" sends where that object's bodies are (its first body at x y),
+    /// "peer move <path> <x> <y>" moves it there (its first body at x y; it is sent where it stands
+    /// every interval of its syncer while the link is heard),
     /// "peer rate <n>" sets the packets per second we hear from it. "peer <method> [args]" is a message
     /// it sends: the method runs on its player object here, or, for the RPCs its server sends to ours,
     /// on ours (e.g. "peer CmdSetControls 1"; int arrays as 1,2,3, vectors as x,y).
@@ -176,24 +177,14 @@ static class Program
     }
 
     /// <summary>
-    /// The peer's syncer of the object sends where its bodies are: as they were spawned, moved so that
-    /// the first is at x y. It sends each 0.05 s (AdvancedSyncTransform's interval) for 0.15 s; as the
-    /// object is drawn 0.1 s behind, it is then there.
+    /// The peer's server moves the object so that its first body is at x y; as it sends each 0.05 s
+    /// (AdvancedSyncTransform's interval) and the object is drawn 0.1 s behind, it is there 0.15 s later.
     /// </summary>
     static void PeerMove(string path, float x, float y)
     {
         GameObject go = Find(path);
-        SyncTransform sync = go.GetComponent<SyncTransform>();
-        const BindingFlags inside = BindingFlags.Instance | BindingFlags.NonPublic;
-        var spawned = (SyncTransform.TransformInfo[])typeof(SyncTransform).GetField("startTransforms", inside).GetValue(sync);
-        float[] zero = new float[spawned.Length];
-        object[] positions = { spawned.Select(b => b.position.x - spawned[0].position.x + x).ToArray(),
-            spawned.Select(b => b.position.y - spawned[0].position.y + y).ToArray(), spawned.Select(b => b.rotation).ToArray(), zero, zero };
-        for (int i = 0; i < 3; i++)
-        {
-            typeof(SyncTransform).GetMethod("RpcProvidePositionToClient", inside).Invoke(sync, positions);
-            Player.Step(3);
-        }
+        Player.RemoteMove(go, new Vector2(x, y));
+        Player.Step(9);
         Vector3 at = go.GetComponentInChildren<Rigidbody2D>().transform.position;
         Console.WriteLine(path + " at " + at.x.ToString("F0") + " " + at.y.ToString("F0"));
     }

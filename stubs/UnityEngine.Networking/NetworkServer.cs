@@ -47,6 +47,7 @@ namespace UnityEngine.Networking
         {
             NetworkClient.Tick();
             NetworkDiscovery.Tick();
+            Remote.Tick();
         }
 
         internal static int NextHostId() { return _nextHostId++; }

@@ -2,7 +2,9 @@
 // peer that joins this process's host, or a remote host that this process's client joins. Driven
 // by the host-side calls in Player.Networking.cs.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine.Networking
@@ -25,6 +27,19 @@ namespace UnityEngine.Networking
             public uint nextNetId = 1;
             public NetworkLobbyPlayer lobbyPlayer;
             public GameObject gamePlayer;
+            public readonly List<ServerObject> objects = new List<ServerObject>();
+        }
+
+        /// <summary>
+        /// An object the remote host spawned here, where its server has it. That device runs this
+        /// game, whose SyncTransform sends the object's bodies every transmitInterval for as long as
+        /// it lives (found by name, as this stand-in is built without the game).
+        /// </summary>
+        sealed class ServerObject
+        {
+            public Component sync;
+            public float[] x, y, rotation;
+            public float next;
         }
 
         static Remote() { Net.Hook(); }
@@ -220,7 +235,49 @@ namespace UnityEngine.Networking
         internal static GameObject Spawn(NetworkHash128 assetId, Vector3 position)
         {
             if (!Joined()) throw new InvalidOperationException("RemoteSpawn: no client is connected to a remote host.");
-            return ClientScene.SpawnFromServer(assetId, position, new NetworkInstanceId(_host.nextNetId++));
+            GameObject go = ClientScene.SpawnFromServer(assetId, position, new NetworkInstanceId(_host.nextNetId++));
+            Component sync = go == null ? null : go.GetComponents<Component>().FirstOrDefault(c => c.GetType().GetMethod(SendPositions, Inside) != null);
+            if (sync != null) _host.objects.Add(new ServerObject { sync = sync });
+            return go;
+        }
+
+        const string SendPositions = "RpcProvidePositionToClient";
+        const BindingFlags Inside = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>The server moves the object: its bodies keep their places around the first, which is put at x y.</summary>
+        internal static void Move(GameObject go, Vector2 at)
+        {
+            ServerObject o = _host == null ? null : _host.objects.FirstOrDefault(s => s.sync != null && s.sync.gameObject == go);
+            if (o == null) throw new ArgumentException("RemoteMove: " + go.name + " was not spawned by the remote host.");
+            if (o.x == null) Place(o);
+            float dx = at.x - o.x[0], dy = at.y - o.y[0];
+            o.x = o.x.Select(v => v + dx).ToArray();
+            o.y = o.y.Select(v => v + dy).ToArray();
+        }
+
+        /// <summary>Where the server has the bodies at first: where they stand here once the object has started.</summary>
+        static void Place(ServerObject o)
+        {
+            Rigidbody2D[] bodies = o.sync.GetComponentsInChildren<Rigidbody2D>();
+            o.x = bodies.Select(b => b.transform.position.x).ToArray();
+            o.y = bodies.Select(b => b.transform.position.y).ToArray();
+            o.rotation = bodies.Select(b => b.transform.rotation.eulerAngles.z).ToArray();
+        }
+
+        /// <summary>Each frame: while the link is heard, every live object's positions go out when its interval is up, with no velocity.</summary>
+        internal static void Tick()
+        {
+            if (!Joined()) return;
+            _host.objects.RemoveAll(o => o.sync == null);
+            if (packetRate <= 0) return;
+            foreach (ServerObject o in _host.objects.ToArray())
+            {
+                if (Time.realtimeSinceStartup < o.next) continue;
+                if (o.x == null) Place(o);
+                float[] zero = new float[o.x.Length];
+                Net.Deliver(() => o.sync.GetType().GetMethod(SendPositions, Inside).Invoke(o.sync, new object[] { o.x, o.y, o.rotation, zero, zero }));
+                o.next = Time.realtimeSinceStartup + (float)o.sync.GetType().GetField("transmitInterval").GetValue(o.sync);
+            }
         }
     }
 }

@@ -39,6 +39,9 @@ namespace UnityEngine
         /// <summary>The remote host spawns an object on our client: the registered prefab or spawn handler for the asset id makes it.</summary>
         public static GameObject RemoteSpawn(NetworkHash128 assetId, Vector3 position) { return Remote.Spawn(assetId, position); }
 
+        /// <summary>The remote host moves an object it spawned: from now on it sends the object's first body at x y, the others around it.</summary>
+        public static void RemoteMove(GameObject go, Vector2 at) { Remote.Move(go, at); }
+
         /// <summary>Whether ClientScene has a spawn handler registered for the asset id.</summary>
         public static bool IsSpawnHandlerRegistered(NetworkHash128 assetId) { return ClientScene.HasSpawnHandler(assetId); }
 

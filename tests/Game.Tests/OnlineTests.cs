@@ -165,15 +165,6 @@ public class OnlineTests : MatchTest
         Assert.Empty(Player.Exceptions);
     }
 
-    /// <summary>Every synced body of the car where the remote host has it: where it is now.</summary>
-    static void SendPositions(AdvancedSyncTransform sync)
-    {
-        float[] x = sync.GetComponentsInChildren<Rigidbody2D>().Select(b => b.transform.position.x).ToArray();
-        float[] y = sync.GetComponentsInChildren<Rigidbody2D>().Select(b => b.transform.position.y).ToArray();
-        float[] zero = new float[x.Length];
-        Send(sync, "RpcProvidePositionToClient", x, y, zero, zero, zero);
-    }
-
     [Fact]
     public void AJoinedGameThatGoesQuietPausesAndRaisesTheLagFlag()
     {
@@ -191,13 +182,9 @@ public class OnlineTests : MatchTest
         Player.RemoteSpawn(NetworkHash128.Parse("Car2"), new Vector3(300, -200, 0));
         Player.Step();
         Assert.Equal(new[] { 1, 2 }, Scene.cars.Select(c => c.id));
-        AdvancedSyncTransform[] syncs = Scene.cars.Select(c => c.GetComponent<AdvancedSyncTransform>()).ToArray();
         GameObject flag = GameObject.Find("HUD/NetworkLagIndicator").GetComponent<NetworkLagIndicator>().lagIndicatorImageObj;
-        for (int i = 0; i < 40; i++)
-        {
-            foreach (AdvancedSyncTransform sync in syncs) SendPositions(sync);
-            Player.Step(3);
-        }
+        // Its cars stand still, and it keeps sending where they are.
+        Player.Step(240);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(flag.activeSelf);
 
@@ -210,11 +197,7 @@ public class OnlineTests : MatchTest
 
         // The link is back: play goes on, and the flag goes three seconds later.
         Player.RemotePacketRate = 60;
-        for (int i = 0; i < 80; i++)
-        {
-            foreach (AdvancedSyncTransform sync in syncs) SendPositions(sync);
-            Player.Step(3);
-        }
+        Player.Step(240);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(flag.activeSelf);
 
