@@ -227,12 +227,8 @@ public class StaticDataObjects
 		PoolMission(25, MissionPoolType.Classic, "collect_x_items", Mission.EndConditionType.CollectItems, 3, 150, delegate(Mission m)
 			{
 				// A new star appears where the last one was taken; the third wins the round.
-				m.collectableLayouts = new string[]{ "Stars3" };
-				m.collectableObject = "Star";
+				CollectThreeStars(m);
 				m.collectablesSpawnInOrder = true;
-				m.roundSettingsOverride.winByCollectingItems = true;
-				m.roundSettingsOverride.itemsToCollect = 3;
-				m.roundSettingsOverride.spawnEnemies = 0;
 				m.rewards = new Mission.Reward[]{ new Mission.Reward(Mission.RewardType.Coins, 150, 0), new Mission.Reward(Mission.RewardType.Level, 2, 0) };
 			}),
 		PoolMission(26, MissionPoolType.Classic, "smash_x_helmets_in_the_dark", Mission.EndConditionType.SmashHelmets, 2, 150, delegate(Mission m)
@@ -245,14 +241,7 @@ public class StaticDataObjects
 			}),
 		PoolMission(106, MissionPoolType.Christmas, "smash_x_helmets", Mission.EndConditionType.SmashHelmets, 3, 150, null),
 		PoolMission(113, MissionPoolType.Christmas, "score_x_points", Mission.EndConditionType.KothScore, 4, 150, null),
-		PoolMission(120, MissionPoolType.Christmas, "collect_x_items", Mission.EndConditionType.CollectItems, 3, 200, delegate(Mission m)
-			{
-				m.collectableLayouts = new string[]{ "Stars3" };
-				m.collectableObject = "Star";
-				m.roundSettingsOverride.winByCollectingItems = true;
-				m.roundSettingsOverride.itemsToCollect = 3;
-				m.roundSettingsOverride.spawnEnemies = 0;
-			}),
+		PoolMission(120, MissionPoolType.Christmas, "collect_x_items", Mission.EndConditionType.CollectItems, 3, 200, CollectThreeStars),
 		PoolMission(124, MissionPoolType.Christmas, "defeat_krampus", Mission.EndConditionType.KillSpecificEnemy, 1, 300, delegate(Mission m)
 			{
 				// Krampus (car 88) comes first, then small cars in turn; he takes three hits, and
@@ -271,14 +260,7 @@ public class StaticDataObjects
 			{
 				m.roundSettingsOverride.headLightsOn = true;
 			}),
-		PoolMission(302, MissionPoolType.Halloween, "collect_x_items", Mission.EndConditionType.CollectItems, 3, 150, delegate(Mission m)
-			{
-				m.collectableLayouts = new string[]{ "Stars3" };
-				m.collectableObject = "Star";
-				m.roundSettingsOverride.winByCollectingItems = true;
-				m.roundSettingsOverride.itemsToCollect = 3;
-				m.roundSettingsOverride.spawnEnemies = 0;
-			}),
+		PoolMission(302, MissionPoolType.Halloween, "collect_x_items", Mission.EndConditionType.CollectItems, 3, 150, CollectThreeStars),
 		PoolMission(303, MissionPoolType.Halloween, "smash_x_helmets", Mission.EndConditionType.SmashHelmets, 4, 200, null),
 		PoolMission(401, MissionPoolType.Dinosaurs, "smash_x_helmets", Mission.EndConditionType.SmashHelmets, 2, 100, null),
 		PoolMission(402, MissionPoolType.Dinosaurs, "score_x_points", Mission.EndConditionType.KothScore, 3, 150, null),
@@ -288,14 +270,7 @@ public class StaticDataObjects
 				// The saucer over this arena pulls the cars up with its beam.
 				m.levelPool = new ArrayList{ 50 };
 			}),
-		PoolMission(510, MissionPoolType.Aliens, "collect_x_items", Mission.EndConditionType.CollectItems, 3, 150, delegate(Mission m)
-			{
-				m.collectableLayouts = new string[]{ "Stars3" };
-				m.collectableObject = "Star";
-				m.roundSettingsOverride.winByCollectingItems = true;
-				m.roundSettingsOverride.itemsToCollect = 3;
-				m.roundSettingsOverride.spawnEnemies = 0;
-			}),
+		PoolMission(510, MissionPoolType.Aliens, "collect_x_items", Mission.EndConditionType.CollectItems, 3, 150, CollectThreeStars),
 		PoolMission(511, MissionPoolType.Aliens, "smash_x_helmets", Mission.EndConditionType.SmashHelmets, 4, 200, delegate(Mission m)
 			{
 				m.levelPool = new ArrayList{ 50 };
@@ -348,6 +323,16 @@ public class StaticDataObjects
 			if(action != null)
 				action(m);
 		});
+	}
+
+	/// <summary>A collect mission: three stars of the "Stars3" layout win the round, with no enemies.</summary>
+	static void CollectThreeStars(Mission m)
+	{
+		m.collectableLayouts = new string[]{ "Stars3" };
+		m.collectableObject = "Star";
+		m.roundSettingsOverride.winByCollectingItems = true;
+		m.roundSettingsOverride.itemsToCollect = 3;
+		m.roundSettingsOverride.spawnEnemies = 0;
 	}
 
 	/// <summary>
