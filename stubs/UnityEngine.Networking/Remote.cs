@@ -38,6 +38,7 @@ namespace UnityEngine.Networking
         sealed class ServerObject
         {
             public Component sync;
+            public MethodInfo send;
             public float[] x, y, rotation;
             public float next;
         }
@@ -237,7 +238,7 @@ namespace UnityEngine.Networking
             if (!Joined()) throw new InvalidOperationException("RemoteSpawn: no client is connected to a remote host.");
             GameObject go = ClientScene.SpawnFromServer(assetId, position, new NetworkInstanceId(_host.nextNetId++));
             Component sync = go == null ? null : go.GetComponents<Component>().FirstOrDefault(c => c.GetType().GetMethod(SendPositions, Inside) != null);
-            if (sync != null) _host.objects.Add(new ServerObject { sync = sync });
+            if (sync != null) _host.objects.Add(new ServerObject { sync = sync, send = sync.GetType().GetMethod(SendPositions, Inside) });
             return go;
         }
 
@@ -275,7 +276,7 @@ namespace UnityEngine.Networking
                 if (Time.realtimeSinceStartup < o.next) continue;
                 if (o.x == null) Place(o);
                 float[] zero = new float[o.x.Length];
-                Net.Deliver(() => o.sync.GetType().GetMethod(SendPositions, Inside).Invoke(o.sync, new object[] { o.x, o.y, o.rotation, zero, zero }));
+                Net.Deliver(() => o.send.Invoke(o.sync, new object[] { o.x, o.y, o.rotation, zero, zero }));
                 o.next = Time.realtimeSinceStartup + (float)o.sync.GetType().GetField("transmitInterval").GetValue(o.sync);
             }
         }
