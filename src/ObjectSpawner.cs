@@ -46,8 +46,8 @@ public class ObjectSpawner : MonoBehaviour {
 
                 if (NetworkServer.active)
                 {
-					// Both Ufo kinds register under the same "Ufo" id.
-					ClientScene.RegisterPrefab(spawnedObject, NetworkHash128.Parse("Ufo"));
+					// Each kind registers under its own name, so clients can tell a Ufo from an EvilUfo.
+					ClientScene.RegisterPrefab(spawnedObject, NetworkHash128.Parse(itemToSpawn.ToString()));
                     NetworkServer.Spawn(spawnedObject);
                 }
             }

@@ -132,7 +132,7 @@ public class TurretBehaviour : MonoBehaviour
                 bss.originalPosition = bullet.transform.position;
                 bss.originalRotation = bullet.transform.rotation.z;
                 bss.originalVelocity = velocity;
-                ClientScene.RegisterPrefab(bullet, NetworkHash128.Parse("BlueBullet"));
+                ClientScene.RegisterPrefab(bullet, NetworkHash128.Parse(_transform.localScale.x > 0 ? blueBulletPrefab.name : blueBulletPrefab.name.Replace("Blue", "Red")));
                 NetworkServer.Spawn(bullet);
             }
 

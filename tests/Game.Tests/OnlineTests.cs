@@ -49,7 +49,7 @@ public class OnlineTests : MatchTest
     /// No game is heard within the search time, so this device hosts; a peer joins with one car, one
     /// helmet and one arena, and the first round's cars are spawned after the countdown.
     /// </summary>
-    static void HostAndPeerJoins(string button)
+    static void HostAndPeerJoins(string button, int car = 1)
     {
         SearchFromThe2PScreen(button);
         for (int i = 0; i < 400 && !NetworkServer.active; i++)
@@ -58,7 +58,7 @@ public class OnlineTests : MatchTest
         Player.AddRemotePeer();
         Player.Step();
         Assert.Equal("Game", SceneManager.GetActiveScene().name);
-        Send(Peer, "CmdClientInitialized", new[] { 1 }, new[] { 3 }, new[] { 1 });
+        Send(Peer, "CmdClientInitialized", new[] { car }, new[] { 3 }, new[] { 1 });
         Player.Step(2);
         Send(Peer, "CmdReadyForCars");
         Player.Step(250);
@@ -103,6 +103,20 @@ public class OnlineTests : MatchTest
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
         Assert.False(NetworkServer.active);
         Assert.NotNull(GameObject.Find("Canvas/Main"));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void TheRedTurretsBulletsSpawnUnderTheRedBulletsAssetId()
+    {
+        // The peer has only car 3, a turret car, which it plays as red player 2.
+        HostAndPeerJoins("WifiButton", 3);
+        Assert.Equal(3, Car(2).id);
+        Player.Step(300);
+        NetworkHash128 red = Resources.Load<GameObject>("Car Prefab Parts/RedBullet").GetComponent<NetworkIdentity>().assetId;
+        BulletBehaviour[] fired = Object.FindObjectsOfType<BulletBehaviour>();
+        Assert.NotEmpty(fired);
+        Assert.All(fired, b => Assert.Equal(red, b.GetComponent<NetworkIdentity>().assetId));
         Assert.Empty(Player.Exceptions);
     }
 
