@@ -22,6 +22,11 @@ public class MultiplayerInfoScreen : MonoBehaviour
     /// </summary>
     bool _backClickedAlready;
 
+    /// <summary>
+    /// The running countdown: a later screen restarts it, so matchmaking starts once.
+    /// </summary>
+    Coroutine _countdown;
+
     void OnEnable()
     {
         if (winText != null)
@@ -61,7 +66,8 @@ public class MultiplayerInfoScreen : MonoBehaviour
         mainText.font = SingletonBase<LocalizationManager>.Instance.GetCurrentFontFamily();
 
         // After 5 seconds the screen returns to the default state and searches for a new opponent.
-        StartCoroutine(CountdownToMatchmaking(5f));
+        if (_countdown != null) StopCoroutine(_countdown);
+        _countdown = StartCoroutine(CountdownToMatchmaking(5f));
 
         if(showWinMessage == true && winText != null)
         {
@@ -86,6 +92,11 @@ public class MultiplayerInfoScreen : MonoBehaviour
         if(downloadButton != null)
         {
             downloadButton.SetActive(false);
+        }
+
+        if (winText != null)
+        {
+            winText.SetActive(false);
         }
     }
 
@@ -121,7 +132,8 @@ public class MultiplayerInfoScreen : MonoBehaviour
         mainText.text = SingletonBase<LocalizationManager>.Instance.GetString("network_error");
         mainText.font = SingletonBase<LocalizationManager>.Instance.GetCurrentFontFamily();
 
-        StartCoroutine(CountdownToMatchmaking(5f));
+        if (_countdown != null) StopCoroutine(_countdown);
+        _countdown = StartCoroutine(CountdownToMatchmaking(5f));
     }
 
     public void OnclickDownload()
