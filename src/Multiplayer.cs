@@ -312,8 +312,7 @@ public class Multiplayer : NetworkBehaviour {
 		// Make sure to sync the rotation for the player
 		sync.playerNumber = 1;
 		// Both car syncers are collected so RegisterHelmetHit can average how far each is through
-		// its sync frame. The list is never cleared in this class, so it keeps syncers from
-		// earlier rounds.
+		// its sync frame. UnspawnCar takes each out again.
 		playerCarSyncers.Add (sync);
 		if (GameManager.Instance.multiplayerSettings.multiplayerMode == GameManager.MultiplayerMode.Football) {
 			_footballSceneScript.cars.Add (carScript);
@@ -434,6 +433,7 @@ public class Multiplayer : NetworkBehaviour {
 	void UnspawnCar(GameObject car) {
 		CarBehavior brain = car.GetComponent<CarBehavior> ();
 		_scene.cars.Remove(brain);
+		playerCarSyncers.Remove(car.GetComponent<AdvancedSyncTransform> ());
 		Destroy (car);
 	}
 

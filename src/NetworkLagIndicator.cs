@@ -37,6 +37,7 @@ public class NetworkLagIndicator : MonoBehaviour
     void OnEnable()
     {
         lagIndicatorImageObj.SetActive(false);
+        _showingLagIndicator = false;
         // Swaps sprites every 40 counted frames. OnDisable stops this routine, so each enable
         // starts a fresh one.
         _spriteSwitchRoutine = StartCoroutine(SwitchSpriteEveryNFrames(40));

@@ -148,7 +148,8 @@ public class SyncTransform : NetworkBehaviour
                 child.transform.position = end;
                 child.transform.rotation = Quaternion.Euler(0, 0, endAngle);
 
-                snap = false;
+                // Cleared at the last body, so every body snaps.
+                snap = i < children.Count - 1;
             }
             else
             {
