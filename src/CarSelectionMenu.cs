@@ -369,7 +369,7 @@ public class CarSelectionMenu : MenuScreenBase {
 			chooseHelmetButton.GetComponent<SoundButton>().spriteState = st;
 			chooseHelmetButton.GetComponent<Image>().sprite = helmetUpImage;
 			scrollViewCarsBlue.SetActive(true);
-			scrollViewCarsRed.SetActive(true);
+			scrollViewCarsRed.SetActive(!_gman.matchSettings.p2AIOn);
 			scrollViewHelmetsBlue.SetActive(false);
 			scrollViewHelmetsRed.SetActive(false);
 
@@ -383,7 +383,7 @@ public class CarSelectionMenu : MenuScreenBase {
 			scrollViewCarsBlue.SetActive(false);
 			scrollViewCarsRed.SetActive(false);
 			scrollViewHelmetsBlue.SetActive(true);
-			scrollViewHelmetsRed.SetActive(true);
+			scrollViewHelmetsRed.SetActive(!_gman.matchSettings.p2AIOn);
 		}
 
 	}

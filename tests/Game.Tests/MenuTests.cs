@@ -204,6 +204,25 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void AgainstTheCpuTheHelmetButtonSwapsOnlyPlayerOnesListsUntilPlayerTwoJoins()
+    {
+        OpenMenu();
+        Press("Canvas/Main/PlayButton");
+        Press("Canvas/ModeSelection/ClassicButton");
+        Press(CarSelection + "ChooseHelmetButton");
+        Find(CarSelection + "ScrollViewHelmetsBlue");
+        Assert.Null(GameObject.Find(CarSelection + "ScrollViewHelmetsRed"));
+        Press(CarSelection + "ChooseHelmetButton");
+        Find(CarSelection + "ScrollViewCarsBlue");
+        Assert.Null(GameObject.Find(CarSelection + "ScrollViewCarsRed"));
+
+        Press(CarSelection + "TapToJoinButton");
+        Press(CarSelection + "ChooseHelmetButton");
+        Find(CarSelection + "ScrollViewHelmetsRed");
+        Assert.Null(GameObject.Find(CarSelection + "ScrollViewCarsRed"));
+    }
+
+    [Fact]
     public void ALockedCarOrArenaOnAnyListBlocksPlay()
     {
         OpenMenu();
