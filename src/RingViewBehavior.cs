@@ -196,10 +196,10 @@ public abstract class RingViewBehavior : TouchArea
 	   }
 	   else
 	   {
-		   // Without wrapping, only the lower bound is clamped. An index above the last item is
-		   // still possible while the list is springing past the end.
+		   // Without wrapping, the index is clamped to the items, as the list may spring past either
+		   // end.
 		   _currentItem =
-			   Mathf.Max((int) (Mathf.Floor(_currentPosition - _springLength)/_distanceBetweenItems + 0.5f), 0);
+			   Mathf.Min(Mathf.Max((int) (Mathf.Floor(_currentPosition - _springLength)/_distanceBetweenItems + 0.5f), 0), itemCount - 1);
 	   }
 		if (_scrollState == ScrollState.Sliding)
 		{
@@ -250,10 +250,12 @@ public abstract class RingViewBehavior : TouchArea
 		else if(_scrollState == ScrollState.EnteringSpring)
 		{
 			// While the remaining momentum, scaled to spring units, still reaches past the bound,
-			// the list keeps coasting outward at half the sliding rate. The pair of conditions is
-			// written so that the overshoot side is the opposite of the delta's sign.
+			// the list keeps coasting outward at half the sliding rate. A fling back inward from
+			// past a bound coasts until it is that far inside it.
 			if ((((_currentPosition - _scrollMaxPosition) > _swipingDelta/MAX_SCROLL_SWIPING_DELTA*_springLength) && _swipingDelta < 0)
-		    || (((_currentPosition - _scrollMinPosition) < _swipingDelta/MAX_SCROLL_SWIPING_DELTA*_springLength) && _swipingDelta > 0))
+		    || (((_currentPosition - _scrollMinPosition) < _swipingDelta/MAX_SCROLL_SWIPING_DELTA*_springLength) && _swipingDelta > 0)
+		    || (_currentPosition > _scrollMaxPosition && (_currentPosition - _scrollMaxPosition) < _swipingDelta/MAX_SCROLL_SWIPING_DELTA*_springLength)
+		    || (_currentPosition < _scrollMinPosition && (_currentPosition - _scrollMinPosition) > _swipingDelta/MAX_SCROLL_SWIPING_DELTA*_springLength))
 			{
 				_swipingDelta -= _swipingDelta * Time.deltaTime * 3;
 				_currentPosition += _swipingDelta * Time.deltaTime *30;
@@ -532,6 +534,7 @@ public abstract class RingViewBehavior : TouchArea
 		_swipeLastPosition = _swipeStartPosition;
 		_swipeStartListPosition = _currentPosition;
 		_fingerIdleCounter = 0;
+		_deltaDataCount = 0;
 		_scrollState = ScrollState.None;
 		_fingerIdleCounterEnabled = true;
 	}

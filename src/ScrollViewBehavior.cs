@@ -325,9 +325,12 @@ public abstract class ScrollViewBehavior : TouchArea
         else if (_scrollState == ScrollState.EnteringSpring)
         {
             // Keeps coasting into the spring until the momentum-scaled distance past the edge is
-            // reached, then turns into a return whose starting momentum matches the overshoot.
+            // reached, then turns into a return whose starting momentum matches the overshoot. A
+            // fling back inward from past an edge coasts until it is that far inside it.
             if ((_currentPosition - _scrollMaxPosition > _swipingDelta/MAX_SCROLL_SWIPING_DELTA * _springLength && _swipingDelta < 0)
-                || (_currentPosition - _scrollMinPosition < _swipingDelta/MAX_SCROLL_SWIPING_DELTA * _springLength && _swipingDelta > 0))
+                || (_currentPosition - _scrollMinPosition < _swipingDelta/MAX_SCROLL_SWIPING_DELTA * _springLength && _swipingDelta > 0)
+                || (_currentPosition > _scrollMaxPosition && _currentPosition - _scrollMaxPosition < _swipingDelta/MAX_SCROLL_SWIPING_DELTA * _springLength)
+                || (_currentPosition < _scrollMinPosition && _currentPosition - _scrollMinPosition > _swipingDelta/MAX_SCROLL_SWIPING_DELTA * _springLength))
             {
                 _swipingDelta -= _swipingDelta * Time.deltaTime * 3;
                 _currentPosition += _swipingDelta * Time.deltaTime * 30;
@@ -597,6 +600,7 @@ public abstract class ScrollViewBehavior : TouchArea
         _swipeStartListPosition = _currentPosition;
         
         _fingerIdleCounter = 0;
+        _deltaDataCount = 0;
         _scrollState = ScrollState.None;
 
         _fingerIdleCounterEnabled = true;

@@ -150,6 +150,33 @@ public class MissionTests : MenuMatchTest
     }
 
     [Fact]
+    public void ATapOnTheSlidingPoolRingStopsItOnThePoolItShows()
+    {
+        OpenMenu();
+        Press("Canvas/Main/PlayButton");
+        Press("Canvas/ModeSelection/MissionButton");
+        // A fling: the finger lifts while still moving, so the ring slides on.
+        Vector2 at = Find("Canvas/MissionMenu/Ring").transform.position;
+        Player.SetTouch(1, at, TouchPhase.Began);
+        Player.Step();
+        for (int i = 1; i <= 4; i++)
+        {
+            Player.SetTouch(1, at + Vector2.left * 20 * i, TouchPhase.Moved);
+            Player.Step();
+        }
+        Player.SetTouch(1, at + Vector2.left * 80, TouchPhase.Ended);
+        Player.Step(2);
+
+        Player.SetTouch(1, at, TouchPhase.Began);
+        Player.Step();
+        string shown = Text("Canvas/MissionMenu/Title");
+        Player.SetTouch(1, at, TouchPhase.Ended);
+        Player.Run(2f);
+        Assert.Equal(shown, Text("Canvas/MissionMenu/Title"));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
     public void ALockedPoolOpensForItsPriceAndALockedMissionCannotBeStartedButCanBeSkippedTo()
     {
         OpenMenu();
