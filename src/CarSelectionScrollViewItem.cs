@@ -25,14 +25,13 @@ public class CarSelectionScrollViewItem : ScrollViewItem
     private MenuHandler _menuHandlerScript;
 
     /// <summary>
-    /// Elapsed time is divided by timeScale so frames keep turning while the game is paused or
-    /// slowed; a timeScale of 0 would divide by zero.
+    /// Elapsed time is unscaled so frames keep turning while the game is paused or slowed.
     /// </summary>
     private void Update()
     {
         if (rotate)
         {
-            _timer += Time.deltaTime / Time.timeScale;
+            _timer += Time.unscaledDeltaTime;
             if (_timer >= _rotateInterval)
             {
                 _timer = 0;

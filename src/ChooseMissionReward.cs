@@ -147,6 +147,8 @@ public class ChooseMissionReward : MonoBehaviour
         _gman.SaveGame();
         AnalyticsController.Event("Reward collected", new[] { "Mission" }, new System.Collections.Generic.Dictionary<string, string>() { { "Double Reward", "true" } });
 
+        _gman.showFlyingCoins = true;
+
         GoToMenu();
     }
 

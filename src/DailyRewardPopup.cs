@@ -78,6 +78,7 @@ public class DailyRewardPopup : PopupBase
 
 		base.OnDisable ();
 		StopAllCoroutines();
+		_showingBubble = false;
 
 		Vector2 v;
 

@@ -64,7 +64,7 @@ public class MissionPoolItem: MonoBehaviour
 				// don't animate in step.
 				animator.Play(animator.GetCurrentAnimatorStateInfo(0).fullPathHash,
 					0,
-					Random.Range(0, animator.GetCurrentAnimatorStateInfo(0).length));
+					Random.Range(0f, 1f));
 			}
 		}
 		if (_previousBgScreenImage != null) {

@@ -63,10 +63,9 @@ public class PopupBase : MonoBehaviour
 
     protected virtual void OnDisable ()
     {
-        // Uses the field set in Start, not the lazy property, so a popup disabled before Start
-        // logs an error.
-        if ( _menuHandlerScript != null ) {
-            _menuHandlerScript.PopupDismissed( this );
+        // The lazy property, so a popup disabled before Start is still reported.
+        if ( MenuHandlerScript != null ) {
+            MenuHandlerScript.PopupDismissed( this );
         } else {
             Debug.LogError("PopupBase:OnDisable  _menuHandlerScript was null");
         }

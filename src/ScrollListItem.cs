@@ -26,9 +26,9 @@ public class ScrollListItem : MonoBehaviour {
 	{
 		if (rotate)
 		{
-			// Dividing by timeScale keeps the frames cycling at real-time speed when the game is
-			// slowed. This value is infinite when timeScale is 0.
-			_timer += Time.deltaTime / Time.timeScale;
+			// Unscaled time keeps the frames cycling at real-time speed when the game is slowed or
+			// paused.
+			_timer += Time.unscaledDeltaTime;
 
 			if (_timer >= _rotateInterval)
 			{

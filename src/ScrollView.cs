@@ -272,7 +272,7 @@ public class ScrollView : ScrollRect
             {
                 snappingToItem = false;
             }
-            else if (snapDir == -1 && panelPosition > targetPosOffset || snapDir == 1 && panelPosition < targetPosOffset)
+            else if (snapDir == -1 && panelPosition < targetPosOffset || snapDir == 1 && panelPosition > targetPosOffset)
             {
                 snappingToItem = false;
 				content.localPosition = VectorToPanelPos(FloatToVector(targetPosOffset));
@@ -348,10 +348,10 @@ public class ScrollView : ScrollRect
 	private int GetLoopingIndex(int i)
 	{
 		// With looping, children holds two extra copies at each end. The first two map to the last
-		// real items and the last two map to the first ones. With 10 children, index 0 gives 5, 1
-		// gives 6, 8 gives 1, 9 gives 0 and 5 gives 3.
-		if (i == 0) return children.Length - 5;
-		if (i == 1) return children.Length - 4;
+		// real items and the last two map to the first ones. With 10 children, index 0 gives 4, 1
+		// gives 5, 8 gives 0, 9 gives 1 and 5 gives 3.
+		if (i == 0) return children.Length - 6;
+		if (i == 1) return children.Length - 5;
 		if (i == children.Length - 1) return 1;
 		if (i == children.Length - 2) return 0;
 		i -= 2;

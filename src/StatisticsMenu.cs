@@ -305,9 +305,7 @@ public class StatisticsMenu : MenuScreenBase {
             rightTile.GetComponent<RectTransform>().anchoredPosition = new Vector2(0.5f, imageHeight / 2 - headerHeight - (i * labelTileHeight));
             Text[] rightTileTexts = rightTile.GetComponentsInChildren<Text>();
             rightTileTexts[0].text = statiscticsValues[(2 * i) + 1].FieldValue;
-            // The right title is passed through localization again, while the left title is used
-            // as already localized.
-            rightTileTexts[1].text = SingletonBase<LocalizationManager>.Instance.GetString(statisticValues[(2 * i) + 1].FieldTitle);
+            rightTileTexts[1].text = statisticValues[(2 * i) + 1].FieldTitle;
             tilePrefabReferences.Add(rightTile);
 
             Debug.Log("right tile value: " + rightTileTexts[0].text);
@@ -354,12 +352,13 @@ public class StatisticsMenu : MenuScreenBase {
 
         // free up memory
         Destroy(screenShot);
+        Destroy(rTex);
 
         // save it as a png file
         if (this.saveScreenShot) {
             // Written one level above the persistent data path, with a timestamp in the name so
             // each capture gets its own file.
-            File.WriteAllBytes(Application.persistentDataPath + "/../ScreenShot-" + System.DateTime.Now.ToString("dd-MM-yyyy-hh-mm-ss") + ".png", bytes);
+            File.WriteAllBytes(Application.persistentDataPath + "/../ScreenShot-" + System.DateTime.Now.ToString("dd-MM-yyyy-HH-mm-ss") + ".png", bytes);
         }
 
         // Every capture object made above is destroyed so repeated captures don't pile up.
