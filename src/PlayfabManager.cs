@@ -51,11 +51,6 @@ public class PlayfabManager
         {
             playfabId = result.PlayFabId;
             SingletonBase<GameManager>.Instance.PlayerData.playfabID = result.PlayFabId;
-            // Initialized is set and the event raised before loginResult is assigned, so handlers
-            // still see the previous value (NA on first login).
-            Initialized = true;
-            if (PlayfabInitialized != null)
-                PlayfabInitialized();
             Debug.Log("Got PlayFabID: " + playfabId);
             if (result.NewlyCreated)
             {
@@ -67,6 +62,10 @@ public class PlayfabManager
                 loginResult = LoginResult.OldAccount;
                 Debug.Log("(existing account)");
             }
+            // Raised after loginResult is assigned, so handlers see this login's result.
+            Initialized = true;
+            if (PlayfabInitialized != null)
+                PlayfabInitialized();
         }, error => 
         {
             loginResult = LoginResult.Error;

@@ -53,4 +53,20 @@ public class ServicesTests : MatchTest
         Player.Step(5);
         Assert.Equal("id: " + Gm.PlayerData.playfabID, GameObject.Find("Canvas/Settings").transform.Find("PlayfabIDText").GetComponent<Text>().text);
     }
+
+    [Fact]
+    public void TheInitializedEventSeesThisLoginsResult()
+    {
+        PlayfabManager.LoginResult seen = PlayfabManager.LoginResult.NA;
+        PlayfabManager.InitializedEvent handler = () => seen = Gm.PlayfabManager.loginResult;
+        PlayfabManager.PlayfabInitialized += handler;
+        try
+        {
+            Start("Menu");
+            Player.Step(5);
+        }
+        finally { PlayfabManager.PlayfabInitialized -= handler; }
+        Assert.NotEqual(PlayfabManager.LoginResult.NA, seen);
+        Assert.Equal(Gm.PlayfabManager.loginResult, seen);
+    }
 }
