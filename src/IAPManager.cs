@@ -89,7 +89,7 @@ public class IAPManager : IStoreListener
 
     public string GetProductName(string sku)
     {
-        Product product = _StoreController.products.WithID(sku);
+        Product product = IsInitialized() ? _StoreController.products.WithID(sku) : null;
 
         if (product == null || product.metadata.localizedTitle.Equals(String.Empty))
         {
@@ -103,7 +103,7 @@ public class IAPManager : IStoreListener
     {
         Debug.Log("GetMarketItemInfo with sku " + sku);
 
-        Product product = _StoreController.products.WithID(sku);
+        Product product = IsInitialized() ? _StoreController.products.WithID(sku) : null;
         
         Debug.Log("Found product " + sku + " from _StoreController.products: " + (product != null));
 
@@ -160,7 +160,7 @@ public class IAPManager : IStoreListener
         {
             Debug.Log("#IAP BuyProductID: FAIL. Exception during purchase. " + e);
         }
-        return true;
+        return _processingPayment;
 
     }
 

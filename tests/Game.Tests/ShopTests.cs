@@ -52,6 +52,22 @@ public class ShopTests : MatchTest
     }
 
     [Fact]
+    public void APackAskedForBeforeTheStoreAnswersHasNoPriceYet()
+    {
+        var info = new IAPManager.MarketItemInfo { itemID = "not asked" };
+        string name = null;
+        // As the scene is built, the managers are up and the store has not answered yet.
+        Player.SceneBuilder += scene =>
+        {
+            info = Gm.IAPManager.GetMarketItemInfo(Sku);
+            name = Gm.IAPManager.GetProductName(Sku);
+        };
+        Start("Menu");
+        Assert.Null(info.itemID);
+        Assert.Equal(Sku, name);
+    }
+
+    [Fact]
     public void OnlyOnePurchaseRunsAtATime()
     {
         OpenShop();
