@@ -107,7 +107,7 @@ public class LocalizationManager : SingletonBase<LocalizationManager>
         for (int i = 0; i < lines.Length; i++)
         {
             // Remove comments
-            string[] split1 = lines[i].Split("//"[0]);
+            string[] split1 = lines[i].Split(new string[] { "//" }, StringSplitOptions.None);
             
             string str = split1[0].Trim();
             
