@@ -122,7 +122,7 @@ public partial class SingletonBase<Type> : MonoBehaviour where Type : MonoBehavi
     /// </summary>
     public virtual SingletonBase<Type> ReAddClassInstance()
     {
-        if (Instance == null)
+        if (_instance == null)
             _instance = FindObjectOfType(GetType()) as Type;
         else
         {
@@ -142,7 +142,7 @@ public partial class SingletonBase<Type> : MonoBehaviour where Type : MonoBehavi
             {
                 for (int i = 0; i < GOs.Length; ++i)
                 {
-                    if (GOs[i].name.Equals(this.gameObject.name))
+                    if (GOs[i] != this.gameObject && GOs[i].name.Equals(this.gameObject.name))
                     {
                         Destroy(GOs[i]);
                         _instance = this as Type;

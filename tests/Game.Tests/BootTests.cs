@@ -1,4 +1,5 @@
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 /// <summary>Job 1: boot and save.</summary>
@@ -52,6 +53,51 @@ public class BootTests : GameTest
         float volume;
         AudioManager.Instance.audioMixer.GetFloat("ambientVol", out volume);
         Assert.Equal(-80f, volume);
+    }
+
+    class LevelProbe : SingletonBase<LevelProbe> { }
+    class InLevelProbe : SingletonBase<InLevelProbe> { }
+
+    /// <summary>Each load of a scene adds copies of a singleton that registers when its level is loaded.</summary>
+    static T[] AddOnEachLoad<T>(int copies, SingletonBase<T>.CreationMethod method) where T : SingletonBase<T>
+    {
+        var added = new T[copies];
+        Player.SceneBuilder += scene =>
+        {
+            for (int i = 0; i < copies; i++)
+            {
+                var go = new GameObject("Probe");
+                go.SetActive(false);
+                added[i] = go.AddComponent<T>();
+                added[i].SetCreationMethod(method);
+                added[i].SetCreationTime(SingletonBase<T>.CreationTime.LoadLevel);
+                go.SetActive(true);
+            }
+        };
+        return added;
+    }
+
+    [Fact]
+    public void ASingletonTakenAtLevelLoadKeepsItselfAndDropsItsTwin()
+    {
+        LevelProbe[] copies = AddOnEachLoad<LevelProbe>(2, LevelProbe.CreationMethod.Singleton);
+        Start("Menu");
+        Assert.True(copies[0] != null);
+        Assert.True(copies[1] == null);
+        Assert.Same(copies[0], LevelProbe.Instance);
+    }
+
+    [Fact]
+    public void AnInLevelSingletonIsTakenAgainWhenItsSceneLoadsAgain()
+    {
+        InLevelProbe[] copies = AddOnEachLoad<InLevelProbe>(1, InLevelProbe.CreationMethod.InLevel);
+        Start("Menu");
+        InLevelProbe first = copies[0];
+        Assert.Same(first, InLevelProbe.Instance);
+        Start("Menu");
+        Assert.True(first == null);
+        Assert.True(copies[0] != null);
+        Assert.Same(copies[0], InLevelProbe.Instance);
     }
 
     [Fact]
