@@ -96,9 +96,8 @@ public class TimeManager
             {
 				DateTime realTime = NtpClient.GetNetworkTime();
 				if (!realTime.Equals(System.DateTime.MinValue)) {
-					this._lastSuccessfulNetworkTimePoll = this.GetUptimeInMillis();
-
 					lock(this._lock) {
+						this._lastSuccessfulNetworkTimePoll = this.GetUptimeInMillis();
 						this._lastServerTime = realTime;
 					}
 
@@ -113,11 +112,10 @@ public class TimeManager
     #endregion Thread function
 
 
-    //returns milliseconds since last restart. Can't imagine it will be over int max value...
+    //returns milliseconds since last restart.
     private long GetUptimeInMillis()
     {
-        // Masking clears the sign bit, so the value stays in 0..Int32.MaxValue even after
-        // TickCount wraps negative.
-        return Environment.TickCount & Int32.MaxValue;
+        // Unlike TickCount, which wraps after 24.9 days, this 64-bit count does not wrap.
+        return System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000);
     }
 }

@@ -31,7 +31,8 @@ namespace Networking {
 		/// <exception cref="SocketException">This exception is thrown if we cannot reach the provided NTP server</exception>
 		public static DateTime GetNetworkTime(string ntpServer) {
 			// get IP from host name
-			var addresses = Dns.GetHostEntry(ntpServer).AddressList;
+			// The socket below is IPv4, so only an IPv4 address can be asked.
+			var addresses = Array.FindAll(Dns.GetHostEntry(ntpServer).AddressList, a => a.AddressFamily == AddressFamily.InterNetwork);
 
 			if (addresses == null || addresses.Length == 0) {
 				throw new ArgumentException("Could not resolve ip address from '" + ntpServer + "'.", "ntpServer");
@@ -57,10 +58,6 @@ namespace Networking {
 			socket.ReceiveTimeout = timeout;
 			socket.SendTimeout = timeout;
 
-			// Connect on a UDP socket only fixes the remote end for Send and Receive; no handshake
-			// happens.
-			socket.Connect(ep);
-
 			// prepare a new sntp message
 			var sntpData = new byte[48];
 
@@ -72,11 +69,19 @@ namespace Networking {
 				sntpData[i] = 0;
 			}
 
-			// send the request
-			socket.Send(sntpData);
+			try {
+				// Connect on a UDP socket only fixes the remote end for Send and Receive; no handshake
+				// happens.
+				socket.Connect(ep);
 
-			// receive the response
-			socket.Receive(sntpData);
+				// send the request
+				socket.Send(sntpData);
+
+				// receive the response
+				socket.Receive(sntpData);
+			} finally {
+				socket.Close();
+			}
 
 			// We're only interested in the transmit timestamp part, Bytes 40-47
 			const byte serverReplyTime = 40;
@@ -93,8 +98,6 @@ namespace Networking {
 
 			// The fraction is in units of 2^-32 seconds; for example 0x80000000 adds 500 ms.
 			var milliseconds = intPart * 1000 + (fractPart * 1000) / 0x100000000L;
-
-			socket.Close();
 
 			// Create date representing the above time
 			var timeSpan = TimeSpan.FromTicks((long) milliseconds * TimeSpan.TicksPerMillisecond);

@@ -44,7 +44,7 @@ public class ClockTests : GameTest
         var clock = new TimeManager(gm);
         try
         {
-            long uptime = Environment.TickCount & int.MaxValue;
+            long uptime = System.Diagnostics.Stopwatch.GetTimestamp() / (System.Diagnostics.Stopwatch.Frequency / 1000);
             gm.PlayerData.networkDateTimeReference = new DateTime(2020, 1, 1);
             gm.PlayerData.processorTimeReference = uptime - 60000;
             Assert.InRange((clock.GetServerTime() - new DateTime(2020, 1, 1, 0, 1, 0)).TotalSeconds, -5, 5);
