@@ -87,7 +87,9 @@ public static class AndroidYearClass
 
 		Debug.Log ("clock speed: " + clockSpeed);
       
-		if (clockSpeed <= 528) {
+		if (clockSpeed <= 0) {
+			return AndroidYearClassType.CLASS_UNKNOWN;
+		} else if (clockSpeed <= 528) {
 			return AndroidYearClassType.CLASS_2008;
 		} else if (clockSpeed <= 620) {
 			return AndroidYearClassType.CLASS_2009;

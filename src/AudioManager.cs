@@ -141,9 +141,8 @@ public class AudioManager : SingletonBase<AudioManager>
 
             audioSource.Play();
 
-            // Pitch changes playback time, so a clip length delay may end early or late when pitch
-            // differs from 1.
-            StartCoroutine(ReturnAudioSourceToPool(audioSourceObj, clip.length));
+            // Pitch changes playback time: at 0.5 the clip plays twice as long.
+            StartCoroutine(ReturnAudioSourceToPool(audioSourceObj, clip.length / Mathf.Abs(pitch)));
         }
         else
         {

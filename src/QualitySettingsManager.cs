@@ -26,6 +26,7 @@ public class QualitySettingsManager : MonoBehaviour
 	public void RunFrameRateTest()
 	{
 		if (!_testIsRunning) {
+			_testIsRunning = true;
 			StartCoroutine (TestFrameRate());
 		} else {
 			Debug.LogError ("ERROR! Framerate test already running!");
@@ -44,11 +45,12 @@ public class QualitySettingsManager : MonoBehaviour
 	{
 		int frames = 0;
 		float accumulatedTime = 0.0f;
-		float previousMeasureTime = 0.0f;
+		float previousMeasureTime = Time.realtimeSinceStartup;
+		float timeLeft = testTime;
 
 		List<int> fpsRecords = new List<int>();
 
-		while (testTime > 0.0f) {
+		while (timeLeft > 0.0f) {
 			frames++;
 			accumulatedTime += Time.realtimeSinceStartup - previousMeasureTime;
 			previousMeasureTime = Time.realtimeSinceStartup;
@@ -59,9 +61,10 @@ public class QualitySettingsManager : MonoBehaviour
 				accumulatedTime = 0.0f;
 				frames = 0;
 			}
-			testTime -= Time.deltaTime;
+			timeLeft -= Time.deltaTime;
 			yield return new WaitForEndOfFrame ();
 		}
+		_testIsRunning = false;
 	}
 
 

@@ -33,6 +33,10 @@ namespace Serializer
         /// </summary>
         public PlayerDataObject DeserializeBytes(byte[] bytes)
         {
+            data = null;
+            objectList = null;
+            rootItem = null;
+            rootItemIndex = 0xffffffffffffffff;
             NSCodingDeserializer ns = new NSCodingDeserializer();
             object o= ns.Deserialize(bytes);
             if (o is Hashtable){

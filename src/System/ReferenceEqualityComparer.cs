@@ -14,7 +14,7 @@ namespace System
         public override int GetHashCode(object obj)
         {
             if (obj == null) return 0;
-            return obj.GetHashCode();
+            return Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj);
         }
     }
 }
