@@ -105,6 +105,11 @@ namespace UnityEngine
     {
     }
 
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message) { }
+    }
+
     public struct LayerMask
     {
         static List<string> _layers;
@@ -127,7 +132,12 @@ namespace UnityEngine
                 return _layers;
             }
         }
-        public static int NameToLayer(string layerName) { return Layers.IndexOf(layerName); }
+        public static int NameToLayer(string layerName)
+        {
+            if (Component.constructing)
+                throw new UnityException("NameToLayer is not allowed to be called from a MonoBehaviour constructor (or instance field initializer), call it in Awake or Start instead.");
+            return Layers.IndexOf(layerName);
+        }
         public static int GetMask(params string[] layerNames)
         {
             int m = 0;

@@ -70,7 +70,7 @@ namespace UnityEngine
             foreach (Component c in src.Live())
             {
                 if (c is Transform) continue;
-                var n = (Component)Activator.CreateInstance(c.GetType(), true);
+                var n = Component.Construct(c.GetType());
                 n.gameObject = dst;
                 dst.components.Add(n);
                 map[c] = n;

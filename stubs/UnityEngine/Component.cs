@@ -3,12 +3,36 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
     public class Component : Object
     {
         [NonSerialized] internal GameObject _gameObject;
+        [ThreadStatic] internal static bool constructing;
+
+        /// <summary>Makes a component as the engine does: an exception in its constructor (or a field
+        /// initializer) is reported, and the component is kept with its engine part made.</summary>
+        internal static Component Construct(Type type)
+        {
+            var c = (Component)FormatterServices.GetUninitializedObject(type);
+            bool outer = constructing;
+            constructing = true;
+            try { Constructor(type).Invoke(c, null); }
+            catch (TargetInvocationException e)
+            {
+                Player.ReportException(e.InnerException);
+                Type engine = type;
+                while (engine.Assembly != typeof(Component).Assembly) engine = engine.BaseType;
+                Constructor(engine).Invoke(c, null);
+            }
+            finally { constructing = outer; }
+            return c;
+        }
+        static ConstructorInfo Constructor(Type type) { return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null); }
+
         public GameObject gameObject { get { return _gameObject; } internal set { _gameObject = value; } }
         public Transform transform { get { return _gameObject == null ? null : _gameObject.transform; } }
         public override string name { get { return _gameObject == null ? base.name : _gameObject.name; } set { if (_gameObject != null) _gameObject.name = value; else base.name = value; } }

@@ -79,7 +79,7 @@ namespace UnityEngine
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (r != null && GetComponent(r) == null) AddComponent(r);
-            var c = (Component)Activator.CreateInstance(type, true);
+            var c = Component.Construct(type);
             c.gameObject = this;
             Cloner.FillSerializedDefaults(c);
             components.Add(c);
