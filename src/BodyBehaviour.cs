@@ -6,13 +6,15 @@ public class BodyBehaviour : MonoBehaviour {
     /// This holds a layer index from NameToLayer, compared with the collider's layer rather than
     /// used as a bit mask.
     /// </summary>
-    int waterLayerMask = LayerMask.NameToLayer("Water");
+    int waterLayerMask;
     GameObject parentGameobject;
 
     void Awake()
     {
         // The body must have a parent; water entry and exit are passed to it by message.
         parentGameobject = transform.parent.gameObject;
+        // The engine refuses a layer lookup in a field initializer, so it is done here.
+        waterLayerMask = LayerMask.NameToLayer("Water");
     }
 
     void OnTriggerEnter2D (Collider2D other)
