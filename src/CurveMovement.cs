@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Moves the object each frame by offsets read from two curves.
+/// Places the object each frame at offsets read from two curves around its start position.
 /// </summary>
 public class CurveMovement : MonoBehaviour
 {
@@ -40,8 +40,6 @@ public class CurveMovement : MonoBehaviour
 
         float hor = horizontalMovement.Evaluate(timePassed * horizontalSpeed) * horizontalOffset;
         float ver = verticalMovement.Evaluate(timePassed * verticalSpeed) * verticalOffset;
-        // This adds an offset every frame instead of placing the object relative to origPos, so it
-        // drifts by the summed offsets. The z term also adds the current z to itself.
-        _transform.position += new Vector3(hor, ver, _transform.position.z);
+        _transform.position = origPos + new Vector3(hor, ver, 0);
     }
 }

@@ -45,7 +45,7 @@ public class Elevator : MonoBehaviour {
 
     void FixedUpdate()
     {
-	    if(_rigidbody.velocity.sqrMagnitude < speed)
+	    if(_rigidbody.velocity.magnitude < speed)
 	    {
 		    _rigidbody.AddForce(forceDirection * ascensionForce);
 	    }

@@ -52,7 +52,7 @@ public class SpriteEffect3D : MonoBehaviour {
         // Copies are siblings of this object, not children, so they get their own
         // RotationMovement.
         g.transform.parent = transform.parent;
-        g.transform.position = new Vector3(trans.position.x, trans.position.y + yOffset, trans.position.z);
+        g.transform.position = new Vector3(trans.position.x, trans.position.y - yOffset, trans.position.z);
         g.transform.rotation = transform.rotation;
 
         RotationMovement m2 = g.AddComponent<RotationMovement>();
@@ -72,7 +72,7 @@ public class SpriteEffect3D : MonoBehaviour {
             sr.sortingLayerName = "Arena";
 
             GameObject child2 = new GameObject();
-            child2.transform.position = new Vector3(child.position.x, child.position.y + yOffset, child.position.z);
+            child2.transform.position = new Vector3(child.position.x, child.position.y - yOffset, child.position.z);
             child2.transform.rotation = g.transform.rotation;
 
             SpriteRenderer sr2 = child2.AddComponent<SpriteRenderer>();
