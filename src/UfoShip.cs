@@ -150,9 +150,8 @@ public class UfoShip : NetworkBehaviour
 			}
 		}
 
-		// Set by the sway coroutine or the final hit; handled here because StopAllCoroutines must
-		// run on the behaviour itself, and resetting the flags lets a later descent restart the
-		// sway.
+		// Set by the sway coroutine after hiding; handled here because StopAllCoroutines must run
+		// on the behaviour itself, and resetting the flags lets a later descent restart the sway.
 		if (stopAllCoroutines)
 		{
 			stopAllCoroutines = false;
@@ -365,7 +364,8 @@ public class UfoShip : NetworkBehaviour
 				{
 					GameManager gman = SingletonBase<GameManager>.Instance;
 					gman.currentMission.IncreaseConditionTypeBy(Mission.EndConditionType.KillBoss, 1);
-					stopAllCoroutines = true;
+					// Stopped here, not through the flag, whose reset would start a new descent.
+					StopAllCoroutines();
 					Rigidbody2D rb = GetComponent<Rigidbody2D>();
 					rb.isKinematic = false;
 
