@@ -14,6 +14,8 @@ public class CollectableHandler : MonoBehaviour
         _currentObjectIndex = 0;
         for (int i = 0; i < collectables.Length; ++i)
         {
+            if (collectables[i] == null)
+                continue;
             collectables[i].GetComponent<CollectableItemBehavior>().handler = this;
             if (i != _currentObjectIndex)
                 collectables[i].SetActive(false);

@@ -63,15 +63,16 @@ public class NormalMapMaterial : MonoBehaviour
         Sprite sprite = AssetManager.Instance.GetSprite(name + "_light");
         if(sprite == null)
         {
-            // Falls back to the same name; if it exists, the sprite is reset to its current asset.
-            sprite = AssetManager.Instance.GetSprite(name);
+            name = name.Replace("_red", string.Empty);
+            name = name.Replace("_blue", string.Empty);
+            sprite = AssetManager.Instance.GetSprite(name + "_light");
         }
 
         if(sprite == null)
         {
-            name = name.Replace("_red", string.Empty);
-            name = name.Replace("_blue", string.Empty);
-            sprite = AssetManager.Instance.GetSprite(name + "_light");
+            // Falls back to the current sprite's name; if it exists, the sprite is reset to its
+            // current asset.
+            sprite = AssetManager.Instance.GetSprite(spriteRenderer.sprite.name);
         }
 
         if(sprite == null)

@@ -12,6 +12,8 @@ public class ParticleSystemWrapper : MonoBehaviour
     private int _maxParticles;
     private ParticleSystem.Particle[] _particles;
     private float _targetRotation;
+    private float _emissionRate;
+    private float _startSpeed;
 
     private bool _rotate;
     private bool _dieBelowSpecifiedHeight;
@@ -53,11 +55,13 @@ public class ParticleSystemWrapper : MonoBehaviour
         if (_particleSystem == null) {
             _particleSystem = Instantiate(particleSystemPrefab).GetComponent<ParticleSystem>();
             _particleSystem.transform.parent = transform;
+            _emissionRate = _particleSystem.emissionRate;
+            _startSpeed = _particleSystem.startSpeed;
         }
         _particleSystem.enableEmission = true;
-        // These multiply the current values, so repeated Init calls keep scaling them up.
-        _particleSystem.emissionRate *= intensity;
-        _particleSystem.startSpeed *= intensity;
+        // The intensity scales the system's own values, so a reused system is not scaled again.
+        _particleSystem.emissionRate = _emissionRate * intensity;
+        _particleSystem.startSpeed = _startSpeed * intensity;
         // The buffer is sized to the particle limit, so GetParticles never needs more room.
         _particles = new ParticleSystem.Particle[_particleSystem.maxParticles];
         _targetRotation = targetRotation;
