@@ -12,9 +12,9 @@ public class RandomTorque : MonoBehaviour {
         _rb = GetComponent<Rigidbody2D>();
     }
 
-    void Update()
+    void FixedUpdate()
     {
-        // A fresh random torque every frame, so the spin it builds depends on frame rate.
+        // A fresh random torque every physics step, so the spin does not depend on frame rate.
         _rb.AddTorque( Random.Range(forceRange.x, forceRange.y));
     }
 }

@@ -34,8 +34,7 @@ public class RotationMovement : MonoBehaviour
 
 	private void Update()
 	{
-		// Rotate works in local space by default, so passing the world-space forward axis only
-		// matches when the object is not tilted.
-		_transform.Rotate(_transform.forward * speed * multiplier * Time.deltaTime);
+		// Rotate works in local space by default, so the local z axis spins the object in place.
+		_transform.Rotate(Vector3.forward * speed * multiplier * Time.deltaTime);
 	}
 }
