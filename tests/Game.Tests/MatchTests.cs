@@ -125,4 +125,74 @@ public class MatchTests : MatchTest
         Assert.Equal(-1f, Car(2).Input);
         Assert.Equal(0f, Car(1).Input);
     }
+    [Fact]
+    public void AWaterVehicleIsCarriedWhileItsBodyIsInTheWater()
+    {
+        Play(GameMode.Classic);
+        CarBehavior car = Car(1);
+        car.isWaterVehicle = true;
+        GameObject water = Object.FindObjectOfType<Water>().gameObject;
+        Assert.False(car.IsOnGround());
+
+        Assert.True(Player.Contact(car.Body.gameObject, water));
+        Player.Step();
+        Assert.True(car.IsOnGround());
+        Assert.True(Player.Separate(car.Body.gameObject, water));
+        Player.Step();
+        Assert.False(car.IsOnGround());
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void ASplashUsedAgainTakesEachIntensityOnce()
+    {
+        var splash = new GameObject("Splash").AddComponent<ParticleSystemWrapper>();
+        GameObject water = Resources.Load<GameObject>("Effects/SplashWater");
+        splash.Init(water, true, 90f, true, 0f, 2f);
+        splash.Init(water, true, 90f, true, 0f, 2f);
+
+        ParticleSystem particles = splash.GetComponentInChildren<ParticleSystem>();
+        Assert.Equal(water.GetComponent<ParticleSystem>().emissionRate * 2f, particles.emissionRate);
+        Assert.Equal(water.GetComponent<ParticleSystem>().startSpeed * 2f, particles.startSpeed);
+    }
+
+    [Fact]
+    public void ArenaObjectsMoveAsTheirSettingsSay()
+    {
+        // A curve mover stays at its curves' offsets from where it started.
+        var mover = new GameObject("Mover");
+        mover.transform.position = new Vector3(100f, 50f, 0f);
+        CurveMovement curves = mover.AddComponent<CurveMovement>();
+        curves.horizontalMovement = new AnimationCurve { keys = new[] { new Keyframe { time = 0f, value = 1f } } };
+        curves.verticalMovement = new AnimationCurve { keys = new[] { new Keyframe { time = 0f, value = -1f } } };
+        curves.horizontalOffset = 5f;
+        curves.verticalOffset = 3f;
+        Player.Step(10);
+        Assert.Equal(new Vector3(105f, 47f, 0f), mover.transform.position);
+
+        // An elevator pushes its body until it goes at its speed.
+        var lift = new GameObject("Lift");
+        Rigidbody2D body = lift.AddComponent<Rigidbody2D>();
+        Elevator elevator = lift.AddComponent<Elevator>();
+        elevator.forceDirection = Vector2.up;
+        elevator.ascensionForce = 60f;
+        elevator.limits = new Vector2(0f, 10000f);
+        Player.Run(1f);
+        Assert.InRange(body.velocity.y, 10f, 11f);
+
+        // The darkened depth copies of an arena sprite lie below it.
+        var arena = new GameObject("Arena");
+        var saw = new GameObject("Saw");
+        saw.transform.SetParent(arena.transform, false);
+        saw.AddComponent<RotationMovement>();
+        saw.AddComponent<SpriteEffect3D>().useGreenInline = false;
+        var sprite = new GameObject("Sprite");
+        sprite.transform.SetParent(saw.transform, false);
+        sprite.AddComponent<SpriteRenderer>();
+        Player.Step();
+        SpriteRenderer[] copies = arena.GetComponentsInChildren<SpriteRenderer>().Where(r => r.sortingOrder < 0).ToArray();
+        Assert.Equal(5, copies.Length);
+        Assert.All(copies, r => Assert.Equal(r.sortingOrder + 1f, r.transform.position.y));
+        Assert.Empty(Player.Exceptions);
+    }
 }

@@ -236,4 +236,20 @@ public class MissionTests : MenuMatchTest
         Assert.Equal(0, smashed.amountComplete);
         Assert.Empty(Player.Exceptions);
     }
+    [Fact]
+    public void StarsInOrderSkipAnEmptySlot()
+    {
+        GameObject star = Resources.Load<GameObject>("Level Items/Star");
+        GameObject[] stars = { (GameObject)UnityEngine.Object.Instantiate(star), null, (GameObject)UnityEngine.Object.Instantiate(star) };
+        CollectableHandler handler = new GameObject("Handler").AddComponent<CollectableHandler>();
+        handler.collectables = stars;
+        Player.Step();
+        Assert.True(stars[0].activeSelf);
+        Assert.False(stars[2].activeSelf);
+        Assert.Same(handler, stars[2].GetComponent<CollectableItemBehavior>().handler);
+
+        handler.ObjectCollected();
+        Assert.True(stars[2].activeSelf);
+        Assert.Empty(Player.Exceptions);
+    }
 }
