@@ -137,11 +137,11 @@ public class AIFootballController : ICarController
         {
             pos = ballPosition;
         }
-        else if (scoreCounter.spawnedSuddenDeathBalls != null && scoreCounter.spawnedSuddenDeathBalls.Count > 0)
+        else
         {
 
             bool ballToChase = false;
-            for(int i=0; i< scoreCounter.spawnedSuddenDeathBalls.Count; i++)
+            for(int i=0; scoreCounter.spawnedSuddenDeathBalls != null && i< scoreCounter.spawnedSuddenDeathBalls.Count; i++)
             {
                 if(scoreCounter.spawnedSuddenDeathBalls[i] != null)
                 {

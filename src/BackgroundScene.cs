@@ -185,7 +185,7 @@ public class BackgroundScene : BaseScene {
 	public void PlayBGScene(int arenaID, Utils.GameMode gameMode, HelmetID[] helmets, CarID[] cars)
 	{
 		_gman = SingletonBase<GameManager>.Instance;
-		_gman.matchSettings.level = bgLevelID;
+		_gman.matchSettings.level = arenaID;
 		_gman.matchSettings.gameMode = gameMode;
 		_gman.matchSettings.demoMode = true;
 
@@ -208,12 +208,12 @@ public class BackgroundScene : BaseScene {
 
 
 
-		int r = Random.Range(0, sceneHelmets.Length);
-		int ri = Random.Range(0, sceneCars.Length);
+		int r = Random.Range(0, helmets.Length);
+		int ri = Random.Range(0, cars.Length);
 
 
-		LoadCar((int)sceneCars[ri], -1, 1, true, mapScript.SpawnPositionP1);
-		LoadCar((int)sceneCars[ri], -1, 2, true, mapScript.SpawnPositionP2);
+		LoadCar((int)cars[ri], (int)helmets[r], 1, true, mapScript.SpawnPositionP1);
+		LoadCar((int)cars[ri], (int)helmets[r], 2, true, mapScript.SpawnPositionP2);
 	}
 
 	void SpawnCar(int player)

@@ -171,7 +171,7 @@ public class BallLauncher : MonoBehaviour, IWaypointTrigger
 	#region Global callbacks
 	public void OnWaypointReached ()
 	{
-		if (Balls.Count > 0 && !shooting && !UseTimerInsteadOfWaypoints)
+		if (Balls.Count > 0 && !shooting && !UseTimerInsteadOfWaypoints && !wait)
 		{
 			StartBallShooting();
 		}
@@ -211,7 +211,7 @@ public class BallLauncher : MonoBehaviour, IWaypointTrigger
 			ball.transform.parent = transform.parent;	// back into the arena, so the ball goes with the match
 			ball.GetComponent<Rigidbody2D>().isKinematic = false;	// reanable physics (we can turn it off and on to change position via code)
 			
-			ball.GetComponent<Rigidbody2D>().velocity = direction * CannonShootForce;	// shoot ball
+			ball.GetComponent<Rigidbody2D>().velocity = direction * (isSuddenDeath ? CannonShootForceSuddenDeath : CannonShootForce);	// shoot ball
 
 			ball.GetComponent<Collider2D>().enabled = true;	// turn on collider	(off while ball is moving to cannon
 			

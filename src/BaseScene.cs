@@ -179,10 +179,9 @@ public class BaseScene : MonoBehaviour {
             // ball is null.
             if (_scoreCounter != null && _scoreCounter.spawnedSuddenDeathBalls != null) {
                 for (int i = 0; i < _scoreCounter.spawnedSuddenDeathBalls.Count; i++) {
-                    // The scan stops at the first null entry, so any balls listed after a
-                    // destroyed one are ignored for framing.
+                    // A destroyed ball stays in the list as null and is skipped.
                     if (_scoreCounter.spawnedSuddenDeathBalls[i] == null) {
-                        break;
+                        continue;
                     }
                     if (_scoreCounter.spawnedSuddenDeathBalls[i].transform.position.x < minx) {
                         minx = _scoreCounter.spawnedSuddenDeathBalls[i].transform.position.x;
@@ -575,9 +574,10 @@ public class BaseScene : MonoBehaviour {
 
         //if the level can be mirrored, decide it at random
         if (arena.mirroringType != LevelMirroringType.Nonmirrorable) {
-            // Mirrorable levels are mirrored half the time. For non-mirrorable levels
-            // LevelMirrored keeps its previous value.
+            // Mirrorable levels are mirrored half the time, non-mirrorable ones never.
             LevelMirrored = UnityEngine.Random.value < 0.5f; //note that custom mirroring is still decided randomly, since it is only used in arcade mode
+        } else {
+            LevelMirrored = false;
         }
 
         if (arena.mirroringType == LevelMirroringType.Manual && LevelMirrored) {
@@ -1046,9 +1046,7 @@ public class BaseScene : MonoBehaviour {
         }
 
         if (SuddenDeathTimerTick != null) {
-            // The first tick always announces the round settings value, whichever source set the
-            // timer.
-            SuddenDeathTimerTick((int)_roundSettings.suddenDeathTime);
+            SuddenDeathTimerTick((int)_suddenDeathTimer);
         }
 
 

@@ -175,9 +175,9 @@ public class BgScreen : MonoBehaviour {
         if (!_recordingFull) {
             _playbackHead = 0;
         } else {
-            // Once the ring has wrapped, the oldest frame sits just after the last written tile;
-            // e.g. head 42 means playback starts at tile 43.
-            _playbackHead = _recordingHead + 1;
+            // Once the ring has wrapped, the oldest frame sits in the tile the head writes next;
+            // e.g. head 42 means playback starts at tile 42.
+            _playbackHead = _recordingHead;
             if (_playbackHead >= 300) {
                 _playbackHead = 0;
             }

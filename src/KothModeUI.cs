@@ -51,6 +51,8 @@ public class KothModeUI : MonoBehaviour
         _scoreLabel = score.GetComponent<Text>();
         _highScoreLabel = highScore.GetComponent<Text>();
         _finalScoreLabel = finalScore.GetComponent<Text>();
+        // Read here too: the first round starts before Start runs.
+        _gman = SingletonBase<GameManager>.Instance;
 
         finalScore.SetActive(false);
 	}
@@ -88,7 +90,8 @@ public class KothModeUI : MonoBehaviour
             case GameStateEvent.RoundStarted:
                 _currentScore = 0;
                 score.SetActive(true);
-                _scoreLabel.text = "0";
+                // A zero score in the scored format: "0/3" in an item-collecting mission.
+                PlayerScored(1, 0, false);
                 break;
 
             case GameStateEvent.RoundEnded:

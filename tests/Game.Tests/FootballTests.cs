@@ -117,4 +117,37 @@ public class FootballTests : MatchTest
         Assert.All(sc.spawnedSuddenDeathBalls, b => Assert.True(b == null));
         Assert.Empty(Player.Exceptions);
     }
+
+    [Fact]
+    public void TheCpuFallsBackTowardItsGoalWhenTheBallIsBehindIt()
+    {
+        // Positive throttle drives to the left; the CPU defends the red goal on the right.
+        PlayFootball();
+        CarBehavior cpu = Car(2);
+        Assert.True(Player.Contact(cpu.transform.Find("TyreBack").gameObject, GameObject.Find("Level94(Clone)/Ground")));
+        Counter.ball.transform.position = new Vector3(cpu.Helmet.position.x + 200f, -250f, 0f);
+        Player.Step(2);
+        Assert.Equal(-1f, cpu.Input);
+    }
+
+    [Fact]
+    public void TheLauncherHoldsItsBallsThroughTheSuddenDeathCountdownThenShootsThemAtItsSuddenDeathForce()
+    {
+        PlayFootball();
+        Gm.matchLength = 2;
+        ScoreCounter sc = Counter;
+        BallLauncher launcher = sc.ballLauncher.GetComponent<BallLauncher>();
+        launcher.CannonShootForceSuddenDeath = 400f;
+        Goal(sc.ball, sc.redGoal);
+        Goal(sc.ball, sc.blueGoal);
+
+        // The countdown lasts suddenDeathDelay (4 s); the launcher passes a waypoint in it.
+        Player.Run(3.5f);
+        Assert.False(sc.ball.GetComponent<Collider2D>().enabled);
+        Assert.All(sc.spawnedSuddenDeathBalls, b => Assert.False(b.GetComponent<Collider2D>().enabled));
+        Player.Run(1.5f);
+        Assert.True(sc.ball.GetComponent<Collider2D>().enabled);
+        Assert.Equal(400f, sc.ball.GetComponent<Rigidbody2D>().velocity.magnitude, 1);
+        Assert.Empty(Player.Exceptions);
+    }
 }

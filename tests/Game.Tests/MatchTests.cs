@@ -125,4 +125,36 @@ public class MatchTests : MatchTest
         Assert.Equal(-1f, Car(2).Input);
         Assert.Equal(0f, Car(1).Input);
     }
+
+    [Fact]
+    public void TheMenusBackgroundMatchPlaysTheArenaCarsAndHelmetsItIsGiven()
+    {
+        Start("Menu");
+        BackgroundScene bg = Object.FindObjectOfType<BackgroundScene>();
+        bg.PlayBGScene(2, GameMode.Classic, new[] { HelmetID.Helmet4 }, new[] { CarID.Car55 });
+        Player.Step();
+
+        Assert.Equal(2, bg.mapScript.id);
+        Assert.Equal(new[] { 55, 55 }, bg.cars.Select(c => c.id));
+        Assert.Equal("helmet4Blue", bg.cars.First(c => c.GetPlayer() == 1).Helmet.GetComponent<SpriteRenderer>().sprite.name);
+    }
+
+    [Fact]
+    public void AnArenaThatCannotBeMirroredIsNotMirroredAfterOneThatWas()
+    {
+        // Arena 2 is mirrored by turning it round, half the time.
+        Play(GameMode.Classic, s => s.level = 2);
+        for (int i = 0; i < 4 && !Scene.LevelMirrored; i++)
+        {
+            HitHelmet(2, Car(1).Body.gameObject);
+            Player.Run(3f);
+        }
+        Assert.True(Scene.LevelMirrored);
+
+        Gm.matchSettings.level = 1;
+        HitHelmet(2, Car(1).Body.gameObject);
+        Player.Run(3f);
+        Assert.Equal(1, Scene.mapScript.id);
+        Assert.False(Scene.LevelMirrored);
+    }
 }
