@@ -51,7 +51,7 @@ public class KothModeUI : MonoBehaviour
         _scoreLabel = score.GetComponent<Text>();
         _highScoreLabel = highScore.GetComponent<Text>();
         _finalScoreLabel = finalScore.GetComponent<Text>();
-        // Read here too: the first round starts before Start runs.
+        // Read in Awake: the first round starts before Start runs.
         _gman = SingletonBase<GameManager>.Instance;
 
         finalScore.SetActive(false);
@@ -61,7 +61,6 @@ public class KothModeUI : MonoBehaviour
     {
         lman = SingletonBase<LocalizationManager>.Instance;
 
-        _gman = SingletonBase<GameManager>.Instance;
         _sceneScript = GameObject.Find(Loader.SCENE_MANAGER_NAME).GetComponent<BaseScene>();
         _sliderPanelScript = sliderPanel.GetComponent<SliderPanel>();
 
