@@ -357,7 +357,7 @@ public class Multiplayer : NetworkBehaviour {
 		}
 
 		// We already verify our assetIds are correct
-		GameObject levelObject = (GameObject) Instantiate (original, position, Quaternion.identity);
+		GameObject levelObject = Instantiate (original, position, Quaternion.identity);
 		levelObject.AddComponent<NetworkIdentity> ();
 		levelObject.AddComponent<SyncTransform> ();
 		// Level items are parented under the map so that MirrorLevelByRotation and level teardown
@@ -368,7 +368,7 @@ public class Multiplayer : NetworkBehaviour {
 
 	GameObject SpawnPrefab(Vector3 position, NetworkHash128 assetId, string assetPath, bool advanced) {
 		GameObject original = (GameObject)Resources.Load(assetPath);
-		GameObject levelObject = (GameObject) Instantiate (original, position, Quaternion.identity);
+		GameObject levelObject = Instantiate (original, position, Quaternion.identity);
 		// Generic objects may arrive before the level map is created, so parenting is deferred by
 		// the coroutine instead of being done right away.
 		StartCoroutine (SetObjectToLevelChild(levelObject));
@@ -391,7 +391,7 @@ public class Multiplayer : NetworkBehaviour {
 
 	GameObject SpawnUfo(Vector3 position, NetworkHash128 assetId) {
 		GameObject original = (GameObject)Resources.Load("SceneObjects/Ufo");
-		GameObject levelObject = (GameObject) Instantiate (original, position, Quaternion.identity);
+		GameObject levelObject = Instantiate (original, position, Quaternion.identity);
 		return levelObject;
 	}
 
@@ -406,12 +406,12 @@ public class Multiplayer : NetworkBehaviour {
 			assetPath = assetPath.Replace("Blue", "Red");
 		}
 		GameObject original = (GameObject)Resources.Load (assetPath);
-		return (GameObject)Instantiate (original, position, Quaternion.identity);
+		return Instantiate (original, position, Quaternion.identity);
 	}
 
 	GameObject SpawnAsteroid(Vector3 position, NetworkHash128 assetId, string path) {
 		GameObject original = (GameObject)Resources.Load (path);
-		GameObject asteroid = (GameObject)Instantiate (original, position, Quaternion.identity);
+		GameObject asteroid = Instantiate (original, position, Quaternion.identity);
 		asteroid.AddComponent<NetworkIdentity> ();
 		asteroid.AddComponent<SyncTransform> ();
 		return asteroid;
@@ -420,7 +420,7 @@ public class Multiplayer : NetworkBehaviour {
 	GameObject SpawnRotationSyncer(Vector3 position, NetworkHash128 assetId) {
 		GameObject original = (GameObject)Resources.Load ("Level Items/SyncRotation");
 		// The syncer is always placed at the origin; the spawn position is ignored.
-		GameObject syncer = (GameObject)Instantiate (original, Vector3.zero, Quaternion.identity);
+		GameObject syncer = Instantiate (original, Vector3.zero, Quaternion.identity);
 		syncer.AddComponent<NetworkIdentity> ();
 		syncer.AddComponent<SyncConstant> ();
 		return syncer;

@@ -171,7 +171,7 @@ public partial class MultiplayerFootballScene : FootballScene
                 var sr = child.GetComponent<SpriteRenderer>();
                 if (sr != null) {
                     var flipSpriteName = string.Empty;
-                    var flipSprite = (Sprite) null;
+                    Sprite flipSprite = null;
                     if (sr.sprite.name.Contains("blue")) {
                         flipSpriteName = sr.sprite.name.Replace("blue", "red");
                         flipSprite = SingletonBase<AssetManager>.Instance.GetSprite(flipSpriteName);

@@ -181,7 +181,7 @@ public class MultiplayerInfoScreen : MonoBehaviour
         }
 
         NetworkConnector networkConnector =
-        SingletonBase<GameManager>.Instance.GetComponent<NetworkConnector>() as NetworkConnector;
+        SingletonBase<GameManager>.Instance.GetComponent<NetworkConnector>();
 
         // Matchmaking and the transport are shut down only if this connector started them. The
         // flag is then cleared either way.

@@ -39,7 +39,7 @@ public partial class MultiplayerScene : BaseScene
         // Cached once; later checks use isHost while some still query NetworkServer.active
         // directly.
         isHost = NetworkServer.active;
-        _thisIsYouIndicator = (GameObject) Object.Instantiate(Resources.Load<GameObject>("SceneObjects/ThisIsYou"), Vector3.zero, Quaternion.identity);
+        _thisIsYouIndicator = Object.Instantiate(Resources.Load<GameObject>("SceneObjects/ThisIsYou"), Vector3.zero, Quaternion.identity);
         if (!isHost) {
             // The client's view is mirrored, so the indicator is flipped to keep its text
             // readable.

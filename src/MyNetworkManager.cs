@@ -116,7 +116,7 @@ public class MyNetworkManager : NetworkLobbyManager
     /// </summary>
     public override GameObject OnLobbyServerCreateGamePlayer(NetworkConnection conn, short playerControllerId)
     {
-        GameObject gamePlayerGameObject = (GameObject)Instantiate(gamePlayerPrefab, Vector3.zero, Quaternion.identity);
+        GameObject gamePlayerGameObject = Instantiate(gamePlayerPrefab, Vector3.zero, Quaternion.identity);
         Multiplayer multiplayer = gamePlayerGameObject.GetComponent<Multiplayer>();
 
         players.Add(multiplayer);

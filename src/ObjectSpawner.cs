@@ -41,7 +41,7 @@ public class ObjectSpawner : MonoBehaviour {
             // spawn.
             if (!NetworkClient.active || NetworkServer.active)
             {
-                GameObject spawnedObject = (GameObject)Instantiate(objectPrefab, _transform.position, Quaternion.identity);
+                GameObject spawnedObject = Instantiate(objectPrefab, _transform.position, Quaternion.identity);
                 spawnedObject.transform.parent = _transform;
 
                 if (NetworkServer.active)
