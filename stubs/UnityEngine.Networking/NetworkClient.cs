@@ -300,7 +300,7 @@ namespace UnityEngine.Networking
             GameObject prefab;
             SpawnDelegate handler;
             if (s_Prefabs.TryGetValue(assetId, out prefab) && prefab != null)
-                go = (GameObject)Object.Instantiate(prefab, position, Quaternion.identity);
+                go = Object.Instantiate(prefab, position, Quaternion.identity);
             else if (s_SpawnHandlers.TryGetValue(assetId, out handler))
             {
                 go = handler(position, assetId);

@@ -84,7 +84,7 @@ namespace UnityEngine.Networking
                     Debug.LogError("NetworkLobbyManager no LobbyPlayer prefab is registered. Please add a LobbyPlayer prefab.");
                     return;
                 }
-                go = (GameObject)Instantiate(lobbyPlayerPrefab.gameObject, Vector3.zero, Quaternion.identity);
+                go = Instantiate(lobbyPlayerPrefab.gameObject, Vector3.zero, Quaternion.identity);
             }
             var player = go.GetComponent<NetworkLobbyPlayer>();
             if (player == null)
@@ -119,7 +119,7 @@ namespace UnityEngine.Networking
                     Debug.LogError("NetworkLobbyManager gamePlayerPrefab is empty");
                     return;
                 }
-                gamePlayer = (GameObject)Instantiate(gamePlayerPrefab, Vector3.zero, Quaternion.identity);
+                gamePlayer = Instantiate(gamePlayerPrefab, Vector3.zero, Quaternion.identity);
             }
             if (!OnLobbyServerSceneLoadedForPlayer(lobbyPlayer, gamePlayer)) return;
             NetworkServer.ReplacePlayerForConnection(conn, gamePlayer, controllerId);

@@ -210,7 +210,7 @@ namespace UnityEngine.Networking
                 Debug.LogError("There is already a player at that playerControllerId for this connections.");
                 return;
             }
-            var player = (GameObject)Instantiate(playerPrefab, Vector3.zero, Quaternion.identity);
+            var player = Instantiate(playerPrefab, Vector3.zero, Quaternion.identity);
             NetworkServer.AddPlayerForConnection(conn, player, playerControllerId);
         }
 

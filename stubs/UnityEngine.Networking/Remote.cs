@@ -199,7 +199,7 @@ namespace UnityEngine.Networking
                 return null;
             }
             NetworkIdentity prefabId = prefab.GetComponent<NetworkIdentity>();
-            var go = (GameObject)Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
+            var go = Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
             var id = go.GetComponent<NetworkIdentity>();
             if (id == null)
             {
