@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 14: the online match through the in-process UNET stand-in. This process hosts (or joins a
+/// The online match through the in-process UNET stand-in. This process hosts (or joins a
 /// remote host); the other device's messages are its player's commands, sent here as they arrive.
 /// </summary>
 public class OnlineTests : MatchTest
