@@ -148,11 +148,7 @@ public class AdvancedSyncTransform : SyncTransform {
     public override int GetNetworkChannel() { return 2; }
 
     public override bool OnSerialize(NetworkWriter writer, bool forceAll) {
-        bool wroteSyncVarDirty = false;
-
-        wroteSyncVarDirty = base.OnSerialize(writer, forceAll) || wroteSyncVarDirty;
-
-        return wroteSyncVarDirty;
+        return base.OnSerialize(writer, forceAll);
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState) {

@@ -299,10 +299,9 @@ public class Multiplayer : NetworkBehaviour {
 	// Basic spawner and unspawner for cars
 	GameObject SpawnCar1(Vector3 position, NetworkHash128 assetId){
 		// Load our cars
-		string carName = _car1Name;
 		// Car names come from RpcPrepareClientForRound; if the car spawns before that RPC has set
 		// _car1Name, the path is "Cars/" plus null.
-		GameObject car1 = (GameObject) Instantiate (Resources.Load ("Cars/" + carName), position, Quaternion.identity);
+		GameObject car1 = (GameObject) Instantiate (Resources.Load ("Cars/" + _car1Name), position, Quaternion.identity);
 		CarBehavior carScript = car1.GetComponent<CarBehavior>();
 		// Player 1 is given opponent number 2 here, and SpawnCar2 mirrors this with 2 and 1.
 		carScript.SetPlayer (1, _helmet1ID, 2);
@@ -324,8 +323,7 @@ public class Multiplayer : NetworkBehaviour {
 
 	GameObject SpawnCar2(Vector3 position, NetworkHash128 assetId){
 		// Load our cars
-		string carName = _car2Name;
-		GameObject car2 = (GameObject) Instantiate (Resources.Load ("Cars/" + carName), position, Quaternion.identity);
+		GameObject car2 = (GameObject) Instantiate (Resources.Load ("Cars/" + _car2Name), position, Quaternion.identity);
 		CarBehavior carScript = car2.GetComponent<CarBehavior>();
 		carScript.SetPlayer (2, _helmet2ID, 1);
 		carScript.Multiplayer = this;
@@ -391,8 +389,7 @@ public class Multiplayer : NetworkBehaviour {
 
 	GameObject SpawnUfo(Vector3 position, NetworkHash128 assetId) {
 		GameObject original = (GameObject)Resources.Load("SceneObjects/Ufo");
-		GameObject levelObject = Instantiate (original, position, Quaternion.identity);
-		return levelObject;
+		return Instantiate (original, position, Quaternion.identity);
 	}
 
 	GameObject SpawnBullet(Vector3 position, NetworkHash128 assetId, string assetPath) {
@@ -439,10 +436,9 @@ public class Multiplayer : NetworkBehaviour {
 
 	void DeferredUnspawn(GameObject spawned) {
 		SyncTransform sync = spawned.GetComponent<SyncTransform>();
-		float time = sync.transmitInterval;
 		// Destruction is delayed by one transmit interval, so the last transform update can still
 		// be applied. This requires a SyncTransform on the object.
-		Destroy (spawned, time);
+		Destroy (spawned, sync.transmitInterval);
 	}
 
 	void DoNotUnspawn(GameObject spawned) {

@@ -248,9 +248,8 @@ public partial class MultiplayerFootballScene : FootballScene
                 // or pause; it never gives up while the spot stays occupied.
                 while (!foundSpawn) {
                     var cars = Physics2D.OverlapCircleAll(spawnPoint, 30.0f, checkLayer);
-                    var found = cars.Length == 0;
 
-                    if (found) {
+                    if (cars.Length == 0) {
                         foundSpawn = true;
 
                         CarBehavior newCar;

@@ -129,9 +129,7 @@ public class MyNetworkManager : NetworkLobbyManager
 
     public override GameObject OnLobbyServerCreateLobbyPlayer(NetworkConnection conn, short playerControllerId)
     {
-        var obj = Instantiate(this.lobbyPlayerPrefab.gameObject);
-
-        return obj;
+        return Instantiate(this.lobbyPlayerPrefab.gameObject);
     }
 
 	public override void OnLobbyClientConnect(NetworkConnection conn)
