@@ -247,9 +247,9 @@ public partial class MultiplayerFootballScene : FootballScene
                 // Rechecks every 0.3 s of unscaled time, so waiting still works under slow motion
                 // or pause; it never gives up while the spot stays occupied.
                 while (!foundSpawn) {
-                    var cars = Physics2D.OverlapCircleAll(spawnPoint, 30.0f, checkLayer);
+                    var overlapping = Physics2D.OverlapCircleAll(spawnPoint, 30.0f, checkLayer);
 
-                    if (cars.Length == 0) {
+                    if (overlapping.Length == 0) {
                         foundSpawn = true;
 
                         CarBehavior newCar;
