@@ -377,8 +377,8 @@ public partial class MultiplayerScene : BaseScene
             {
                 if (NetworkServer.active)
                 {
-                    var ast = child.gameObject.AddComponent<SyncTransform>();
-                    ast.originalRotation = child.transform.rotation.eulerAngles.z;
+                    var sync = child.gameObject.AddComponent<SyncTransform>();
+                    sync.originalRotation = child.transform.rotation.eulerAngles.z;
                     child.gameObject.AddComponent<NetworkIdentity>();
                     var prefabName = netTag.Tag;
                     ClientScene.RegisterPrefab(child.gameObject, NetworkHash128.Parse(prefabName));
