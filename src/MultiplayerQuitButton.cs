@@ -88,9 +88,9 @@ public class MultiplayerQuitButton : MonoBehaviour
     void SetInactiveSprites ()
     {
         Button b = gameObject.GetComponent<Button>();
-        SpriteState sprite = b.spriteState;
-        sprite.pressedSprite = quitInactiveDown;
-        b.spriteState = sprite;
+        SpriteState spriteState = b.spriteState;
+        spriteState.pressedSprite = quitInactiveDown;
+        b.spriteState = spriteState;
         targetImage.sprite = quitInactiveUp;
     }
 
@@ -98,9 +98,9 @@ public class MultiplayerQuitButton : MonoBehaviour
     void SetActiveSprites ()
     {
         Button b = gameObject.GetComponent<Button>();
-        SpriteState sprite = b.spriteState;
-        sprite.pressedSprite = quitActiveDown;
-        b.spriteState = sprite;
+        SpriteState spriteState = b.spriteState;
+        spriteState.pressedSprite = quitActiveDown;
+        b.spriteState = spriteState;
         targetImage.sprite = quitActiveUp;
     }
 }
