@@ -171,7 +171,7 @@ public partial class MultiplayerFootballScene : FootballScene
                 var sr = child.GetComponent<SpriteRenderer>();
                 if (sr != null) {
                     var flipSpriteName = string.Empty;
-                    var flipSprite = (Sprite) null;
+                    Sprite flipSprite = null;
                     if (sr.sprite.name.Contains("blue")) {
                         flipSpriteName = sr.sprite.name.Replace("blue", "red");
                         flipSprite = SingletonBase<AssetManager>.Instance.GetSprite(flipSpriteName);
@@ -247,10 +247,9 @@ public partial class MultiplayerFootballScene : FootballScene
                 // Rechecks every 0.3 s of unscaled time, so waiting still works under slow motion
                 // or pause; it never gives up while the spot stays occupied.
                 while (!foundSpawn) {
-                    var cars = Physics2D.OverlapCircleAll(spawnPoint, 30.0f, checkLayer);
-                    var found = cars.Length == 0;
+                    var overlapping = Physics2D.OverlapCircleAll(spawnPoint, 30.0f, checkLayer);
 
-                    if (found) {
+                    if (overlapping.Length == 0) {
                         foundSpawn = true;
 
                         CarBehavior newCar;

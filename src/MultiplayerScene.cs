@@ -39,7 +39,7 @@ public partial class MultiplayerScene : BaseScene
         // Cached once; later checks use isHost while some still query NetworkServer.active
         // directly.
         isHost = NetworkServer.active;
-        _thisIsYouIndicator = (GameObject) Object.Instantiate(Resources.Load<GameObject>("SceneObjects/ThisIsYou"), Vector3.zero, Quaternion.identity);
+        _thisIsYouIndicator = Object.Instantiate(Resources.Load<GameObject>("SceneObjects/ThisIsYou"), Vector3.zero, Quaternion.identity);
         if (!isHost) {
             // The client's view is mirrored, so the indicator is flipped to keep its text
             // readable.
@@ -377,8 +377,8 @@ public partial class MultiplayerScene : BaseScene
             {
                 if (NetworkServer.active)
                 {
-                    var ast = child.gameObject.AddComponent<SyncTransform>();
-                    ast.originalRotation = child.transform.rotation.eulerAngles.z;
+                    var sync = child.gameObject.AddComponent<SyncTransform>();
+                    sync.originalRotation = child.transform.rotation.eulerAngles.z;
                     child.gameObject.AddComponent<NetworkIdentity>();
                     var prefabName = netTag.Tag;
                     ClientScene.RegisterPrefab(child.gameObject, NetworkHash128.Parse(prefabName));
