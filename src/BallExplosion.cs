@@ -10,7 +10,7 @@ public class BallExplosion : MonoBehaviour
 
     public void Explode(float explosionForce)
     {
-        var particle = Instantiate(explosionPrefab, transform.position, Quaternion.identity) as GameObject;
+        Instantiate(explosionPrefab, transform.position, Quaternion.identity);
 
         SingletonBase<AudioManager>.Instance.FXPlayOneShot("BallExplo");
 

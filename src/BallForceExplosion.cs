@@ -10,7 +10,7 @@ public class BallForceExplosion : MonoBehaviour
 
     public void ForceExplode(float explosionForce)
     {
-        var particle = Instantiate(explosionPrefab, transform.position, Quaternion.identity) as GameObject;
+        Instantiate(explosionPrefab, transform.position, Quaternion.identity);
 
         var explosionPosition = transform.position;
         var colliders = Physics2D.OverlapCircleAll(explosionPosition, explosionRadius);

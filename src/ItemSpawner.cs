@@ -126,7 +126,7 @@ public class ItemSpawner : MonoBehaviour
 
     private void SpawnObject(GameObject prefab)
     {
-        GameObject spawnedObject = (GameObject)Instantiate(prefab, transform.position, Quaternion.identity);
+        GameObject spawnedObject = Instantiate(prefab, transform.position, Quaternion.identity);
         // Parented to the spawner so it moves and is destroyed along with it.
         spawnedObject.transform.parent = transform;
 

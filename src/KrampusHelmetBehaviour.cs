@@ -110,7 +110,7 @@ public class KrampusHelmetBehaviour : HelmetBehavior
             _explosionAngle += 4*Mathf.PI*Time.deltaTime;
             float explosionLength =UnityEngine.Random.value * _explosionRadius;
             
-            GameObject explosion = (GameObject)Instantiate(explosionPrefab, new Vector2(this.transform.position.x + Mathf.Cos(_explosionAngle) * explosionLength,this.transform.position.y + Mathf.Sin(_explosionAngle) * explosionLength), Quaternion.identity);
+            Instantiate(explosionPrefab, new Vector2(this.transform.position.x + Mathf.Cos(_explosionAngle) * explosionLength,this.transform.position.y + Mathf.Sin(_explosionAngle) * explosionLength), Quaternion.identity);
             _explosionCount++;
             _explosionRadius += 4.0f * 0.6f;
             _explosionTimer = 0.15f;

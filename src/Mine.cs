@@ -95,7 +95,7 @@ public class Mine : MonoBehaviour {
 
     private void Explode()
     {
-        var particle = Instantiate(explosionPrefab, _transform.position, Quaternion.identity) as GameObject;
+        var particle = Instantiate(explosionPrefab, _transform.position, Quaternion.identity);
         // The effect takes the mine's parent so it outlives the destroyed mine.
         particle.transform.parent = _transform.parent;
         SingletonBase<AudioManager>.Instance.FXPlayOneShot("mine_explosion3", 1f, Random.Range(0.7f, 1f));

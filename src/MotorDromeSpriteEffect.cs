@@ -27,7 +27,7 @@ public class MotorDromeSpriteEffect : MonoBehaviour
 
         for (int i = 0; i < _layers; i++)
         {
-            GameObject layerParent = (GameObject) Instantiate(copySource, _transform.position + new Vector3(0, 1, 0), _transform.rotation);
+            GameObject layerParent = Instantiate(copySource, _transform.position + new Vector3(0, 1, 0), _transform.rotation);
             layerParent.transform.parent = _transform;
             layerParents.Add(layerParent.transform);
 

@@ -172,7 +172,7 @@ public class UfoShip : NetworkBehaviour
 			// frame.
 			explosionAngle += 4 * Mathf.PI * Time.deltaTime;
 			float offset = Random.value * explosionRadius;
-			var p = (GameObject)Object.Instantiate(explosionPrefab, new Vector2(transform.position.x + Mathf.Cos(explosionAngle) * offset, transform.position.y + Mathf.Sin(explosionAngle) * offset), Quaternion.identity);
+			Object.Instantiate(explosionPrefab, new Vector2(transform.position.x + Mathf.Cos(explosionAngle) * offset, transform.position.y + Mathf.Sin(explosionAngle) * offset), Quaternion.identity);
 			explosionCount++;
 
 			explosionRadius += 2.4f;
@@ -346,7 +346,7 @@ public class UfoShip : NetworkBehaviour
 
 				smokeParticleSystem.emissionRate += 20;
 
-				GameObject p = (GameObject)Object.Instantiate(explosionPrefab, coll.transform.position, Quaternion.identity);
+				Object.Instantiate(explosionPrefab, coll.transform.position, Quaternion.identity);
 				SingletonBase<AudioManager>.Instance.FXPlayOneShot("Explo_Small_LargeEnergyRifle", 1.0f);
 
 				if (hp > 0)

@@ -26,7 +26,7 @@ namespace Utils
         {
             for (int i = 0; i < count; i++)
             {
-                GameObject obj = (GameObject)Object.Instantiate(_prefab, _parent);
+                GameObject obj = Object.Instantiate(_prefab, _parent);
                 obj.SetActive(false);
                 _objects.Add(obj);
             }

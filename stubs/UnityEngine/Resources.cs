@@ -161,7 +161,7 @@ namespace UnityEngine
             {
                 var source = Resources.Load<GameObject>((string)node["prefab"]);
                 if (source == null) throw new FileNotFoundException("Prefab not found: " + node["prefab"]);
-                go = (GameObject)Object.Instantiate(source);
+                go = Object.Instantiate(source);
                 go.name = source.name;
             }
             else go = new GameObject((string)node["name"] ?? "GameObject");
