@@ -75,9 +75,7 @@ public class UfoShip : NetworkBehaviour
 		// from the SyncVars.
 		if (!NetworkClient.active || NetworkServer.active)
 		{
-			int r = Random.Range(0, 2);
-
-			_startLeft = r == 0 ? true : false;
+			_startLeft = Random.Range(0, 2) == 0;
 			origo = _transform.position;
 		}
 
@@ -207,7 +205,7 @@ public class UfoShip : NetworkBehaviour
 	IEnumerator VerticalMovement()
 	{
 		// Starting at pi with a positive phase step makes the first vertical move downward.
-		float time = (float)System.Math.PI;
+		float time = Mathf.PI;
 
 		while (true)
 		{
@@ -258,7 +256,7 @@ public class UfoShip : NetworkBehaviour
 		if (_startLeft)
 		{
 			// Pi versus 0 flips the sine's sign, so the first swing goes left or right.
-			time = (float) System.Math.PI;
+			time = Mathf.PI;
 		}
 		else
 		{
