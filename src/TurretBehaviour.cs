@@ -101,8 +101,8 @@ public class TurretBehaviour : MonoBehaviour
             }
 
             var bullet = _bulletPool.AcquireObject();
-            var bss = bullet.GetComponent<BulletBehaviour>();
-            bullet.GetComponent<BulletBehaviour>().owner = _carBehavior;
+            var bulletBehaviour = bullet.GetComponent<BulletBehaviour>();
+            bulletBehaviour.owner = _carBehavior;
 
             Vector3 velocity;
             if (randomizeFireDir)
@@ -113,13 +113,13 @@ public class TurretBehaviour : MonoBehaviour
                 // Only random-direction shots inherit the car's velocity; straight shots use the
                 // turret velocity alone.
                 velocity = fireDirTransform.localScale.x * fireDirTransform.right * bulletVelocity + new Vector3(_parentRigidBody2D.velocity.x, _parentRigidBody2D.velocity.y, 0);
-                bss.SetBulletVelocity(velocity);
+                bulletBehaviour.SetBulletVelocity(velocity);
             }
             else
             {
                 bullet.transform.position = _transform.position;
                 velocity = _transform.localScale.x * _transform.right * bulletVelocity;
-                bss.SetBulletVelocity(velocity);
+                bulletBehaviour.SetBulletVelocity(velocity);
             }
 
             if (!GameManager.Instance.matchSettings.demoMode)
@@ -129,9 +129,9 @@ public class TurretBehaviour : MonoBehaviour
             // when the bullet is created.
             if (NetworkServer.active)
             {
-                bss.originalPosition = bullet.transform.position;
-                bss.originalRotation = bullet.transform.rotation.z;
-                bss.originalVelocity = velocity;
+                bulletBehaviour.originalPosition = bullet.transform.position;
+                bulletBehaviour.originalRotation = bullet.transform.rotation.z;
+                bulletBehaviour.originalVelocity = velocity;
                 ClientScene.RegisterPrefab(bullet, NetworkHash128.Parse(_transform.localScale.x > 0 ? blueBulletPrefab.name : blueBulletPrefab.name.Replace("Blue", "Red")));
                 NetworkServer.Spawn(bullet);
             }
@@ -151,10 +151,9 @@ public class TurretBehaviour : MonoBehaviour
     /// Every 0.1 s the gun is rotated in a fixed step toward the ball, so it converges without any
     /// physics torque.
     /// </summary>
-    private IEnumerator AutoAim(bool isBlue)
+    private IEnumerator AutoAim(bool isBlueCar)
     {
         bool debugOn = false;
-        bool isBlueCar = isBlue;
         yield return new WaitForSeconds(initialDelay);
 
         while (_carBehavior.alive)
