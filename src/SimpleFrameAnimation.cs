@@ -62,19 +62,19 @@ public class SimpleFrameAnimation : MonoBehaviour
     /// </summary>
     void ChangeFrameColors(bool toRed)
     {
-        var _newFrames = new Sprite[animationFrames.Length];
+        var newFrames = new Sprite[animationFrames.Length];
         var original = toRed ? "blue" : "red";
         var newColor = toRed ? "red" : "blue";
 
         for (var i = 0; i < animationFrames.Length; i++)
         {
-            var _new = animationFrames[i].name;
-            _new = _new.Replace(original, newColor);
+            var spriteName = animationFrames[i].name;
+            spriteName = spriteName.Replace(original, newColor);
 
-            _newFrames[i] = SingletonBase<AssetManager>.Instance.GetSprite(_new);
+            newFrames[i] = SingletonBase<AssetManager>.Instance.GetSprite(spriteName);
         }
 
-        animationFrames = _newFrames;
+        animationFrames = newFrames;
     }
 
     /// <summary>
@@ -83,19 +83,19 @@ public class SimpleFrameAnimation : MonoBehaviour
     /// </summary>
     void ChangeStartingFrame()
     {
-        var _new = _spriteRenderer.sprite.name;
-        string _newSpriteName = string.Empty;
+        var spriteName = _spriteRenderer.sprite.name;
+        string newSpriteName = string.Empty;
 
         if (_spriteRenderer.sprite.name.Contains("red"))
         {
-            _newSpriteName = _new.Replace("red", "blue");
+            newSpriteName = spriteName.Replace("red", "blue");
         }
         else
         {
-            _newSpriteName = _new.Replace("blue", "red");
+            newSpriteName = spriteName.Replace("blue", "red");
         }
 
-        _spriteRenderer.sprite = SingletonBase<AssetManager>.Instance.GetSprite(_newSpriteName);
+        _spriteRenderer.sprite = SingletonBase<AssetManager>.Instance.GetSprite(newSpriteName);
     }
 
     void Update()
