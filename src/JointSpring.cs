@@ -21,18 +21,18 @@ public class JointSpring : MonoBehaviour
 	{
 		float distance = 0;
 		
-		float angle1 = Mathf.Min(_joint.limits.max, _joint.limits.min);
-		float angle2 = Mathf.Max(_joint.limits.max, _joint.limits.min);
+		float lowerAngle = Mathf.Min(_joint.limits.max, _joint.limits.min);
+		float upperAngle = Mathf.Max(_joint.limits.max, _joint.limits.min);
 		
 
 		if (_joint.jointAngle > _joint.limits.max)
 		{
             // Overshoot past the upper limit is positive, past the lower limit negative.
-            distance = _joint.jointAngle - angle2;  
+            distance = _joint.jointAngle - upperAngle;  
 		}
         else if (_joint.jointAngle < _joint.limits.min)
 		{
-            distance = _joint.jointAngle - angle1;
+            distance = _joint.jointAngle - lowerAngle;
 		}
 		
 		if (distance != 0)
