@@ -36,7 +36,7 @@ public class MotorDromeSpriteEffect : MonoBehaviour
             for (int k = 0; k < sprites.Length; k++)
             {
                 // Each layer sorts one step further back: 0, -1, -2, -3, -4.
-                sprites[k].sortingOrder = (0) + (-1) * i;
+                sprites[k].sortingOrder = -i;
                 sprites[k].color = new Color(dims[i], dims[i], dims[i], 1);
             }
         }

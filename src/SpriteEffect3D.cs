@@ -15,9 +15,6 @@ public class SpriteEffect3D : MonoBehaviour {
 
     void CreateLayers()
     {
-        Transform trans = GetComponent<Transform>();
-        int childCount = trans.childCount;
-
         RotationMovement m = GetComponent<RotationMovement>();
         
         // Takes the parent's speed first, because each copy reads m.speed when it is created.
@@ -31,7 +28,7 @@ public class SpriteEffect3D : MonoBehaviour {
         float[] colorArr = new float[5] { 0.9f, 0.6f, 0.5f, 0.4f, 0.3f };
         for (int i = 0; i < 5; i++)
         {
-            CreateChild((-1) - (i * 1), new Color(colorArr[i], colorArr[i], colorArr[i], 1), (float)i * 1f);
+            CreateChild(-1 - i, new Color(colorArr[i], colorArr[i], colorArr[i], 1), i);
         }
 
         if(useGreenInline)
