@@ -10,7 +10,7 @@ public class BeamOfLightBehavior : MonoBehaviour
 		var cars = FindObjectsOfType<CarBehavior>();
 		foreach (var car in cars)
 		{
-			if (car.GetComponent<CarBehavior>().GetPlayer() == 1)
+			if (car.GetPlayer() == 1)
 			{
 				transform.parent = car.Body.transform;
 				transform.position = car.Body.transform.position;

@@ -11,7 +11,7 @@ public class BreakableJoint : MonoBehaviour
         {
             Rigidbody2D thisBody = GetComponent<Rigidbody2D>();
             Rigidbody2D otherBody = coll.GetComponent<Rigidbody2D>();
-            CarBehavior myCar = base.gameObject.GetComponentInParent<CarBehavior>();
+            CarBehavior myCar = gameObject.GetComponentInParent<CarBehavior>();
 
             // direção do centro da velocity do impacto
             Vector2 impactVelocity = otherBody.velocity - thisBody.velocity;

@@ -21,8 +21,7 @@ public class DroneCowBall : MonoBehaviour
         // half-second exit.
         FindObjectOfType<GameUI>().OnTutorialButtonClick();
 
-        DroneMenuHandler d= FindObjectOfType<DroneMenuHandler>();
-        d.HideAllMenuItems();
+        FindObjectOfType<DroneMenuHandler>().HideAllMenuItems();
 
         StartCoroutine(DelayDisable());
     }
@@ -37,8 +36,7 @@ public class DroneCowBall : MonoBehaviour
         // The rewarded ad starts first; the game is then paused behind it.
         SingletonBase<AdsHelper>.Instance.ShowRewardedAd(Utils.AdRewardType.UseCowBall, "CowBall", 0);
 
-        DroneMenuHandler d= FindObjectOfType<DroneMenuHandler>();
-        d.HideAllMenuItems();
+        FindObjectOfType<DroneMenuHandler>().HideAllMenuItems();
 
         FindObjectOfType<GameUI>().OnTutorialButtonClick();
 
