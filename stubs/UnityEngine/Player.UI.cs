@@ -18,8 +18,7 @@ namespace UnityEngine
             if (!Reachable(go)) return false;
             PointerEventData e = NewPointer(go, ScreenPoint(go));
             Press(go, e);
-            bool clicked = Release(go, e);
-            return clicked;
+            return Release(go, e);
         }
 
         static bool Reachable(GameObject go)

@@ -305,7 +305,7 @@ namespace UnityEngine
                 if (typeof(Component).IsAssignableFrom(type)) return t.gameObject.GetComponent(type);
                 return null;
             }
-            return Resources.Load(path, type == typeof(Object) ? typeof(Object) : type);
+            return Resources.Load(path, type);
         }
     }
 }
