@@ -75,9 +75,7 @@ public class UfoShip : NetworkBehaviour
 		// from the SyncVars.
 		if (!NetworkClient.active || NetworkServer.active)
 		{
-			int r = Random.Range(0, 2);
-
-			_startLeft = r == 0 ? true : false;
+			_startLeft = Random.Range(0, 2) == 0;
 			origo = _transform.position;
 		}
 
@@ -172,7 +170,7 @@ public class UfoShip : NetworkBehaviour
 			// frame.
 			explosionAngle += 4 * Mathf.PI * Time.deltaTime;
 			float offset = Random.value * explosionRadius;
-			var p = (GameObject)Object.Instantiate(explosionPrefab, new Vector2(transform.position.x + Mathf.Cos(explosionAngle) * offset, transform.position.y + Mathf.Sin(explosionAngle) * offset), Quaternion.identity);
+			Object.Instantiate(explosionPrefab, new Vector2(transform.position.x + Mathf.Cos(explosionAngle) * offset, transform.position.y + Mathf.Sin(explosionAngle) * offset), Quaternion.identity);
 			explosionCount++;
 
 			explosionRadius += 2.4f;
@@ -207,7 +205,7 @@ public class UfoShip : NetworkBehaviour
 	IEnumerator VerticalMovement()
 	{
 		// Starting at pi with a positive phase step makes the first vertical move downward.
-		float time = (float)System.Math.PI;
+		float time = Mathf.PI;
 
 		while (true)
 		{
@@ -258,7 +256,7 @@ public class UfoShip : NetworkBehaviour
 		if (_startLeft)
 		{
 			// Pi versus 0 flips the sine's sign, so the first swing goes left or right.
-			time = (float) System.Math.PI;
+			time = Mathf.PI;
 		}
 		else
 		{
@@ -346,7 +344,7 @@ public class UfoShip : NetworkBehaviour
 
 				smokeParticleSystem.emissionRate += 20;
 
-				GameObject p = (GameObject)Object.Instantiate(explosionPrefab, coll.transform.position, Quaternion.identity);
+				Object.Instantiate(explosionPrefab, coll.transform.position, Quaternion.identity);
 				SingletonBase<AudioManager>.Instance.FXPlayOneShot("Explo_Small_LargeEnergyRifle", 1.0f);
 
 				if (hp > 0)

@@ -161,7 +161,7 @@ namespace UnityEngine
             {
                 var source = Resources.Load<GameObject>((string)node["prefab"]);
                 if (source == null) throw new FileNotFoundException("Prefab not found: " + node["prefab"]);
-                go = (GameObject)Object.Instantiate(source);
+                go = Object.Instantiate(source);
                 go.name = source.name;
             }
             else go = new GameObject((string)node["name"] ?? "GameObject");
@@ -305,7 +305,7 @@ namespace UnityEngine
                 if (typeof(Component).IsAssignableFrom(type)) return t.gameObject.GetComponent(type);
                 return null;
             }
-            return Resources.Load(path, type == typeof(Object) ? typeof(Object) : type);
+            return Resources.Load(path, type);
         }
     }
 }
