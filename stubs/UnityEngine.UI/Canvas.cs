@@ -81,7 +81,7 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-    /// <summary>Marks a canvas as clickable. No raycast is made: Player.Click and Player.Drag address
+    /// <summary>Marks a canvas as clickable. No raycast is made: Player.Click and the host's swipe address
     /// objects directly.</summary>
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : EventSystems.UIBehaviour

@@ -69,7 +69,7 @@ namespace UnityEngine
         public static string persistentDataPath { get { return Player.persistentDataPath; } }
         public static string bundleIdentifier { get { return "com.example.game"; } }
         public static string identifier { get { return bundleIdentifier; } }
-        /// <summary>The last address handed to OpenURL; nothing is opened.</summary>
+        /// <summary>Nothing is opened.</summary>
         public static void OpenURL(string url) { }
     }
 
