@@ -4,7 +4,7 @@ using UnityEngine.Advertisements;
 using Utils;
 using Xunit;
 
-/// <summary>Job 13: the cow ball drone and its rewarded ad, the drone menu, the vote for a new sport.</summary>
+/// <summary>The cow ball drone and its rewarded ad, the drone menu, the vote for a new sport.</summary>
 public class AdsTests : MatchTest
 {
     const string Drone = "HUD/Drones/DroneCowBall(Clone)";

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 1: boot and save.</summary>
+/// <summary>Boot and save.</summary>
 public class BootTests : GameTest
 {
     [Fact]

@@ -6,7 +6,7 @@ using Networking;
 using NtpStandIn;
 using Xunit;
 
-/// <summary>Job 18: the trusted clock.</summary>
+/// <summary>The trusted clock.</summary>
 public class ClockTests : GameTest
 {
     [Fact]

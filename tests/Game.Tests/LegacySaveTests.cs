@@ -4,7 +4,7 @@ using Claunia.PropertyList;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 17: the older version's save, a keyed archive in a binary plist, taken over at the first start.</summary>
+/// <summary>The older version's save, a keyed archive in a binary plist, taken over at the first start.</summary>
 public class LegacySaveTests : MatchTest
 {
     /// <summary>Builds a keyed archive as NSKeyedArchiver writes it: a table of objects that refer to each other by index.</summary>

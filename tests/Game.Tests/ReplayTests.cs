@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Utils;
 using Xunit;
 
-/// <summary>Job 15: promotions on the bobblehead, Everyplay recordings, replays and video queries.</summary>
+/// <summary>Promotions on the bobblehead, Everyplay recordings, replays and video queries.</summary>
 public class ReplayTests : MatchTest
 {
     const string Bubble = "Canvas/Main/Bobblehead/Bubble";

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using Achievement = AchievementManager.AchievementType;
 
-/// <summary>Job 16: achievements through Google Play Games, analytics through GameAnalytics and Flurry; PlayFab's id.</summary>
+/// <summary>Achievements through Google Play Games, analytics through GameAnalytics and Flurry; PlayFab's id.</summary>
 public class ServicesTests : MatchTest
 {
     [Fact]

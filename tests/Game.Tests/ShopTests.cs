@@ -5,7 +5,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 12: the coin shop, through the store stand-in (every purchase unpaid unless a test approves it).</summary>
+/// <summary>The coin shop, through the store stand-in (every purchase unpaid unless a test approves it).</summary>
 public class ShopTests : MatchTest
 {
     const string Sku = DriveAheadStoreAssets.IAP_850_COIN_BUNDLE_PROD_ID;
