@@ -267,12 +267,12 @@ public class LocalizationManager : SingletonBase<LocalizationManager>
     
     public float TestPerformance()
     {
-        float msecBuffered = Time.realtimeSinceStartup;
+        float startSeconds = Time.realtimeSinceStartup;
         
         LoadLanguage("Finnish");
 
-        float msecNow = Time.realtimeSinceStartup;
-        float msec = (msecNow - msecBuffered) * 1000;
+        float endSeconds = Time.realtimeSinceStartup;
+        float msec = (endSeconds - startSeconds) * 1000;
 
         return msec;
 
