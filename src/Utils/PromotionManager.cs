@@ -94,10 +94,10 @@ namespace Utils
 				}
 
 				//Calculate time delta
-				int minutes = (int)(SingletonBase<GameManager>.Instance.GetServerOrDeviceTime() - itemLastSeenTime).TotalSeconds;
+				int secondsSinceLastSeen = (int)(SingletonBase<GameManager>.Instance.GetServerOrDeviceTime() - itemLastSeenTime).TotalSeconds;
 
 				//Check time delta
-				if (minutes < item.minTimeBetweenShows) {
+				if (secondsSinceLastSeen < item.minTimeBetweenShows) {
 					//Time from last seen is not enough
 					continue;
 				}
@@ -131,13 +131,13 @@ namespace Utils
 			}
 
             int randomPoints = UnityEngine.Random.Range(1, totalPriorityPoints + 1);
-            int randomIndex = 0;
+            int accumulatedPriority = 0;
             for (int i = 0; i < candidateItems.Count; i++)
             {
                 PromotionItem candidate = candidateItems[i];
 
-                randomIndex += candidate.priority;
-                if (randomPoints <= randomIndex)
+                accumulatedPriority += candidate.priority;
+                if (randomPoints <= accumulatedPriority)
                 {
                     nextItem = candidate;
                     break;
