@@ -57,10 +57,10 @@ public class StaticDataObjects
 		new AchievementCondition(Utils.ItemType.Car, 61, Utils.AchievementConditionType.FlawlessVictories, 0, 30, 
 			delegate()
 			{
-			    int numFlawlessVictories = 30 - SingletonBase<GameManager>.Instance.PlayerData.statistics.FlawlessVictories;
-			    if(numFlawlessVictories < 0)
-			        numFlawlessVictories = 0;
-			    return SingletonBase<LocalizationManager>.Instance.GetFormattedString("spacebike_description", numFlawlessVictories.ToString());
+			    int numFlawlessVictoriesRemaining = 30 - SingletonBase<GameManager>.Instance.PlayerData.statistics.FlawlessVictories;
+			    if(numFlawlessVictoriesRemaining < 0)
+			        numFlawlessVictoriesRemaining = 0;
+			    return SingletonBase<LocalizationManager>.Instance.GetFormattedString("spacebike_description", numFlawlessVictoriesRemaining.ToString());
 			}
 		),
 		new AchievementCondition(Utils.ItemType.Car, 62, Utils.AchievementConditionType.Mission, 17, 1, 
@@ -416,11 +416,11 @@ public class StaticDataObjects
 		// filtering rule is the same as for cars.
 		Levels = new Arena[numLevelsToLoad > 0 ? numLevelsToLoad : prefabs.Length];
 		int i=0;
-		foreach (GameObject c in prefabs) 
+		foreach (GameObject level in prefabs) 
 		{
-			Arena cb = c.GetComponent<Arena>();
-			if(numLevelsToLoad <= 0 || cb.id <= numLevelsToLoad)
-				Levels [i++] = c.GetComponent<Arena> ();
+			Arena arena = level.GetComponent<Arena>();
+			if(numLevelsToLoad <= 0 || arena.id <= numLevelsToLoad)
+				Levels [i++] = level.GetComponent<Arena> ();
 		}
 	}
 	
