@@ -25,9 +25,9 @@ namespace Serializer
 				GameManager gameManager = GameManager.Instance;
 
 				if (value < _moneyValue) {
-					gameManager.analyticsSpending += (int)_moneyValue - value;
+					gameManager.analyticsSpending += _moneyValue - value;
 				} else {
-					gameManager.analyticsIncome += (int)value - _moneyValue;
+					gameManager.analyticsIncome += value - _moneyValue;
 				}
 				_moneyValue = value;
 			}  
