@@ -337,7 +337,7 @@ namespace Serializer
 
                             for (int i = 0; i < al.Count; i++)
                             {
-                                object o = (object)al[i];
+                                object o = al[i];
                                 if (o is Mission.EndCondition)
                                 {
                                     ma[i] = (Mission.EndCondition)o;
@@ -353,7 +353,7 @@ namespace Serializer
 
                             for (int i = 0; i < al.Count; i++)
                             {
-                                object o = (object)al[i];
+                                object o = al[i];
                                 if (o is Mission.Reward)
                                 {
                                     mr[i] = (Mission.Reward)o;
