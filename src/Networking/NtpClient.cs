@@ -40,8 +40,7 @@ namespace Networking {
 
 			// Create an endpoint to connect to
 			var ep = new IPEndPoint(addresses[0], port);
-			var time = GetNetworkTime(ep);
-			return time;
+			return GetNetworkTime(ep);
 		}
 
 		public static DateTime GetNetworkTime(IPEndPoint ep) {
