@@ -13,17 +13,16 @@ public class AssetManager : SingletonBase<AssetManager>
 	/// </summary>
 	protected override void OnAwake()
     {
-        Sprite[] array = spriteReferences;
-        spritesDictionary = new Dictionary<string, Sprite>(array.Length);
-		for(int i = 0;i< array.Length ;i++)
+        spritesDictionary = new Dictionary<string, Sprite>(spriteReferences.Length);
+		for(int i = 0;i< spriteReferences.Length ;i++)
 		{
-			if(!spritesDictionary.ContainsKey(array[i].name))
+			if(!spritesDictionary.ContainsKey(spriteReferences[i].name))
 			{
-				spritesDictionary.Add(array[i].name, array[i]);
+				spritesDictionary.Add(spriteReferences[i].name, spriteReferences[i]);
 			}
 			else
 			{
-				Debug.LogError("ERROR!: dictionary already has entry for " + array[i].name);
+				Debug.LogError("ERROR!: dictionary already has entry for " + spriteReferences[i].name);
 				Debug.Break();
 			}
 		}
