@@ -134,11 +134,11 @@ public class AnalyticsController : SingletonBase<AnalyticsController>
         {
             // The other provider receives the raw name and full parameter dictionary, value
             // included.
-            Analytics.EventRecordStatus logStatus = Analytics.MonoSingleton<Analytics.Flurry>.Instance.LogEvent(eventName, parameters);
+            Analytics.MonoSingleton<Analytics.Flurry>.Instance.LogEvent(eventName, parameters);
         }
         else
         {
-            Analytics.EventRecordStatus logStatus = Analytics.MonoSingleton<Analytics.Flurry>.Instance.LogEvent(eventName);
+            Analytics.MonoSingleton<Analytics.Flurry>.Instance.LogEvent(eventName);
         }
     }
 
