@@ -33,7 +33,6 @@ namespace SimpleJSON
 
         internal JSONNode(JToken token) { _token = token; }
 
-        /// <summary>The member of an object by key; null when there is none or this is not an object.</summary>
         /// <summary>The element of an array by index; null when out of range or this is not an array.</summary>
         public JSONNode this[int aIndex]
         {
@@ -44,6 +43,7 @@ namespace SimpleJSON
             }
         }
 
+        /// <summary>The member of an object by key; null when there is none or this is not an object.</summary>
         public JSONNode this[string aKey]
         {
             get
