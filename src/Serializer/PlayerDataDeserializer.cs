@@ -199,8 +199,7 @@ namespace Serializer
                 }
                 else if (className == "NSString" || className == "NSMutableString")
                 {
-                    string val = (string)item["NS.string"];
-                    return val;
+                    return (string)item["NS.string"];
                 }
                 else
                 {
