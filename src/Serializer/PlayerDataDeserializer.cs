@@ -199,8 +199,7 @@ namespace Serializer
                 }
                 else if (className == "NSString" || className == "NSMutableString")
                 {
-                    string val = (string)item["NS.string"];
-                    return val;
+                    return (string)item["NS.string"];
                 }
                 else
                 {
@@ -337,7 +336,7 @@ namespace Serializer
 
                             for (int i = 0; i < al.Count; i++)
                             {
-                                object o = (object)al[i];
+                                object o = al[i];
                                 if (o is Mission.EndCondition)
                                 {
                                     ma[i] = (Mission.EndCondition)o;
@@ -353,7 +352,7 @@ namespace Serializer
 
                             for (int i = 0; i < al.Count; i++)
                             {
-                                object o = (object)al[i];
+                                object o = al[i];
                                 if (o is Mission.Reward)
                                 {
                                     mr[i] = (Mission.Reward)o;
