@@ -126,7 +126,7 @@ public partial class CarScrollView : ScrollViewBehavior, ScrollViewBehavior.List
 
     private GameObject CreateScrollViewItem(string name, Sprite[] sprites, bool hasButton, int objectId, bool isBlue)
     {
-        GameObject gObj = Instantiate(scrollViewItemPrefab) as GameObject;
+        GameObject gObj = Instantiate(scrollViewItemPrefab);
 
         CarSelectionScrollViewItem item = gObj.GetComponent<CarSelectionScrollViewItem>();
         // The item is drawn locked only for a nonzero id that is not owned; id 0 is never locked.

@@ -105,7 +105,7 @@ public class CarSelectionScrollViewItem : ScrollViewItem
         var c = StaticDataObjects.GetAchievementConditionForItem(type, objectId);
         var desc = c == null ? string.Empty : c.GetLocalizedDescription();
         // Newline characters become spaces so the text stays on one line.
-        desc = desc.Replace(((char) 10).ToString(), " ");
+        desc = desc.Replace("\n", " ");
         var spriteSize = new Vector2(1.5f, 1.5f);
         if (type == Utils.ItemType.Level)
             spriteSize = Vector2.one;

@@ -17,7 +17,7 @@ public class CoinUpdater : MonoBehaviour
 
     private IEnumerator FlyIcon(Vector3 from)
     {
-        GameObject icon = (GameObject)Instantiate(flyingIcon);
+        GameObject icon = Instantiate(flyingIcon);
         icon.transform.SetParent(transform, false);
         icon.transform.position = from;
         icon.SetActive(true);

@@ -127,25 +127,25 @@ public class DroneMenuHandler : MonoBehaviour
         switch (type)
         {
             case DroneType.Replay:
-                gameObject = (GameObject)Instantiate(prefabReplayDrone);
+                gameObject = Instantiate(prefabReplayDrone);
                 break;
             case DroneType.Casino:
-                gameObject = (GameObject)Instantiate(prefabCasinoDrone);
+                gameObject = Instantiate(prefabCasinoDrone);
                 break;
             case DroneType.Tutorial:
-                gameObject = (GameObject)Instantiate(prefabTutorialDrone);
+                gameObject = Instantiate(prefabTutorialDrone);
                 break;
             case DroneType.IAP:
-                gameObject = (GameObject)Instantiate(prefabIAPDrone);
+                gameObject = Instantiate(prefabIAPDrone);
                 break;
             case DroneType.RewardNormal:
-                gameObject = (GameObject)Instantiate(prefabRewardNormalDrone);
+                gameObject = Instantiate(prefabRewardNormalDrone);
                 break;
             case DroneType.RewardBig:
-                gameObject = (GameObject)Instantiate(prefabRewardBigDrone);
+                gameObject = Instantiate(prefabRewardBigDrone);
                 break;
             case DroneType.SpecialOffer:
-                gameObject = (GameObject)Instantiate(prefabSpecialOfferDrone);
+                gameObject = Instantiate(prefabSpecialOfferDrone);
                 break;
             default:
                 break;

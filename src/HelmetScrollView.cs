@@ -134,7 +134,7 @@ public class HelmetScrollView : ScrollViewBehavior,  ScrollViewBehavior.Listener
 
     GameObject CreateScrollViewItem(string name, Sprite[] sprites, bool hasButton, int objectId, bool isBlue)
     {
-        GameObject gObj = Instantiate(scrollViewItemPrefab) as GameObject;
+        GameObject gObj = Instantiate(scrollViewItemPrefab);
 
         CarSelectionScrollViewItem item = gObj.GetComponent<CarSelectionScrollViewItem>();
 

@@ -155,7 +155,7 @@ public class MenuHandler : MonoBehaviour
 		{
 			if (entry.popup == popup)
 			{
-				Popup copy = (Popup)Instantiate(entry.popupObject);
+				Popup copy = Instantiate(entry.popupObject);
 				copy.transform.SetParent(entry.popupObject.transform.parent, false);
 				_popupCopies.Add(copy);
 				return copy;

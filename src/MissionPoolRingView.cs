@@ -83,7 +83,7 @@ public class MissionPoolRingView : RingViewBehavior, RingViewBehavior.Listener
 		}
 		else
 		{
-			item = (GameObject)GameObject.Instantiate(scrollViewItemPrefab);
+			item = GameObject.Instantiate(scrollViewItemPrefab);
 		}
 		MissionPoolItem mpi = item.GetComponent<MissionPoolItem>();
 		mpi.id = index;

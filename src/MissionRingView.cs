@@ -144,7 +144,7 @@ public class MissionRingView : RingViewBehavior, RingViewBehavior.Listener
 	
 	private GameObject CreateComingSoonCard()
 	{
-		GameObject item = (GameObject)GameObject.Instantiate(comingSoonItemPrefab);
+		GameObject item = GameObject.Instantiate(comingSoonItemPrefab);
 		MissionItem s = item.GetComponent<MissionItem>();
 		s.mission = null;
 		s.ResetCardInfo();
@@ -164,7 +164,7 @@ public class MissionRingView : RingViewBehavior, RingViewBehavior.Listener
 		{
 			return null;
 		}
-		GameObject item = (GameObject)GameObject.Instantiate(scrollViewItemPrefab);
+		GameObject item = GameObject.Instantiate(scrollViewItemPrefab);
 		MissionItem s = item.GetComponent<MissionItem>();
 		s.id = index;
 		s.mission = _pool.missions[index];

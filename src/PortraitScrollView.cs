@@ -99,7 +99,7 @@ public partial class PortraitScrollView : ScrollViewBehavior, ScrollViewBehavior
 
 	private GameObject CreateScrollViewItem(string name, Sprite[] sprites, bool hasButton, int objectId, bool isBlue)
 	{
-		GameObject item = (GameObject)GameObject.Instantiate(scrollViewItemPrefab);
+		GameObject item = GameObject.Instantiate(scrollViewItemPrefab);
 		CarSelectionScrollViewItem s = item.GetComponent<CarSelectionScrollViewItem>();
 		s.CreateScrollViewItem(name, 
 		                       sprites, 

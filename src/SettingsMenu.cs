@@ -102,7 +102,7 @@ public class SettingsMenu : MenuScreenBase {
     /// ToggleSetting to find the right row.
     /// </summary>
     private void MakeButton(int buttonID, string description, Sprite normalSprite, Sprite pressedSprite) {
-        var btnObj = GameObject.Instantiate(this.settingItemPrefab) as GameObject;
+        var btnObj = GameObject.Instantiate(this.settingItemPrefab);
 
         this._settingsButtons.Add(btnObj);
 

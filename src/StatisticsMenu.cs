@@ -202,7 +202,7 @@ public class StatisticsMenu : MenuScreenBase {
         Vector2 startPos = this.contentGameObject.anchoredPosition;
         for (int i = 0; i < _statsList.Length; i++) {
             // instantiate
-            var newField = (GameObject)Instantiate(this.scrollTilePrefab, new Vector3(0, 0, 0), Quaternion.identity);
+            var newField = Instantiate(this.scrollTilePrefab, new Vector3(0, 0, 0), Quaternion.identity);
             newField.GetComponent<RectTransform>().SetParent(this.contentGameObject);
             // Tiles are placed top-down from half the span above the content's start; with 18
             // entries the first is at +288 and each next one is 32 lower.
@@ -263,16 +263,16 @@ public class StatisticsMenu : MenuScreenBase {
         Debug.Log("static values count: " + statisticValues.Length);
 
         // instantiate screenshot prefabs
-        GameObject screenShotCamObj = (GameObject)Instantiate(this.screenshotCamPrefab, new Vector3(1000, 0, 0), Quaternion.identity);
+        GameObject screenShotCamObj = Instantiate(this.screenshotCamPrefab, new Vector3(1000, 0, 0), Quaternion.identity);
         Camera screenShotCam = screenShotCamObj.GetComponent<Camera>();
 
-        GameObject canvasObj = (GameObject)Instantiate(this.screenshotCanvasPrefab, new Vector3(1000, 0, 0), Quaternion.identity);
+        GameObject canvasObj = Instantiate(this.screenshotCanvasPrefab, new Vector3(1000, 0, 0), Quaternion.identity);
         Canvas canvasComponent = canvasObj.GetComponent<Canvas>();
         RectTransform canvasRTransform = canvasObj.GetComponent<RectTransform>();
         // Top pivot; tiles are placed downward from half the image height.
         canvasRTransform.pivot = new Vector2(0.5f, 1);
 
-        GameObject header = (GameObject)Instantiate(this.headerTilePrefab, new Vector3(1000, 0, 0), Quaternion.identity);
+        GameObject header = Instantiate(this.headerTilePrefab, new Vector3(1000, 0, 0), Quaternion.identity);
         header.GetComponent<RectTransform>().SetParent(canvasRTransform, false);
         header.GetComponent<RectTransform>().anchoredPosition = new Vector2(0.5f, imageHeight / 2);
 
@@ -284,7 +284,7 @@ public class StatisticsMenu : MenuScreenBase {
         // from GetStatisticValues.
         for (int i = 0; i < (this.entriesCount / 2); i++) {
             // insert left tile
-            GameObject leftTile = (GameObject)Instantiate(this.leftTilePrefab, new Vector3(1000, 0, 0), Quaternion.identity);
+            GameObject leftTile = Instantiate(this.leftTilePrefab, new Vector3(1000, 0, 0), Quaternion.identity);
             leftTile.GetComponent<RectTransform>().SetParent(canvasRTransform, false);
             leftTile.GetComponent<RectTransform>().anchoredPosition = new Vector2(0.5f, imageHeight / 2 - headerHeight - (i * labelTileHeight));
             Text[] leftTiletexts = leftTile.GetComponentsInChildren<Text>();
@@ -300,7 +300,7 @@ public class StatisticsMenu : MenuScreenBase {
             leftTiletexts[1].font = LocalizationManager.Instance.GetCurrentFontFamily();
 
             // insert right tile
-            GameObject rightTile = (GameObject)Instantiate(this.rightTilePrefab, new Vector3(1000, 0, 0), Quaternion.identity);
+            GameObject rightTile = Instantiate(this.rightTilePrefab, new Vector3(1000, 0, 0), Quaternion.identity);
             rightTile.GetComponent<RectTransform>().SetParent(canvasRTransform, false);
             rightTile.GetComponent<RectTransform>().anchoredPosition = new Vector2(0.5f, imageHeight / 2 - headerHeight - (i * labelTileHeight));
             Text[] rightTileTexts = rightTile.GetComponentsInChildren<Text>();
@@ -317,7 +317,7 @@ public class StatisticsMenu : MenuScreenBase {
         }
 
         // insert footer
-        GameObject footer = (GameObject)Instantiate(this.footerTilePrefab, new Vector3(1000, 0, 0), Quaternion.identity);
+        GameObject footer = Instantiate(this.footerTilePrefab, new Vector3(1000, 0, 0), Quaternion.identity);
         footer.GetComponent<RectTransform>().SetParent(canvasRTransform, false);
         // The footer sits directly under the last row of tiles.
         footer.GetComponent<RectTransform>().anchoredPosition = new Vector2(0.5f, imageHeight / 2 - headerHeight - contentHeight);

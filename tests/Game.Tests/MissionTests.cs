@@ -267,7 +267,7 @@ public class MissionTests : MenuMatchTest
     public void StarsInOrderSkipAnEmptySlot()
     {
         GameObject star = Resources.Load<GameObject>("Level Items/Star");
-        GameObject[] stars = { (GameObject)UnityEngine.Object.Instantiate(star), null, (GameObject)UnityEngine.Object.Instantiate(star) };
+        GameObject[] stars = { UnityEngine.Object.Instantiate(star), null, UnityEngine.Object.Instantiate(star) };
         CollectableHandler handler = new GameObject("Handler").AddComponent<CollectableHandler>();
         handler.collectables = stars;
         Player.Step();
