@@ -56,11 +56,11 @@ public partial class ArenaScrollView : ScrollViewBehavior, ScrollViewBehavior.Li
             }
             else
             {
-                int theme = (int)x.theme;
-                int comp = (int)y.theme;
-                if (theme != comp)
+                int xTheme = (int)x.theme;
+                int yTheme = (int)y.theme;
+                if (xTheme != yTheme)
                 {
-                    return (theme - comp);
+                    return (xTheme - yTheme);
                 }
 
                 return (x.id.CompareTo(y.id));

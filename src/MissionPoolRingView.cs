@@ -12,7 +12,7 @@ public class MissionPoolRingView : RingViewBehavior, RingViewBehavior.Listener
 	private GameObject _currentObject;
 	public MissionPool CurrentPool {get; private set;}
 	private List<MissionPool> _pools = new List<MissionPool>();
-	private MissionPoolMenu _menuItem;
+	private MissionPoolMenu _poolMenu;
 
 	public override void CreateList()
 	{
@@ -26,7 +26,7 @@ public class MissionPoolRingView : RingViewBehavior, RingViewBehavior.Listener
 		listener = this;
 		if (!Debug.isDebugBuild) ALL_POOLS_OPEN = false;
 
-		_menuItem = FindObjectOfType<MissionPoolMenu>();
+		_poolMenu = FindObjectOfType<MissionPoolMenu>();
 	}
 
 	class PredefinedSorter : IComparer<MissionPool>
@@ -51,21 +51,21 @@ public class MissionPoolRingView : RingViewBehavior, RingViewBehavior.Listener
 	/// </summary>
 	public override GameObject ObjectAtIndex(int index, bool loadIfNotInCache)
 	{
-		GameObject m;
+		GameObject go;
 		try
 		{
-			m = _itemCache[index];
+			go = _itemCache[index];
 		}
 		catch (KeyNotFoundException)
 		{
-			m = null;
+			go = null;
 		}
-		if (m == null && loadIfNotInCache)
+		if (go == null && loadIfNotInCache)
 		{
-			m = CreateMissionItem(index);
-			_itemCache[index] = m;
+			go = CreateMissionItem(index);
+			_itemCache[index] = go;
 		}
-		return m;
+		return go;
 	}
 	
 	public override void ObjectHidden(GameObject item)
@@ -106,13 +106,13 @@ public class MissionPoolRingView : RingViewBehavior, RingViewBehavior.Listener
 			_currentObject.GetComponent<MissionPoolItem>().highlight(false);
 		}
 		
-		MissionPoolItem s = item.GetComponent<MissionPoolItem>();
-		s.highlight(true);
+		MissionPoolItem poolItem = item.GetComponent<MissionPoolItem>();
+		poolItem.highlight(true);
 		
 		_currentObject = item;
-		CurrentPool = s.pool;
+		CurrentPool = poolItem.pool;
 
-		_menuItem.titleText.text = SingletonBase<LocalizationManager>.Instance.GetString(CurrentPool.nameKey);
+		_poolMenu.titleText.text = SingletonBase<LocalizationManager>.Instance.GetString(CurrentPool.nameKey);
 
 		RefreshButtons(CurrentPool);
 	}
@@ -122,18 +122,18 @@ public class MissionPoolRingView : RingViewBehavior, RingViewBehavior.Listener
 		// An open pool shows Play; a locked one shows the unlock button with its price instead.
 		if (pool.lockOpened  || ALL_POOLS_OPEN)
 		{
-			_menuItem.playButton.gameObject.SetActive(true);
-			_menuItem.playButton.interactable = true;
-			_menuItem.lockedInfo.SetActive(false);
-			_menuItem.unlockButton.gameObject.SetActive(false);
+			_poolMenu.playButton.gameObject.SetActive(true);
+			_poolMenu.playButton.interactable = true;
+			_poolMenu.lockedInfo.SetActive(false);
+			_poolMenu.unlockButton.gameObject.SetActive(false);
 		}
 		else
 		{
-			_menuItem.unlockButton.gameObject.SetActive(true);
-			_menuItem.unlockButtonPriceLabel.text = pool.unlockPrice.ToString();
-			_menuItem.lockedInfo.SetActive(false);
-			_menuItem.playButton.gameObject.SetActive(false);
-			_menuItem.playButton.interactable = false;
+			_poolMenu.unlockButton.gameObject.SetActive(true);
+			_poolMenu.unlockButtonPriceLabel.text = pool.unlockPrice.ToString();
+			_poolMenu.lockedInfo.SetActive(false);
+			_poolMenu.playButton.gameObject.SetActive(false);
+			_poolMenu.playButton.interactable = false;
 		}
 	}
 

@@ -73,28 +73,28 @@ public class MissionRingView : RingViewBehavior, RingViewBehavior.Listener
 	/// </summary>
 	public override GameObject ObjectAtIndex(int index, bool loadIfNotInCache)
 	{
-		GameObject m;
+		GameObject go;
 		try
 		{
-			m = _itemCache[index];
+			go = _itemCache[index];
 		}
 		catch (KeyNotFoundException)
 		{
-			m = null;
+			go = null;
 		}
-		if (m == null && loadIfNotInCache)
+		if (go == null && loadIfNotInCache)
 		{
-			m = CreateMissionItem(index);
-			if (m == null)
+			go = CreateMissionItem(index);
+			if (go == null)
 			{
-				m = CreateComingSoonCard();
+				go = CreateComingSoonCard();
 			}
-			_itemCache[index] = m;
+			_itemCache[index] = go;
 		}
 		// we've cached the item, but we need to update it's mission
-		if (m != null && hardcoreMissionsOn)
+		if (go != null && hardcoreMissionsOn)
 		{
-			MissionItem mItem = m.GetComponent<MissionItem>();
+			MissionItem mItem = go.GetComponent<MissionItem>();
 			mItem.mission = _pool.missions[index].hardcoreVersion;
 			// The hard version has its own unlock count; the debug flag opens everything.
 			mItem.locked = index >= _pool.hardcoreMissionsUnlocked && !ALL_MISSIONS_OPEN;
@@ -114,9 +114,9 @@ public class MissionRingView : RingViewBehavior, RingViewBehavior.Listener
             }
 			mItem.ResetCardInfo();
 		}
-		else if (m != null && !hardcoreMissionsOn)
+		else if (go != null && !hardcoreMissionsOn)
 		{
-			MissionItem mItem = m.GetComponent<MissionItem>();
+			MissionItem mItem = go.GetComponent<MissionItem>();
 			mItem.mission = _pool.missions[index];
 			mItem.locked = index >= _pool.missionsUnlocked && !ALL_MISSIONS_OPEN;
 			
@@ -135,7 +135,7 @@ public class MissionRingView : RingViewBehavior, RingViewBehavior.Listener
             }
 			mItem.ResetCardInfo();
 		}
-		return m;
+		return go;
 	}
 	
 	public override void ObjectHidden(GameObject item)
@@ -145,11 +145,11 @@ public class MissionRingView : RingViewBehavior, RingViewBehavior.Listener
 	private GameObject CreateComingSoonCard()
 	{
 		GameObject item = GameObject.Instantiate(comingSoonItemPrefab);
-		MissionItem s = item.GetComponent<MissionItem>();
-		s.mission = null;
-		s.ResetCardInfo();
-		s.staticContent = true;
-		s.playMissionButton = playMissionButton;
+		MissionItem missionItem = item.GetComponent<MissionItem>();
+		missionItem.mission = null;
+		missionItem.ResetCardInfo();
+		missionItem.staticContent = true;
+		missionItem.playMissionButton = playMissionButton;
 
 		return item;
 	}
@@ -165,12 +165,12 @@ public class MissionRingView : RingViewBehavior, RingViewBehavior.Listener
 			return null;
 		}
 		GameObject item = GameObject.Instantiate(scrollViewItemPrefab);
-		MissionItem s = item.GetComponent<MissionItem>();
-		s.id = index;
-		s.mission = _pool.missions[index];
-		s.locked = index >= _pool.missionsUnlocked && !ALL_MISSIONS_OPEN;
-		s.ResetCardInfo();
-		s.playMissionButton = playMissionButton;
+		MissionItem missionItem = item.GetComponent<MissionItem>();
+		missionItem.id = index;
+		missionItem.mission = _pool.missions[index];
+		missionItem.locked = index >= _pool.missionsUnlocked && !ALL_MISSIONS_OPEN;
+		missionItem.ResetCardInfo();
+		missionItem.playMissionButton = playMissionButton;
 
 		return item;
 	}
@@ -185,14 +185,14 @@ public class MissionRingView : RingViewBehavior, RingViewBehavior.Listener
 			_currentObject.GetComponent<MissionItem>().Highlight(false);
 		}
 		
-		MissionItem s = item.GetComponent<MissionItem>();
-		s.Highlight(true);
+		MissionItem missionItem = item.GetComponent<MissionItem>();
+		missionItem.Highlight(true);
 		// The selected card's mission becomes the game's current mission, even when it is locked.
-		SingletonBase<GameManager>.Instance.currentMission = s.mission;
+		SingletonBase<GameManager>.Instance.currentMission = missionItem.mission;
 		
 		_currentObject = item;
 		
-		if (s.mission != null && !s.locked)
+		if (missionItem.mission != null && !missionItem.locked)
 		{
 			playMissionButton.interactable = true;
 		} else {
@@ -276,8 +276,8 @@ public class MissionRingView : RingViewBehavior, RingViewBehavior.Listener
         _currentObject = null;
         CurrentItem = CurrentItem;
 
-        MissionItem s = _currentObject.GetComponent<MissionItem>();
-        if (s.mission != null && !s.locked)
+        MissionItem missionItem = _currentObject.GetComponent<MissionItem>();
+        if (missionItem.mission != null && !missionItem.locked)
         {
             playMissionButton.interactable = true;
         }

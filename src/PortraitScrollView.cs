@@ -65,11 +65,11 @@ public partial class PortraitScrollView : ScrollViewBehavior, ScrollViewBehavior
 	
 	public override GameObject ObjectAtIndex(int index, bool loadIfNotInCache)
 	{	
-		GameObject m;
+		GameObject go;
 		try
 		{
-			m = _itemCache[index];
-			CarSelectionScrollViewItem item = m.GetComponent<CarSelectionScrollViewItem>();
+			go = _itemCache[index];
+			CarSelectionScrollViewItem item = go.GetComponent<CarSelectionScrollViewItem>();
 			// A cached card that was locked but is now owned loses its info button and its image
 			// is set back to full colour.
 			if (item.isLocked && SingletonBase<GameManager>.Instance.PlayerData.openCarIds.Contains(item.objectId))
@@ -83,14 +83,14 @@ public partial class PortraitScrollView : ScrollViewBehavior, ScrollViewBehavior
 		}
 		catch (KeyNotFoundException)
 		{
-			m = null;
+			go = null;
 		}
-		if (m == null && loadIfNotInCache)
+		if (go == null && loadIfNotInCache)
 		{
-			m = CreateCarScrollViewItem(playerIndex == 1, _cars[index]);
-			_itemCache[index] = m;
+			go = CreateCarScrollViewItem(playerIndex == 1, _cars[index]);
+			_itemCache[index] = go;
 		}
-		return m;
+		return go;
 	}
 
 	public override void ObjectHidden(GameObject item)
@@ -100,8 +100,8 @@ public partial class PortraitScrollView : ScrollViewBehavior, ScrollViewBehavior
 	private GameObject CreateScrollViewItem(string name, Sprite[] sprites, bool hasButton, int objectId, bool isBlue)
 	{
 		GameObject item = GameObject.Instantiate(scrollViewItemPrefab);
-		CarSelectionScrollViewItem s = item.GetComponent<CarSelectionScrollViewItem>();
-		s.CreateScrollViewItem(name, 
+		CarSelectionScrollViewItem carItem = item.GetComponent<CarSelectionScrollViewItem>();
+		carItem.CreateScrollViewItem(name, 
 		                       sprites, 
 		                       hasButton, 
 		                       sprites.Length > 1, 
@@ -109,8 +109,8 @@ public partial class PortraitScrollView : ScrollViewBehavior, ScrollViewBehavior
 		                       Utils.ItemType.Car,
 			                   isBlue
 		                       );
-		s.objectId = objectId;
-		s.nameObj.SetActive(false);
+		carItem.objectId = objectId;
+		carItem.nameObj.SetActive(false);
 		
 		return item;
 	}
@@ -118,17 +118,17 @@ public partial class PortraitScrollView : ScrollViewBehavior, ScrollViewBehavior
 
 	public void ItemSelected(GameObject item, ScrollViewBehavior sender)
 	{
-		CarSelectionScrollViewItem s = item.GetComponent<CarSelectionScrollViewItem>();
-		characterName.text = s.name;
+		CarSelectionScrollViewItem carItem = item.GetComponent<CarSelectionScrollViewItem>();
+		characterName.text = carItem.name;
 		//set locked text
-		if (s.isLocked)
+		if (carItem.isLocked)
 		{
 			
 			// Locked cars show a localized "locked" label instead of their name.
 			characterName.text = SingletonBase<LocalizationManager>.Instance.GetString("locked");
 		}
 
-		SingletonBase<GameManager>.Instance.activeCharacter = s.objectId;
+		SingletonBase<GameManager>.Instance.activeCharacter = carItem.objectId;
 	}
 	
 	void OnEnable()

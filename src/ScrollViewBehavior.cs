@@ -241,14 +241,14 @@ public abstract class ScrollViewBehavior : TouchArea
         {
             // Position is mapped back to an item index by rounding to the nearest slot: with
             // spring 30 and spacing 70, position 135 gives floor(105)/70+0.5 = 2.0, so item 2.
-            float mez = (Mathf.Floor(_currentPosition - _springLength) / distanceBetweenItems) + 0.5f;
+            float slot = (Mathf.Floor(_currentPosition - _springLength) / distanceBetweenItems) + 0.5f;
             int tempItem;
-            if (mez < 0)
+            if (slot < 0)
             {
                 // Negative values are floored instead of truncated so that the slot just before
                 // item 0 wraps to the last item, e.g. -0.4 floors to -1, which becomes
                 // itemCount-1.
-                tempItem = (int)Mathf.Floor(mez);
+                tempItem = (int)Mathf.Floor(slot);
                 if (tempItem < 0)
                 {
                     tempItem += itemCount;
@@ -256,7 +256,7 @@ public abstract class ScrollViewBehavior : TouchArea
             }
             else
             {
-                tempItem = (int)mez;
+                tempItem = (int)slot;
             }
             // The modulo wraps the slot past the last item back to 0; it divides by zero if
             // itemCount is 0.
