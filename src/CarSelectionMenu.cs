@@ -113,13 +113,13 @@ public class CarSelectionMenu : MenuScreenBase {
 			OnClickUseCPU();
 
 
-			RectTransform huptButtonRt = scrollViewHelmetsBlue.transform as RectTransform;
-			RectTransform targetButtonRt = scrollViewHelmetsRed.transform as RectTransform;
+			RectTransform blueHelmetsRt = scrollViewHelmetsBlue.transform as RectTransform;
+			RectTransform targetListRt = scrollViewHelmetsRed.transform as RectTransform;
 
-			huptButtonRt.anchorMin = targetButtonRt.anchorMin;
-			huptButtonRt.anchorMax = targetButtonRt.anchorMax;
-			huptButtonRt.parent = targetButtonRt.parent;
-			huptButtonRt.position = targetButtonRt.position;
+			blueHelmetsRt.anchorMin = targetListRt.anchorMin;
+			blueHelmetsRt.anchorMax = targetListRt.anchorMax;
+			blueHelmetsRt.parent = targetListRt.parent;
+			blueHelmetsRt.position = targetListRt.position;
 
 			showCars = true;
 
@@ -146,13 +146,13 @@ public class CarSelectionMenu : MenuScreenBase {
 
 			// The parent is set after the anchors, and position is set last, so the list lands on
 			// the target's world position whatever the new parent's layout is.
-			RectTransform huptButtonRt = scrollViewHelmetsBlue.transform as RectTransform;
-			RectTransform targetButtonRt = scrollViewCarsBlue.transform as RectTransform;
+			RectTransform blueHelmetsRt = scrollViewHelmetsBlue.transform as RectTransform;
+			RectTransform targetListRt = scrollViewCarsBlue.transform as RectTransform;
 
-			huptButtonRt.anchorMin = targetButtonRt.anchorMin;
-			huptButtonRt.anchorMax = targetButtonRt.anchorMax;
-			huptButtonRt.parent = targetButtonRt.parent;
-			huptButtonRt.position = targetButtonRt.position;
+			blueHelmetsRt.anchorMin = targetListRt.anchorMin;
+			blueHelmetsRt.anchorMax = targetListRt.anchorMax;
+			blueHelmetsRt.parent = targetListRt.parent;
+			blueHelmetsRt.position = targetListRt.position;
 	  
 			showCars = true;
 

@@ -128,9 +128,9 @@ public class DailyRewardPopup : PopupBase
 		}
 
 		// display labels
-		GameObject[] d = GetDaysFromPanel (_activeSetOfDays);
-		SetRunningDayLabels(d, firstDay);
-		SetRunningRewardLabels (d, firstDay);
+		GameObject[] dayObjects = GetDaysFromPanel (_activeSetOfDays);
+		SetRunningDayLabels(dayObjects, firstDay);
+		SetRunningRewardLabels (dayObjects, firstDay);
 
 		// Slot of today in the block, 0-4; remainder 0 means the fifth slot.
 		_dayIndex = remainder - 1;
@@ -141,11 +141,11 @@ public class DailyRewardPopup : PopupBase
 			_dayIndex = 4;
 		}
 
-		for (int i = 0; i < d.Length; i++)
+		for (int i = 0; i < dayObjects.Length; i++)
 		{
-			Image baseImage = d[i].transform.FindChild("BaseImage").GetComponent<Image>();
-			Image underglowImage = d[i].transform.FindChild("Glow").GetComponent<Image>();
-			Image checkMark = d[i].transform.FindChild("CheckMark").GetComponent<Image>();
+			Image baseImage = dayObjects[i].transform.FindChild("BaseImage").GetComponent<Image>();
+			Image underglowImage = dayObjects[i].transform.FindChild("Glow").GetComponent<Image>();
+			Image checkMark = dayObjects[i].transform.FindChild("CheckMark").GetComponent<Image>();
 			underglowImage.enabled = false;
 			checkMark.enabled = false;
 

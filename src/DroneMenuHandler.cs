@@ -122,52 +122,52 @@ public class DroneMenuHandler : MonoBehaviour
 
     private GameObject InstantiateDrone(DroneType type)
     {
-        GameObject gameObject = null;
+        GameObject drone = null;
 
         switch (type)
         {
             case DroneType.Replay:
-                gameObject = Instantiate(prefabReplayDrone);
+                drone = Instantiate(prefabReplayDrone);
                 break;
             case DroneType.Casino:
-                gameObject = Instantiate(prefabCasinoDrone);
+                drone = Instantiate(prefabCasinoDrone);
                 break;
             case DroneType.Tutorial:
-                gameObject = Instantiate(prefabTutorialDrone);
+                drone = Instantiate(prefabTutorialDrone);
                 break;
             case DroneType.IAP:
-                gameObject = Instantiate(prefabIAPDrone);
+                drone = Instantiate(prefabIAPDrone);
                 break;
             case DroneType.RewardNormal:
-                gameObject = Instantiate(prefabRewardNormalDrone);
+                drone = Instantiate(prefabRewardNormalDrone);
                 break;
             case DroneType.RewardBig:
-                gameObject = Instantiate(prefabRewardBigDrone);
+                drone = Instantiate(prefabRewardBigDrone);
                 break;
             case DroneType.SpecialOffer:
-                gameObject = Instantiate(prefabSpecialOfferDrone);
+                drone = Instantiate(prefabSpecialOfferDrone);
                 break;
             default:
                 break;
         }
 
-        if(gameObject == null)
+        if(drone == null)
         {
             return null;
         }
 
-        gameObject.transform.parent = transform;
-        gameObject.GetComponent<DroneMenuItem>().SetHandler(this);
+        drone.transform.parent = transform;
+        drone.GetComponent<DroneMenuItem>().SetHandler(this);
         
-        return gameObject;
+        return drone;
     }
 
     public void EnterMenuItem(DroneType item, int position)
     {
-        GameObject gameObject = GetDroneObject(item);
+        GameObject drone = GetDroneObject(item);
 
         // A None drone gives a null item, and the next overload then fails on item.gameObject.
-        DroneMenuItem dmi = gameObject != null ? gameObject.GetComponent<DroneMenuItem>() : null;
+        DroneMenuItem dmi = drone != null ? drone.GetComponent<DroneMenuItem>() : null;
 
         EnterMenuItem(dmi, position);
     }

@@ -119,9 +119,9 @@ public class MissionMenu : MenuScreenBase {
 					child.localEulerAngles = new Vector3(child.localEulerAngles.x, 90f, child.localEulerAngles.z); 
 					rotatingRight = false;
 					rotatingLeft = true;
-					MissionRingView tmpView         = FindObjectOfType<MissionRingView>();
-					tmpView.hardcoreMissionsOn = hardcoreActive;
-					tmpView.RefreshCardsWithoutMovingToBeginning();
+					MissionRingView ringView         = FindObjectOfType<MissionRingView>();
+					ringView.hardcoreMissionsOn = hardcoreActive;
+					ringView.RefreshCardsWithoutMovingToBeginning();
 				}
 			}
 		}

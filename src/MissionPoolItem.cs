@@ -241,13 +241,13 @@ public class MissionPoolItem: MonoBehaviour
 	/// </summary>
 	void SetCompletedMissionTexts()
 	{
-        int backupMissionNumber = 0;
+        int normalMissionNumber = 0;
         int hardcoreMissionNumber = 0;
         for (int idx = 0; idx < pool.missions.Count; idx++)
         {
             Serializer.Mission mission = pool.missions[idx];
             if (pool.finishedMissionIds.Contains(mission.id))
-                backupMissionNumber++;
+                normalMissionNumber++;
 
             if (mission.hardcoreVersion != null && pool.finishedMissionIds.Contains(mission.hardcoreVersion.id))
                 hardcoreMissionNumber++;
@@ -268,11 +268,11 @@ public class MissionPoolItem: MonoBehaviour
             completedMissionsText.gameObject.SetActive(true);
         }
 
-        completedMissionsText.text = backupMissionNumber + "/" + pool.missions.Count;
+        completedMissionsText.text = normalMissionNumber + "/" + pool.missions.Count;
 
         if (completedNormalMissionsText != null && completedHCMissionsText != null)
         {
-            completedNormalMissionsText.text = backupMissionNumber + "/" + pool.missions.Count;
+            completedNormalMissionsText.text = normalMissionNumber + "/" + pool.missions.Count;
             completedHCMissionsText.text = hardcoreMissionNumber + "/" + pool.missions.Count;
         }
 	}

@@ -222,9 +222,9 @@ public class Popup : PopupBase
     public void SetButtonImage ( GameObject buttonObj, Sprite up, Sprite down )
     {
         Button b = buttonObj.GetComponent<Button>();
-        SpriteState sprite = b.spriteState;
-        sprite.pressedSprite = down;
-        b.spriteState = sprite;
+        SpriteState spriteState = b.spriteState;
+        spriteState.pressedSprite = down;
+        b.spriteState = spriteState;
 
         buttonObj.GetComponent<Image>().sprite = up;
     }
