@@ -53,7 +53,6 @@ public class ChooseMissionReward : MonoBehaviour
             return;
         }
 
-        var id = _gman.currentMission.id;
         // A mission from a pool, or a poolless mission with id 20000 or more, not completed for
         // the first time this run, pays the completed-mission amount with the full amount as the
         // double option, and gives no extra rewards.

@@ -68,7 +68,6 @@ public class DroneMenuHandler : MonoBehaviour
 		// InstantiateDrone returns null for it.
 		_drones = new GameObject[Enum.GetNames (typeof(DroneMenuHandler.DroneType)).Length];
 
-        int c = 0;
         foreach (GameObject g in layouts)
         {
             DroneLayout dl = new DroneLayout();
@@ -85,8 +84,6 @@ public class DroneMenuHandler : MonoBehaviour
                 dl.positions[pc++] = t.GetComponent<RectTransform>().position; 
             }
 			_layouts.Add(dl);
-
-            c++;
         }
 
         SetLayoutIndex(0);

@@ -37,12 +37,9 @@ public class HelmetScrollView : ScrollViewBehavior,  ScrollViewBehavior.Listener
 
         _helmets.AddRange(StaticDataObjects.Helmets);
 
-        // Only the id decides the order; the theme values a and b are read but never compared.
+        // Only the id decides the order.
         _helmets.Sort((x, y) =>
         {
-            int a = (int)x.theme;
-            int b = (int)y.theme;
-
             return (x.id.CompareTo(y.id));
         });
 

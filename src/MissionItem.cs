@@ -96,7 +96,7 @@ public class MissionItem : MonoBehaviour
 
         // True only when this mission is the final entry in the current pool; a last mission never
         // offers a skip.
-        _lastMission = (mission != null && gman.CurrentMissionPool != null && gman.CurrentMissionPool.missions[gman.CurrentMissionPool.missions.Count - 1] == mission) ? true : false;
+        _lastMission = (mission != null && gman.CurrentMissionPool != null && gman.CurrentMissionPool.missions[gman.CurrentMissionPool.missions.Count - 1] == mission);
 
         gameObject.AddComponent<GraphicRaycaster>();
 
