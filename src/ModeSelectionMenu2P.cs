@@ -97,7 +97,6 @@ public class ModeSelectionMenu2P : MenuScreenBase
 		SetupFootballMode();
 		_gman.multiplayerSettings.multiplayerMode = GameManager.MultiplayerMode.Football;
 		_gman.selectedGameMode = Utils.GameMode.Multiplayer;
-		_gman.selectedGameMode = Utils.GameMode.Multiplayer;
 		GameObject infoScreenGO = GetMultiplayerInfoScreen();
 		infoScreenGO.SetActive(true);
 		SingletonBase<GameManager>.Instance.GetComponent<NetworkConnector>().FindGame(infoScreenGO);

@@ -90,7 +90,6 @@ public class ScrollListItem : MonoBehaviour {
 	public void Init(string name, Sprite sprite)
 	{
 		this.sprite = sprite;
-		this.rotatingSprites = rotatingSprites;
 		this.name = name;
 		// Unlike SetContent, this sets the label text and hides the info button.
 		nameObj.GetComponent<Text>().text = name;
