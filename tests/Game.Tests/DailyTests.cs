@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Utils;
 using Xunit;
 
-/// <summary>Jobs 7 and 8: the daily mission, the daily sports challenge and the daily login reward.</summary>
+/// <summary>The daily mission, the daily sports challenge and the daily login reward.</summary>
 public class DailyTests : MenuMatchTest
 {
     const string Reward = "Canvas/Main/DailyRewardPopup/";

@@ -5,8 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 2, 10 and 11 and the menu half of job 3: the Menu scene's shipped screens, driven by taps,
-/// swipes and the back key.
+/// The Menu scene's shipped screens, driven by taps, swipes and the back key.
 /// </summary>
 public class MenuTests : GameTest
 {

@@ -72,7 +72,7 @@ public abstract class MenuMatchTest : MatchTest
     }
 }
 
-/// <summary>Jobs 6 and 9: missions from the pool ring, their rewards and unlocks.</summary>
+/// <summary>Missions from the pool ring, their rewards and unlocks.</summary>
 public class MissionTests : MenuMatchTest
 {
     [Fact]
@@ -103,7 +103,7 @@ public class MissionTests : MenuMatchTest
         Assert.Equal(new[] { "HELMET SMASHER", "STAR COLLECTOR", "LOCKED", "LOCKED" }, CardNames());
         Player.Run(4f);
         Assert.Equal(25, Gm.currentMission.id);
-        // Completing mission 17 unlocks car 62 (job 9).
+        // Completing mission 17 unlocks car 62.
         Assert.Equal("CAR 62", Text("Canvas/Popups/ItemUnlockedPopup(Clone)/Description"));
         Assert.Contains(62, Saved().openCarIds);
         Assert.Empty(Player.Exceptions);
