@@ -68,7 +68,6 @@ public class DroneMenuHandler : MonoBehaviour
 		// InstantiateDrone returns null for it.
 		_drones = new GameObject[Enum.GetNames (typeof(DroneMenuHandler.DroneType)).Length];
 
-        int c = 0;
         foreach (GameObject g in layouts)
         {
             DroneLayout dl = new DroneLayout();
@@ -85,8 +84,6 @@ public class DroneMenuHandler : MonoBehaviour
                 dl.positions[pc++] = t.GetComponent<RectTransform>().position; 
             }
 			_layouts.Add(dl);
-
-            c++;
         }
 
         SetLayoutIndex(0);
@@ -122,52 +119,52 @@ public class DroneMenuHandler : MonoBehaviour
 
     private GameObject InstantiateDrone(DroneType type)
     {
-        GameObject gameObject = null;
+        GameObject drone = null;
 
         switch (type)
         {
             case DroneType.Replay:
-                gameObject = (GameObject)Instantiate(prefabReplayDrone);
+                drone = Instantiate(prefabReplayDrone);
                 break;
             case DroneType.Casino:
-                gameObject = (GameObject)Instantiate(prefabCasinoDrone);
+                drone = Instantiate(prefabCasinoDrone);
                 break;
             case DroneType.Tutorial:
-                gameObject = (GameObject)Instantiate(prefabTutorialDrone);
+                drone = Instantiate(prefabTutorialDrone);
                 break;
             case DroneType.IAP:
-                gameObject = (GameObject)Instantiate(prefabIAPDrone);
+                drone = Instantiate(prefabIAPDrone);
                 break;
             case DroneType.RewardNormal:
-                gameObject = (GameObject)Instantiate(prefabRewardNormalDrone);
+                drone = Instantiate(prefabRewardNormalDrone);
                 break;
             case DroneType.RewardBig:
-                gameObject = (GameObject)Instantiate(prefabRewardBigDrone);
+                drone = Instantiate(prefabRewardBigDrone);
                 break;
             case DroneType.SpecialOffer:
-                gameObject = (GameObject)Instantiate(prefabSpecialOfferDrone);
+                drone = Instantiate(prefabSpecialOfferDrone);
                 break;
             default:
                 break;
         }
 
-        if(gameObject == null)
+        if(drone == null)
         {
             return null;
         }
 
-        gameObject.transform.parent = transform;
-        gameObject.GetComponent<DroneMenuItem>().SetHandler(this);
+        drone.transform.parent = transform;
+        drone.GetComponent<DroneMenuItem>().SetHandler(this);
         
-        return gameObject;
+        return drone;
     }
 
     public void EnterMenuItem(DroneType item, int position)
     {
-        GameObject gameObject = GetDroneObject(item);
+        GameObject drone = GetDroneObject(item);
 
         // A None drone gives a null item, and the next overload then fails on item.gameObject.
-        DroneMenuItem dmi = gameObject != null ? gameObject.GetComponent<DroneMenuItem>() : null;
+        DroneMenuItem dmi = drone != null ? drone.GetComponent<DroneMenuItem>() : null;
 
         EnterMenuItem(dmi, position);
     }
