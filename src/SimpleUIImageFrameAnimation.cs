@@ -59,36 +59,36 @@ public class SimpleUIImageFrameAnimation : MonoBehaviour
     /// </summary>
     void ChangeFrameColors(bool toRed)
     {
-        var _newFrames = new Sprite[animationFrames.Length];
+        var newFrames = new Sprite[animationFrames.Length];
         var original = toRed ? "blue" : "red";
         var newColor = toRed ? "red" : "blue";
 
         for (var i = 0; i < animationFrames.Length; i++)
         {
-            var _new = animationFrames[i].name;
-            _new = _new.Replace(original, newColor);
+            var spriteName = animationFrames[i].name;
+            spriteName = spriteName.Replace(original, newColor);
 
-            _newFrames[i] = SingletonBase<AssetManager>.Instance.GetSprite(_new);
+            newFrames[i] = SingletonBase<AssetManager>.Instance.GetSprite(spriteName);
         }
 
-        animationFrames = _newFrames;
+        animationFrames = newFrames;
     }
 
     void ChangeStartingFrame()
     {
-        var _new = _img.sprite.name;
-        string _newSpriteName = string.Empty;
+        var spriteName = _img.sprite.name;
+        string newSpriteName = string.Empty;
 
         if (_img.sprite.name.Contains("red"))
         {
-            _newSpriteName = _new.Replace("red", "blue");
+            newSpriteName = spriteName.Replace("red", "blue");
         }
         else
         {
-            _newSpriteName = _new.Replace("blue", "red");
+            newSpriteName = spriteName.Replace("blue", "red");
         }
 
-        _img.sprite = SingletonBase<AssetManager>.Instance.GetSprite(_newSpriteName);
+        _img.sprite = SingletonBase<AssetManager>.Instance.GetSprite(newSpriteName);
     }
 
     void Update()
