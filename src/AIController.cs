@@ -27,8 +27,8 @@ public class AIController : ICarController
     private List<CarBehavior> opponentCarBehaviours;
     private string levelType = String.Empty;
     private float startMovingDelay;
-    private float _timer1 = 0;
-    private float _timer2 = 0;
+    private float _nearOpponentTime = 0;
+    private float _chargeTime = 0;
 
     private float takeDownDirection = 0.0f;
     private float takeDownTimer = 0.0f;
@@ -88,7 +88,7 @@ public class AIController : ICarController
         // a direct charge.
         if (dist < 40 * 40)
         {
-            _timer1 += Time.deltaTime;
+            _nearOpponentTime += Time.deltaTime;
         }
 
         // While fully airborne the car first levels itself within 20 degrees, then turns toward
@@ -146,7 +146,7 @@ public class AIController : ICarController
             }
             else
             {
-                if (_timer1 >= 5)
+                if (_nearOpponentTime >= 5)
                 {
                     if (myPosition.x > pos.x
                         && myBody.rotation <= this.flippingAngle
@@ -157,14 +157,14 @@ public class AIController : ICarController
                              && myCarBehaviour.IsOnGround())
                         return 1.0f;
 
-                    _timer2 += Time.deltaTime;
+                    _chargeTime += Time.deltaTime;
 
                     // After 2 more seconds of charging without a drive decision, both timers reset
                     // and the normal behaviour resumes.
-                    if (_timer2 >= 2)
+                    if (_chargeTime >= 2)
                     {
-                        _timer1 = 0;
-                        _timer2 = 0;
+                        _nearOpponentTime = 0;
+                        _chargeTime = 0;
                     }
                 }
                 else

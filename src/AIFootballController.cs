@@ -30,8 +30,8 @@ public class AIFootballController : ICarController
     private List<CarBehavior> opponentCarBehaviours;
     private string levelType = String.Empty;
     private float startMovingDelay;
-    private float _timer1 = 0;
-    private float _timer2 = 0;
+    private float _nearOpponentTime = 0;
+    private float _chargeTime = 0;
 
     private float takeDownDirection = 0.0f;
     private float takeDownTimer = 0.0f;
