@@ -60,14 +60,14 @@ public class BackgroundScene : BaseScene {
         RestartRound();
 
         // The helmet picks are not used; only car picks reach LoadCar.
-        int r = Random.Range(0, sceneHelmets.Length);
-        int ri = Random.Range(0, sceneCars.Length);
+        int helmetP1 = Random.Range(0, sceneHelmets.Length);
+        int carP1 = Random.Range(0, sceneCars.Length);
 
-        int rr = Random.Range(0, sceneHelmets.Length);
-        int rri = Random.Range(0, sceneCars.Length);
+        int helmetP2 = Random.Range(0, sceneHelmets.Length);
+        int carP2 = Random.Range(0, sceneCars.Length);
 
-        LoadCar((int)sceneCars[ri], -1, 1, true, mapScript.SpawnPositionP1);
-        LoadCar((int)sceneCars[rri], -1, 2, true, mapScript.SpawnPositionP2);
+        LoadCar((int)sceneCars[carP1], -1, 1, true, mapScript.SpawnPositionP1);
+        LoadCar((int)sceneCars[carP2], -1, 2, true, mapScript.SpawnPositionP2);
     }
 
     public void MoveCamera(bool up) {
@@ -168,11 +168,11 @@ public class BackgroundScene : BaseScene {
 
 	public void LoadBGCars()
 	{
-		int r = Random.Range(0, sceneHelmets.Length);
-		int ri = Random.Range(0, sceneCars.Length);
-		LoadCar((int)sceneCars[ri], -1, 1, true, mapScript.SpawnPositionP1);
+		int helmet = Random.Range(0, sceneHelmets.Length);
+		int car = Random.Range(0, sceneCars.Length);
+		LoadCar((int)sceneCars[car], -1, 1, true, mapScript.SpawnPositionP1);
 		// Both sides get the same car type here.
-		LoadCar((int)sceneCars[ri], -1, 2, true, mapScript.SpawnPositionP2);
+		LoadCar((int)sceneCars[car], -1, 2, true, mapScript.SpawnPositionP2);
 
 	}
 
@@ -208,12 +208,12 @@ public class BackgroundScene : BaseScene {
 
 
 
-		int r = Random.Range(0, helmets.Length);
-		int ri = Random.Range(0, cars.Length);
+		int helmet = Random.Range(0, helmets.Length);
+		int car = Random.Range(0, cars.Length);
 
 
-		LoadCar((int)cars[ri], (int)helmets[r], 1, true, mapScript.SpawnPositionP1);
-		LoadCar((int)cars[ri], (int)helmets[r], 2, true, mapScript.SpawnPositionP2);
+		LoadCar((int)cars[car], (int)helmets[helmet], 1, true, mapScript.SpawnPositionP1);
+		LoadCar((int)cars[car], (int)helmets[helmet], 2, true, mapScript.SpawnPositionP2);
 	}
 
 	void SpawnCar(int player)
