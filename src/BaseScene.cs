@@ -215,7 +215,7 @@ public class BaseScene : MonoBehaviour {
 
         float goalPerceivedGap = Mathf.Abs(redGoalX - blueGoalX);
 
-        float numericalAspectRatio = (float)Screen.width / (float)Screen.height;
+        float numericalAspectRatio = (float)Screen.width / Screen.height;
 
         // Wider screens (aspect above 1.5) keep the frame 200 units inside each goal instead of
         // 100.
@@ -253,9 +253,9 @@ public class BaseScene : MonoBehaviour {
         // Each frame the camera covers 3% of the gap to the centre and also rises a fixed 0.5. For
         // example, a 100 unit offset moves it 3 units in x, and 3.5 units in y for the same
         // vertical offset.
-        float cameraMoveMutliplier = .03f;
+        float cameraMoveMultiplier = .03f;
         float cameraCorrectionY = .5f;
-        _levelCamera.transform.position = new Vector3(_levelCamera.transform.position.x + cameraMoveMutliplier * offsetX, _levelCamera.transform.position.y + cameraMoveMutliplier * offsetY + cameraCorrectionY, _levelCamera.transform.position.z);
+        _levelCamera.transform.position = new Vector3(_levelCamera.transform.position.x + cameraMoveMultiplier * offsetX, _levelCamera.transform.position.y + cameraMoveMultiplier * offsetY + cameraCorrectionY, _levelCamera.transform.position.z);
 
 
         float zoomMultiplier = .03f;
@@ -351,13 +351,13 @@ public class BaseScene : MonoBehaviour {
             // The debug switch that disables sudden death only takes effect in debug builds.
             if (!_gman.suddenDeathDisabledInDebug || !Debug.isDebugBuild) {
                 if (!roundOver) {
-                    int i = (int)Mathf.Floor(_suddenDeathTimer);
+                    int secondsBefore = (int)Mathf.Floor(_suddenDeathTimer);
 
                     _suddenDeathTimer -= Time.deltaTime;
 
-                    int j = (int)Mathf.Floor(_suddenDeathTimer);
-                    if (j != i && SuddenDeathTimerTick != null) {
-                        SuddenDeathTimerTick(j);
+                    int secondsNow = (int)Mathf.Floor(_suddenDeathTimer);
+                    if (secondsNow != secondsBefore && SuddenDeathTimerTick != null) {
+                        SuddenDeathTimerTick(secondsNow);
                     }
 
                     spawnedSuddenDeathTypes = mapScript.TryActivateSuddenDeath(_suddenDeathTimer);
@@ -486,11 +486,11 @@ public class BaseScene : MonoBehaviour {
 
         if (_gman.matchSettings.gameMode == GameMode.Football) {
             // Range with int arguments excludes the maximum, so the helmets come from 940 to 965.
-            int random1 = UnityEngine.Random.Range(940, 966);
-            int random2 = UnityEngine.Random.Range(940, 966);
+            int randomHelmet1 = UnityEngine.Random.Range(940, 966);
+            int randomHelmet2 = UnityEngine.Random.Range(940, 966);
 
-            _gman.matchSettings.p1Helmet = random1;
-            _gman.matchSettings.p2Helmet = random2;
+            _gman.matchSettings.p1Helmet = randomHelmet1;
+            _gman.matchSettings.p2Helmet = randomHelmet2;
 
 
             if (_gman.matchSettings.p2AIOn) {
