@@ -14,9 +14,9 @@ public class HelmetBehavior : MonoBehaviour
     private Transform _myTransform;
     protected bool _isHit;
 
-    private int _waterLayerMask;
-    private int _asteroidLayerMask;
-    private int _ufoLayerMask;
+    private int _waterLayer;
+    private int _asteroidLayer;
+    private int _ufoLayer;
     protected CarBehavior _car;
     private float _killZoneHeight;
     private bool _isServer;
@@ -29,9 +29,9 @@ public class HelmetBehavior : MonoBehaviour
 
     private void Awake()
     {
-        _waterLayerMask = LayerMask.NameToLayer("Water");
-        _asteroidLayerMask = LayerMask.NameToLayer("Asteroids");
-        _ufoLayerMask = LayerMask.NameToLayer("Ufo");
+        _waterLayer = LayerMask.NameToLayer("Water");
+        _asteroidLayer = LayerMask.NameToLayer("Asteroids");
+        _ufoLayer = LayerMask.NameToLayer("Ufo");
         _myTransform = GetComponent<Transform>();
         // The helmet must be a direct child of the car object; a missing parent throws here.
         _car = _myTransform.parent.gameObject.GetComponent<CarBehavior>();
@@ -99,13 +99,13 @@ public class HelmetBehavior : MonoBehaviour
         // that still share the car as parent.
         if (collidingObject.transform.parent != _myTransform.parent || collidingObject.CompareTag("Prop") || collidingObject.CompareTag("DetachedPart"))
         {
-            if (collidingObject.layer == _asteroidLayerMask)
+            if (collidingObject.layer == _asteroidLayer)
             {
-                UpdateStats(_asteroidLayerMask);
+                UpdateStats(_asteroidLayer);
             }
-            else if (collidingObject.layer == _ufoLayerMask)
+            else if (collidingObject.layer == _ufoLayer)
             {
-                UpdateStats(_ufoLayerMask);
+                UpdateStats(_ufoLayer);
             }
 
             BulletBehaviour bullet = collidingObject.GetComponent<BulletBehaviour>();
@@ -136,7 +136,7 @@ public class HelmetBehavior : MonoBehaviour
         if (_isHit || _sceneScript.roundOver)
             return;
 
-        if (other.gameObject.layer == _waterLayerMask)
+        if (other.gameObject.layer == _waterLayer)
         {
             HitWater();
         }
@@ -146,7 +146,7 @@ public class HelmetBehavior : MonoBehaviour
     {
         // Water vehicles are checked every frame while in water, so flipping over later still
         // kills them.
-        if (other.gameObject.layer == _waterLayerMask && _car.isWaterVehicle && IsHitAngleTooSteep() && !_isHit)
+        if (other.gameObject.layer == _waterLayer && _car.isWaterVehicle && IsHitAngleTooSteep() && !_isHit)
         {
             KillPlayer();
         }
@@ -178,7 +178,7 @@ public class HelmetBehavior : MonoBehaviour
     {
         if (!_car.isWaterVehicle || IsHitAngleTooSteep())
         {
-            UpdateStats(_waterLayerMask);
+            UpdateStats(_waterLayer);
             KillPlayer();
         }
     }
@@ -209,17 +209,17 @@ public class HelmetBehavior : MonoBehaviour
             GameManager gameManager = GameManager.Instance;
             if(gameManager != null)
             {
-                if (killedByLayer == _asteroidLayerMask)
+                if (killedByLayer == _asteroidLayer)
                 {
                     gameManager.PlayerData.statistics.KilledByMeteor++;
                     UnityEngine.Debug.Log("updated killed by meteor stat");
                 }
-                else if (killedByLayer == _waterLayerMask)
+                else if (killedByLayer == _waterLayer)
                 {
                     gameManager.PlayerData.statistics.KilledByWater++;
                     UnityEngine.Debug.Log("updated killed by water stat");
                 }
-                else if (killedByLayer == _ufoLayerMask)
+                else if (killedByLayer == _ufoLayer)
                 {
 
                 }
@@ -237,7 +237,7 @@ public class HelmetBehavior : MonoBehaviour
             //check daily challenge
             if(!SingletonBase<GameManager>.Instance.matchSettings.demoMode)
             {
-                if (killedByLayer == _waterLayerMask && SingletonBase<GameManager>.Instance.CurrentDailyChallenge != null)
+                if (killedByLayer == _waterLayer && SingletonBase<GameManager>.Instance.CurrentDailyChallenge != null)
                     SingletonBase<GameManager>.Instance.CurrentDailyChallenge.IncreaseConditionTypeBy(Mission.EndConditionType.WaterKills, 1);
                 
             }

@@ -10,7 +10,7 @@ public class TyreBehaviour : MonoBehaviour
 
     private CarBehavior _carScript;
     private GameObject _myGameobject;
-    private int _waterLayerMask;
+    private int _waterLayer;
     private bool _onGround;
     private Transform _transform;
     private Rigidbody2D _rigidBody2D;
@@ -24,7 +24,7 @@ public class TyreBehaviour : MonoBehaviour
 
     private void Awake()
     {
-        _waterLayerMask = LayerMask.NameToLayer("Water");
+        _waterLayer = LayerMask.NameToLayer("Water");
         _transform = transform;
         _radius = _transform.GetComponent<CircleCollider2D>().radius;
         _carScript = transform.parent.GetComponent<CarBehavior>();
@@ -130,7 +130,7 @@ public class TyreBehaviour : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.gameObject.layer == _waterLayerMask)
+        if (other.gameObject.layer == _waterLayer)
         {
             _carScript.TyreEnteredWater(_myGameobject);
         }
@@ -138,7 +138,7 @@ public class TyreBehaviour : MonoBehaviour
 
     private void OnTriggerExit2D(Collider2D other)
     {
-        if (other.gameObject.layer == _waterLayerMask)
+        if (other.gameObject.layer == _waterLayer)
         {
             _carScript.TyreExitedWater(_myGameobject);
         }
