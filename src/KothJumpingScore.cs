@@ -26,8 +26,8 @@ public class KothJumpingScore : MonoBehaviour
         // The curve is sampled only for times 0 to 1. After that the last applied scale stays.
         if (this._timer < 1f)
         {
-            float num = this.scaleCurve.Evaluate(this._timer);
-            this._transform.localScale = new Vector3(num, num, num);
+            float scale = this.scaleCurve.Evaluate(this._timer);
+            this._transform.localScale = new Vector3(scale, scale, scale);
         }
     }
 
