@@ -137,7 +137,7 @@ public class ScoreCounter : MonoBehaviour {
         _suddenDeathStarted = true;
 
         for (int i = 0; i < suddenDeathBallCount; i++) {
-            GameObject extraBall = (GameObject)Instantiate(ball, ball.transform.position, Quaternion.identity);
+            GameObject extraBall = Instantiate(ball, ball.transform.position, Quaternion.identity);
             spawnedSuddenDeathBalls.Add(extraBall);
             _launcher.AddToLaunchQueue(extraBall);
         }

@@ -63,7 +63,7 @@ public class SuddenDeathAsteroids : MonoBehaviour, ISuddenDeath {
             GameObject newAsteroid = null;
 			//is this the right way to deal with all the different hazards?? seems cumbersome to keep modifying
 			if(showerType == ShowerType.Asteroids){
-				newAsteroid = (GameObject) Instantiate(
+				newAsteroid = Instantiate(
 								asteroidPrefab, 
 								new Vector3(randomPosX, screenTop + 100 , 0f), 
 								Quaternion.identity );
@@ -76,7 +76,7 @@ public class SuddenDeathAsteroids : MonoBehaviour, ISuddenDeath {
 				
 				spawnTimer = spawnIntervalAsteroids; 
 			}else if(showerType == ShowerType.Cows){
-                newAsteroid = (GameObject) Instantiate(
+                newAsteroid = Instantiate(
                 				cowAsteroidprefab, 
                 				new Vector3(randomPosX, screenTop + 100 , 0f),
                 				Quaternion.identity );

@@ -65,7 +65,7 @@ public class SuddenDeathCows : MonoBehaviour, ISuddenDeath
             float randomPosX = Random.Range(screenLeft, screenRight);
             GameObject newCowAsteroid;
 
-            newCowAsteroid = (GameObject)Instantiate(
+            newCowAsteroid = Instantiate(
                                 cowAsteroidprefab,
                                 new Vector3(randomPosX, screenTop + 100, 0f),
                                 Quaternion.identity);

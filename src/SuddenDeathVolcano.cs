@@ -53,7 +53,7 @@ public class SuddenDeathVolcano : MonoBehaviour, ISuddenDeath {
 			//is this the right way to deal with all the different hazards?? seems cumbersome to keep modifying
 			if(showerType == ShowerType.Volcano){
                 
-				GameObject newAsteroid = (GameObject) Instantiate(
+				GameObject newAsteroid = Instantiate(
 						asteroidPrefab, 
 						new Vector3( (screenLeft+screenRight)/2 , 50 + 15 , 0f), 
 						Quaternion.identity );

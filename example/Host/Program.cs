@@ -88,7 +88,7 @@ static class Program
     {
         foreach (GameObject prefab in Resources.LoadAll<GameObject>(folder))
         {
-            var go = (GameObject)UnityEngine.Object.Instantiate(prefab);
+            var go = UnityEngine.Object.Instantiate(prefab);
             go.name = prefab.name;
         }
     }
