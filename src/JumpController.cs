@@ -55,7 +55,7 @@ public class JumpController : MonoBehaviour
             // degrees, so the effect points back.
             this.transform.rotation = this._particleSystem.transform.rotation;
             this.transform.position = this._particleSystem.transform.position;
-            this.transform.transform.position += this.transform.up * -3;
+            this.transform.position += this.transform.up * -3;
             transform.Rotate(0, 0, 180);
         }
     }
