@@ -3,7 +3,7 @@ using UnityEngine;
 using Utils;
 using Xunit;
 
-/// <summary>Job 5: football.</summary>
+/// <summary>Football.</summary>
 public class FootballTests : MatchTest
 {
     static ScoreCounter Counter { get { return Object.FindObjectOfType<ScoreCounter>(); } }

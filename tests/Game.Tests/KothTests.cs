@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Utils;
 using Xunit;
 
-/// <summary>Job 4: King of the Hill.</summary>
+/// <summary>King of the Hill.</summary>
 public class KothTests : MatchTest
 {
     static string HudText(string path)

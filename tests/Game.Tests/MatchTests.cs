@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Utils;
 using Xunit;
 
-/// <summary>Job 3: the classic match, 1P against the CPU and 2P.</summary>
+/// <summary>The classic match, 1P against the CPU and 2P.</summary>
 public class MatchTests : MatchTest
 {
     [Fact]
