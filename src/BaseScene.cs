@@ -140,8 +140,8 @@ public class BaseScene : MonoBehaviour {
         //remember perceived global min and max dimensions of the arena until next update
         float minx = 1e6f;
         float maxx = -1e6f;
-        float miny = -1e6f;
-        float maxy = 1e6f;
+        float maxy = -1e6f;
+        float miny = 1e6f;
 
 
         //get the min and max perceived dimensions in current frame and store them
@@ -152,11 +152,11 @@ public class BaseScene : MonoBehaviour {
             if (car.Body.position.x > maxx) {
                 maxx = car.Body.position.x;
             }
-            if (car.Body.position.y > miny) {
-                miny = car.Body.position.y;
-            }
-            if (car.Body.position.y < maxy) {
+            if (car.Body.position.y > maxy) {
                 maxy = car.Body.position.y;
+            }
+            if (car.Body.position.y < miny) {
+                miny = car.Body.position.y;
             }
         }
 
@@ -167,11 +167,11 @@ public class BaseScene : MonoBehaviour {
             if (_scoreCounter.ball.transform.position.x > maxx) {
                 maxx = _scoreCounter.ball.transform.position.x;
             }
-            if (_scoreCounter.ball.transform.position.y > miny) {
-                miny = _scoreCounter.ball.transform.position.y;
-            }
-            if (_scoreCounter.ball.transform.position.y < maxy) {
+            if (_scoreCounter.ball.transform.position.y > maxy) {
                 maxy = _scoreCounter.ball.transform.position.y;
+            }
+            if (_scoreCounter.ball.transform.position.y < miny) {
+                miny = _scoreCounter.ball.transform.position.y;
             }
 
 
@@ -189,11 +189,11 @@ public class BaseScene : MonoBehaviour {
                     if (_scoreCounter.spawnedSuddenDeathBalls[i].transform.position.x > maxx) {
                         maxx = _scoreCounter.spawnedSuddenDeathBalls[i].transform.position.x;
                     }
-                    if (_scoreCounter.spawnedSuddenDeathBalls[i].transform.position.y > miny) {
-                        miny = _scoreCounter.spawnedSuddenDeathBalls[i].transform.position.y;
-                    }
-                    if (_scoreCounter.spawnedSuddenDeathBalls[i].transform.position.y < maxy) {
+                    if (_scoreCounter.spawnedSuddenDeathBalls[i].transform.position.y > maxy) {
                         maxy = _scoreCounter.spawnedSuddenDeathBalls[i].transform.position.y;
+                    }
+                    if (_scoreCounter.spawnedSuddenDeathBalls[i].transform.position.y < miny) {
+                        miny = _scoreCounter.spawnedSuddenDeathBalls[i].transform.position.y;
                     }
                 }
             }
@@ -239,13 +239,13 @@ public class BaseScene : MonoBehaviour {
         float camMaxBuffer = 30;
         // Keeps the top of the frame at least 30 units below the ball launcher, or below y = 0
         // when there is no launcher.
-        if (miny > ballLauncherPoint - camMaxBuffer) {
-            miny = ballLauncherPoint - camMaxBuffer;
+        if (maxy > ballLauncherPoint - camMaxBuffer) {
+            maxy = ballLauncherPoint - camMaxBuffer;
         }
 
 
         float perceivedCenterX = (maxx + minx) / 2;
-        float perceivedCenterY = (miny + maxy) / 2;
+        float perceivedCenterY = (maxy + miny) / 2;
 
         float offsetX = perceivedCenterX - _levelCamera.transform.position.x;
         float offsetY = perceivedCenterY - _levelCamera.transform.position.y;
@@ -266,11 +266,11 @@ public class BaseScene : MonoBehaviour {
         float zoomPerceivedValue, zoomLevel;
 
         // The larger of the horizontal and vertical spans decides the zoom.
-        if (Mathf.Abs(minx - maxx) > Mathf.Abs(miny - maxy)) {
+        if (Mathf.Abs(minx - maxx) > Mathf.Abs(maxy - miny)) {
             zoomPerceivedValue = (Mathf.Abs(minx - maxx) + maxOffset) / 2;
         }
         else {
-            zoomPerceivedValue = (Mathf.Abs(miny - maxy) + maxOffset) / 2;
+            zoomPerceivedValue = (Mathf.Abs(maxy - miny) + maxOffset) / 2;
         }
 
         zoomLevel = zoomPerceivedValue - _levelCamera.orthographicSize;//expands the frame
