@@ -140,8 +140,8 @@ public class BaseScene : MonoBehaviour {
         //remember perceived global min and max dimensions of the arena until next update
         float minx = 1e6f;
         float maxx = -1e6f;
-        float miny = -1e6f;
-        float maxy = 1e6f;
+        float maxy = -1e6f;
+        float miny = 1e6f;
 
 
         //get the min and max perceived dimensions in current frame and store them
@@ -152,11 +152,11 @@ public class BaseScene : MonoBehaviour {
             if (car.Body.position.x > maxx) {
                 maxx = car.Body.position.x;
             }
-            if (car.Body.position.y > miny) {
-                miny = car.Body.position.y;
-            }
-            if (car.Body.position.y < maxy) {
+            if (car.Body.position.y > maxy) {
                 maxy = car.Body.position.y;
+            }
+            if (car.Body.position.y < miny) {
+                miny = car.Body.position.y;
             }
         }
 
@@ -167,11 +167,11 @@ public class BaseScene : MonoBehaviour {
             if (_scoreCounter.ball.transform.position.x > maxx) {
                 maxx = _scoreCounter.ball.transform.position.x;
             }
-            if (_scoreCounter.ball.transform.position.y > miny) {
-                miny = _scoreCounter.ball.transform.position.y;
-            }
-            if (_scoreCounter.ball.transform.position.y < maxy) {
+            if (_scoreCounter.ball.transform.position.y > maxy) {
                 maxy = _scoreCounter.ball.transform.position.y;
+            }
+            if (_scoreCounter.ball.transform.position.y < miny) {
+                miny = _scoreCounter.ball.transform.position.y;
             }
 
 
@@ -189,11 +189,11 @@ public class BaseScene : MonoBehaviour {
                     if (_scoreCounter.spawnedSuddenDeathBalls[i].transform.position.x > maxx) {
                         maxx = _scoreCounter.spawnedSuddenDeathBalls[i].transform.position.x;
                     }
-                    if (_scoreCounter.spawnedSuddenDeathBalls[i].transform.position.y > miny) {
-                        miny = _scoreCounter.spawnedSuddenDeathBalls[i].transform.position.y;
-                    }
-                    if (_scoreCounter.spawnedSuddenDeathBalls[i].transform.position.y < maxy) {
+                    if (_scoreCounter.spawnedSuddenDeathBalls[i].transform.position.y > maxy) {
                         maxy = _scoreCounter.spawnedSuddenDeathBalls[i].transform.position.y;
+                    }
+                    if (_scoreCounter.spawnedSuddenDeathBalls[i].transform.position.y < miny) {
+                        miny = _scoreCounter.spawnedSuddenDeathBalls[i].transform.position.y;
                     }
                 }
             }
@@ -215,7 +215,7 @@ public class BaseScene : MonoBehaviour {
 
         float goalPerceivedGap = Mathf.Abs(redGoalX - blueGoalX);
 
-        float numericalAspectRatio = (float)Screen.width / (float)Screen.height;
+        float numericalAspectRatio = (float)Screen.width / Screen.height;
 
         // Wider screens (aspect above 1.5) keep the frame 200 units inside each goal instead of
         // 100.
@@ -239,13 +239,13 @@ public class BaseScene : MonoBehaviour {
         float camMaxBuffer = 30;
         // Keeps the top of the frame at least 30 units below the ball launcher, or below y = 0
         // when there is no launcher.
-        if (miny > ballLauncherPoint - camMaxBuffer) {
-            miny = ballLauncherPoint - camMaxBuffer;
+        if (maxy > ballLauncherPoint - camMaxBuffer) {
+            maxy = ballLauncherPoint - camMaxBuffer;
         }
 
 
         float perceivedCenterX = (maxx + minx) / 2;
-        float perceivedCenterY = (miny + maxy) / 2;
+        float perceivedCenterY = (maxy + miny) / 2;
 
         float offsetX = perceivedCenterX - _levelCamera.transform.position.x;
         float offsetY = perceivedCenterY - _levelCamera.transform.position.y;
@@ -253,9 +253,9 @@ public class BaseScene : MonoBehaviour {
         // Each frame the camera covers 3% of the gap to the centre and also rises a fixed 0.5. For
         // example, a 100 unit offset moves it 3 units in x, and 3.5 units in y for the same
         // vertical offset.
-        float cameraMoveMutliplier = .03f;
+        float cameraMoveMultiplier = .03f;
         float cameraCorrectionY = .5f;
-        _levelCamera.transform.position = new Vector3(_levelCamera.transform.position.x + cameraMoveMutliplier * offsetX, _levelCamera.transform.position.y + cameraMoveMutliplier * offsetY + cameraCorrectionY, _levelCamera.transform.position.z);
+        _levelCamera.transform.position = new Vector3(_levelCamera.transform.position.x + cameraMoveMultiplier * offsetX, _levelCamera.transform.position.y + cameraMoveMultiplier * offsetY + cameraCorrectionY, _levelCamera.transform.position.z);
 
 
         float zoomMultiplier = .03f;
@@ -266,11 +266,11 @@ public class BaseScene : MonoBehaviour {
         float zoomPerceivedValue, zoomLevel;
 
         // The larger of the horizontal and vertical spans decides the zoom.
-        if (Mathf.Abs(minx - maxx) > Mathf.Abs(miny - maxy)) {
+        if (Mathf.Abs(minx - maxx) > Mathf.Abs(maxy - miny)) {
             zoomPerceivedValue = (Mathf.Abs(minx - maxx) + maxOffset) / 2;
         }
         else {
-            zoomPerceivedValue = (Mathf.Abs(miny - maxy) + maxOffset) / 2;
+            zoomPerceivedValue = (Mathf.Abs(maxy - miny) + maxOffset) / 2;
         }
 
         zoomLevel = zoomPerceivedValue - _levelCamera.orthographicSize;//expands the frame
@@ -351,13 +351,13 @@ public class BaseScene : MonoBehaviour {
             // The debug switch that disables sudden death only takes effect in debug builds.
             if (!_gman.suddenDeathDisabledInDebug || !Debug.isDebugBuild) {
                 if (!roundOver) {
-                    int i = (int)Mathf.Floor(_suddenDeathTimer);
+                    int secondsBefore = (int)Mathf.Floor(_suddenDeathTimer);
 
                     _suddenDeathTimer -= Time.deltaTime;
 
-                    int j = (int)Mathf.Floor(_suddenDeathTimer);
-                    if (j != i && SuddenDeathTimerTick != null) {
-                        SuddenDeathTimerTick(j);
+                    int secondsNow = (int)Mathf.Floor(_suddenDeathTimer);
+                    if (secondsNow != secondsBefore && SuddenDeathTimerTick != null) {
+                        SuddenDeathTimerTick(secondsNow);
                     }
 
                     spawnedSuddenDeathTypes = mapScript.TryActivateSuddenDeath(_suddenDeathTimer);
@@ -486,11 +486,11 @@ public class BaseScene : MonoBehaviour {
 
         if (_gman.matchSettings.gameMode == GameMode.Football) {
             // Range with int arguments excludes the maximum, so the helmets come from 940 to 965.
-            int random1 = UnityEngine.Random.Range(940, 966);
-            int random2 = UnityEngine.Random.Range(940, 966);
+            int randomHelmet1 = UnityEngine.Random.Range(940, 966);
+            int randomHelmet2 = UnityEngine.Random.Range(940, 966);
 
-            _gman.matchSettings.p1Helmet = random1;
-            _gman.matchSettings.p2Helmet = random2;
+            _gman.matchSettings.p1Helmet = randomHelmet1;
+            _gman.matchSettings.p2Helmet = randomHelmet2;
 
 
             if (_gman.matchSettings.p2AIOn) {
