@@ -6,7 +6,7 @@ public class BodyBehaviour : MonoBehaviour {
     /// This holds a layer index from NameToLayer, compared with the collider's layer rather than
     /// used as a bit mask.
     /// </summary>
-    int waterLayerMask;
+    int waterLayer;
     GameObject parentGameobject;
 
     void Awake()
@@ -14,12 +14,12 @@ public class BodyBehaviour : MonoBehaviour {
         // The body must have a parent; water entry and exit are passed to it by message.
         parentGameobject = transform.parent.gameObject;
         // The engine refuses a layer lookup in a field initializer, so it is done here.
-        waterLayerMask = LayerMask.NameToLayer("Water");
+        waterLayer = LayerMask.NameToLayer("Water");
     }
 
     void OnTriggerEnter2D (Collider2D other)
     {
-        if (other.gameObject.layer == this.waterLayerMask)
+        if (other.gameObject.layer == this.waterLayer)
         {
             parentGameobject.SendMessage("BodyEnteredWater");
         }
@@ -27,7 +27,7 @@ public class BodyBehaviour : MonoBehaviour {
 
     void OnTriggerExit2D (Collider2D other)
     {
-        if (other.gameObject.layer == this.waterLayerMask)
+        if (other.gameObject.layer == this.waterLayer)
         {
             parentGameobject.SendMessage("BodyExitedWater");
         }

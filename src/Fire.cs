@@ -6,13 +6,13 @@ public class Fire : MonoBehaviour {
     public Sprite distinquished;
     public ParticleSystem fireParticleSystem;
 
-    private int _waterLayerMask;
+    private int _waterLayer;
 
 	// Use this for initialization
 	void Start () {
         // NameToLayer gives a layer index, not a bit mask, so it is compared directly against
         // gameObject.layer.
-        _waterLayerMask = LayerMask.NameToLayer("Water");
+        _waterLayer = LayerMask.NameToLayer("Water");
 	}
 
     // Update is called once per frame
@@ -20,7 +20,7 @@ public class Fire : MonoBehaviour {
 
     void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.gameObject.layer == _waterLayerMask) {
+        if (other.gameObject.layer == _waterLayer) {
             // Clearing removes flames already emitted; turning emission off stops new ones.
             fireParticleSystem.Clear();
             fireParticleSystem.enableEmission = false; 

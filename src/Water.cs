@@ -19,7 +19,7 @@ public class Water : MonoBehaviour {
 
     private GameObject _selectedParticleSystem;
 
-    private LayerMask _floatingVehicleLayerMask;
+    private LayerMask _floatingVehicleLayer;
 
     public float maxSplashIntensity = 2.0f;                            // Upper limit for the splash intensity
     public float minSplashIntensity = 0.4f;                            // Lower limit for the splash intensity
@@ -38,7 +38,7 @@ public class Water : MonoBehaviour {
 
         // This holds a layer index, not a bit mask, so it is compared directly with
         // GameObject.layer.
-        _floatingVehicleLayerMask = LayerMask.NameToLayer("FloatingVehicle");
+        _floatingVehicleLayer = LayerMask.NameToLayer("FloatingVehicle");
     }
 
     void Start() {
@@ -91,7 +91,7 @@ public class Water : MonoBehaviour {
             }
 
             // Play the effect
-            if (other.gameObject.layer != _floatingVehicleLayerMask)
+            if (other.gameObject.layer != _floatingVehicleLayer)
             {
                 StartCoroutine(PlaySplashEffect(new Vector3(otherRigidbody.position.x, otherRigidbody.position.y), energy));
             }
