@@ -39,6 +39,7 @@ namespace UnityEngine.Networking
         {
             public Component sync;
             public MethodInfo send;
+            public FieldInfo interval;
             public float[] x, y, rotation;
             public float next;
         }
@@ -238,7 +239,7 @@ namespace UnityEngine.Networking
             if (!Joined()) throw new InvalidOperationException("RemoteSpawn: no client is connected to a remote host.");
             GameObject go = ClientScene.SpawnFromServer(assetId, position, new NetworkInstanceId(_host.nextNetId++));
             Component sync = go == null ? null : go.GetComponents<Component>().FirstOrDefault(c => c.GetType().GetMethod(SendPositions, Inside) != null);
-            if (sync != null) _host.objects.Add(new ServerObject { sync = sync, send = sync.GetType().GetMethod(SendPositions, Inside) });
+            if (sync != null) _host.objects.Add(new ServerObject { sync = sync, send = sync.GetType().GetMethod(SendPositions, Inside), interval = sync.GetType().GetField("transmitInterval") });
             return go;
         }
 
@@ -277,7 +278,7 @@ namespace UnityEngine.Networking
                 if (o.x == null) Place(o);
                 float[] zero = new float[o.x.Length];
                 Net.Deliver(() => o.send.Invoke(o.sync, new object[] { o.x, o.y, o.rotation, zero, zero }));
-                o.next = Time.realtimeSinceStartup + (float)o.sync.GetType().GetField("transmitInterval").GetValue(o.sync);
+                o.next = Time.realtimeSinceStartup + (float)o.interval.GetValue(o.sync);
             }
         }
     }
